@@ -12,6 +12,7 @@ using Infragistics.Win.UltraWinGrid;
 using Infragistics.Win.UltraWinToolbars;
 using Infragistics.Win.UltraWinToolTip;
 using PEDATASERVERLib;
+using static peftmathu.NativeMethods;
 
 using Dralaren.GarmeNex.MSInterfaces;
 using System.Runtime.InteropServices;
@@ -949,10 +950,6 @@ namespace Dralaren.GarmeNex.MSSearchProcess
         }
       }
     }
-    [DllImport("peftmathu.dll", CallingConvention = CallingConvention.StdCall)]
-    public static extern int FindPeaksFWHH(IDSet2C1I pUnkSrc, double dXStart, double dXEnd, double dThreshold, int nOptions,
-                                           int nMaxPeaks, string lpszTableName, ref int nPeaksFound, ref int nBasesFound, ref object peaks,
-                                           ref object bases, ref object widths, int nAlgorithm);
 
     #endregion User Interface State Management...
 

@@ -79,6 +79,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
 
             // This call is required by the Windows.Forms Designer.
             InitializeComponent();
+            _context = System.Threading.SynchronizationContext.Current ?? new WindowsFormsSynchronizationContext();
 
             this.ultraLabel1.Text = localString.LString(ResIds.IDS_PROCESS_SOURCE_SEARCH_RESULTS, "Source Spectra Search Results:");
             this.ultraLabel2.Text = localString.LString(ResIds.IDS_PROCESS_DETAILS_SEARCH_RESULTS, "Searched references:");

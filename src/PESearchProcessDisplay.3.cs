@@ -32,7 +32,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             ultraLabel2.Text = localString.LString(ResIds.IDS_PROCESS_DETAILS_SEARCH_RESULTS,
                                         "Searched references:");
 
-            string id;
+            ResIds id;
 
             UltraGridColumn col = detailsGrid.Rows.Band.Columns["RowID"];
             id = ResIds.IDS_COLUMN_ROW_ID;

@@ -95,7 +95,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
         private bool bLoaded = false;
         //  keeps track of what has been displayed in the plots in memory.
         // Just a dictionary that maps the dataset with the 2C1I
-        private Dictionary<string, PEDATASERVERLib.IDSet2C1I> displayedSpectra;
+        private Dictionary<string, PEDATASERVERLib.IDSet2C1I> displayedSpectra = new Dictionary<string, PEDATASERVERLib.IDSet2C1I>();
 
         private bool bOneTimeSetSplitterDistance = true;
         private SynchronizationContext _context = null;

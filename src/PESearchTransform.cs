@@ -11,6 +11,7 @@ using Infragistics.Win.UltraWinToolbars;
 
 using GSGRAPH32Lib;
 using PEDATASERVERLib;
+using static peftmathu.NativeMethods;
 using Dralaren.GarmeNex.Support;
 using Dralaren.GarmeNex.UtilityUi;
 
@@ -34,30 +35,6 @@ namespace Dralaren.GarmeNex.MSSearchProcess
       private bool hasTouchError;
 
       private CorrelationInfo currentCorrelationInfo; //Used when sorting lists
-
-      [System.Runtime.InteropServices.DllImport("peftmathu.dll")]
-      public static extern int EuclideanSearch(
-         IntPtr pTargetDS,
-         IntPtr pRefDS,
-         bool bUseOverlap,
-         double dXStart,
-         double dXEnd,
-         object vtBlanks,
-         ref double dCorrelation
-      );
-
-      [System.Runtime.InteropServices.DllImport("peftmathu.dll")]
-      public static extern int EuclideanSearchAll(
-         object vtTargetDS,
-         object vtRefDS,
-         bool bUseOverlap,
-         double dXStart,
-         double dXEnd,
-         object vtBlanks,
-         ref object vtCorrelation,
-         ref object vtErrors,
-         ref object vtTargetData
-         );
 
       private string searchedLibraries = "";
 

@@ -1,5 +1,5 @@
-// Stand-in for namespaces of outside assemblies that the plug-in names only in `using` lines
-// (the host framework's Support, MSSupport and MSProcessBase, DrawingLib, BCLog).
-namespace Dralaren.GarmeNex.Support { internal static class NamespaceMarker { } }
+// Stand-in for namespaces of the host framework's assemblies that the plug-in names only in `using`
+// lines (MSSupport, MSPluginBase, UtilityUi).
 namespace Dralaren.GarmeNex.MSSupport { internal static class NamespaceMarker { } }
-namespace Dralaren.GarmeNex.MSProcessBase { internal static class NamespaceMarker { } }
+namespace Dralaren.GarmeNex.MSPluginBase { internal static class NamespaceMarker { } }
+namespace Dralaren.GarmeNex.UtilityUi { internal static class NamespaceMarker { } }

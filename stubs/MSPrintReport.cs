@@ -1,0 +1,69 @@
+// Stand-in for the host framework's Dralaren.GarmeNex.MSPrintReport assembly (report printing from a
+// template): it prints the data source's title and the names of the objects handed to it.
+using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Printing;
+using System.IO;
+using System.Windows.Forms;
+
+namespace Dralaren.GarmeNex.MSPrintReport
+{
+    public interface IMSPrintDataSource
+    {
+        void AddDataObject(string name, object data);
+    }
+
+    public class PEPrintDataSource : IMSPrintDataSource
+    {
+        internal readonly string Title;
+        internal readonly Dictionary<string, object> DataObjects = new Dictionary<string, object>();
+
+        public PEPrintDataSource(string title)
+        {
+            Title = title;
+        }
+
+        public void AddDataObject(string name, object data)
+        {
+            DataObjects[name] = data;
+        }
+    }
+
+    public class PEPrintingServiceProvider
+    {
+        private readonly string template;
+        private readonly PEPrintDataSource dataSource;
+
+        public PEPrintingServiceProvider(string template, IMSPrintDataSource dataSource)
+        {
+            this.template = template;
+            this.dataSource = dataSource as PEPrintDataSource;
+        }
+
+        public bool IsValid
+        {
+            get { return dataSource != null && File.Exists(template); }
+        }
+
+        public void Print(bool preview)
+        {
+            using (PrintDocument document = new PrintDocument())
+            {
+                document.PrintPage += (sender, e) =>
+                {
+                    string text = dataSource.Title + "\n\n" + string.Join("\n", dataSource.DataObjects.Keys);
+                    e.Graphics.DrawString(text, SystemFonts.DefaultFont, Brushes.Black, e.MarginBounds);
+                };
+                if (preview)
+                {
+                    using (PrintPreviewDialog dialog = new PrintPreviewDialog { Document = document })
+                        dialog.ShowDialog();
+                }
+                else
+                {
+                    document.Print();
+                }
+            }
+        }
+    }
+}

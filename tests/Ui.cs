@@ -1,0 +1,76 @@
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using System.Windows.Forms;
+
+namespace Tests
+{
+    /// <summary>
+    /// One WinForms thread for all tests, with a running message loop, as the host has; message
+    /// boxes and other modal dialogs that open on it are closed at once and their texts kept.
+    /// </summary>
+    static class Ui
+    {
+        static Form form;
+        public static readonly List<string> Dialogs = new List<string>();
+
+        static Ui()
+        {
+            var ready = new ManualResetEvent(false);
+            var thread = new Thread(() =>
+            {
+                form = new Form();
+                var handle = form.Handle;
+                var timer = new System.Windows.Forms.Timer { Interval = 50 };
+                timer.Tick += (s, e) => CloseDialogs();
+                timer.Start();
+                ready.Set();
+                Application.Run();
+            });
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.IsBackground = true;
+            thread.Start();
+            ready.WaitOne();
+        }
+
+        static void CloseDialogs()
+        {
+            foreach (Form f in new List<Form>(Forms()))
+            {
+                if (f.Modal)
+                {
+                    lock (Dialogs) Dialogs.Add(f.Text + "|" + DialogText(f));
+                    f.DialogResult = DialogResult.OK;
+                    f.Close();
+                }
+            }
+        }
+
+        static IEnumerable<Form> Forms()
+        {
+            foreach (Form f in Application.OpenForms) yield return f;
+        }
+
+        static string DialogText(Form f)
+        {
+            var field = f.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            return field == null ? "" : (string)field.GetValue(f);
+        }
+
+        public static T Run<T>(Func<T> f) { return (T)form.Invoke(f); }
+
+        public static void Run(Action a) { form.Invoke(a); }
+
+        /// <summary>Waits off the UI thread until the condition, checked on the UI thread, holds.</summary>
+        public static bool WaitFor(Func<bool> condition, int milliseconds = 30000)
+        {
+            var end = DateTime.Now.AddMilliseconds(milliseconds);
+            while (DateTime.Now < end)
+            {
+                if (Run(condition)) return true;
+                Thread.Sleep(50);
+            }
+            return false;
+        }
+    }
+}
