@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.IO;
 using System.Threading;
 using System.Windows.Forms;
 using Dralaren.GarmeNex.MSInterfaces;
@@ -34,9 +35,9 @@ namespace HostStandIn
         public Host(string userDataFolder, IList<string> spectrumFiles, IDictionary<string, string> processTypes)
         {
             UserDataFolder = userDataFolder;
-            System.IO.Directory.CreateDirectory(userDataFolder);
+            Directory.CreateDirectory(userDataFolder);
             GuiContext = new WindowsFormsSynchronizationContext();
-            Storage = new HostStorage(this, spectrumFiles.Count > 0 ? System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(spectrumFiles[0])) : Environment.CurrentDirectory);
+            Storage = new HostStorage(this, spectrumFiles.Count > 0 ? Path.GetDirectoryName(Path.GetFullPath(spectrumFiles[0])) : Environment.CurrentDirectory);
             Libraries = new HostLibraries(this);
             plugins.Add(Storage);
             plugins.Add(Libraries);
@@ -54,6 +55,12 @@ namespace HostStandIn
             Processes.ForEach(p => p.StorageLoaded());
 
             MainWindow = new HostMainWindow(this);
+            string lastGroup = string.Empty;
+            foreach (PEProcessPluginBase process in Processes)
+            {
+                (process as IMSPopupMenuSetup)?.SetupPopupMenu(MainWindow.MenuManager.Tools["Process"], ref lastGroup);
+                (process as IMSSetupPlugin)?.Activate(MainWindow.ControlPanel);
+            }
             AddGraph(new HostGraph(this, FirstGraphID, "Graph 1", HostStorage.ReadSpectra(spectrumFiles)));
         }
 
@@ -168,12 +175,10 @@ namespace HostStandIn
             MainWindow.Status.Items.RemoveByKey(id);
         }
 
+        // The host's secondary selection only steers its own library windows, which this host does not have.
         public void SetSecondaryActivePlugin(string id)
         {
-            SecondaryActivePluginID = id;
         }
-
-        public string SecondaryActivePluginID { get; private set; }
         #endregion
 
         #region IMSSynch

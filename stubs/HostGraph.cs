@@ -57,8 +57,8 @@ namespace HostStandIn
             list.ContextMenuStrip.Items.Add("Remove selected spectra", null, (sender, e) => RemoveSpectra(Spectra.FindAll(s => s.Selected == CurveSelected.CS_SELECTED)));
             list.ContextMenuStrip.Items.Add("Rename spectrum...", null, (sender, e) => RenameSpectrum(list.SelectedIndex, HostMainWindow.Prompt("Rename spectrum", list.SelectedItem as string)));
             list.ContextMenuStrip.Items.Add("Copy selected spectra to a new graph", null, (sender, e) => CopyToNewGraph(Spectra.FindAll(s => s.Selected == CurveSelected.CS_SELECTED)));
-            list.ContextMenuStrip.Items.Add("Results summary", null, (sender, e) => ShowSummary().Show(this));
-            list.ContextMenuStrip.Items.Add("Process chain...", null, (sender, e) => new HostChainWindow(host, this, host.Processes.Find(p => p.IsChainProcess)).Show(this));
+            list.ContextMenuStrip.Items.Add("Results summary", null, (sender, e) => ShowSummary().Show());
+            list.ContextMenuStrip.Items.Add("Process chain...", null, (sender, e) => new HostChainWindow(host, this, host.Processes.Find(p => p.IsChainProcess)).Show());
             list.ContextMenuStrip.Items.Add("Search without display", null, (sender, e) => RunWithoutDisplay(host.Processes.Find(p => p.IsChainProcess)));
             list.ContextMenuStrip.Items.Add("Stop search without display", null, (sender, e) => Headless?.KillNonUIProcessThreadProcessing());
             Enter += (sender, e) => host.ActivePlugin = this;

@@ -6,8 +6,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Drawing;
 using System.Windows.Forms;
-using Dralaren.GarmeNex.MSInterfaces;
-using Dralaren.GarmeNex.MSProcessBase;
 using Infragistics.Win.UltraWinToolbars;
 
 namespace HostStandIn
@@ -41,13 +39,6 @@ namespace HostStandIn
             MenuManager.ToolClick += (sender, e) => (host.ActivePlugin as HostGraph)?.RunProcess(e.Tool.Key);
             split.BringToFront();
             graphs.SelectedIndexChanged += (sender, e) => host.ActivePlugin = graphs.SelectedTab?.Controls[0] as HostGraph;
-
-            string lastGroup = string.Empty;
-            foreach (PEProcessPluginBase process in host.Processes)
-            {
-                (process as IMSPopupMenuSetup)?.SetupPopupMenu(processMenu, ref lastGroup);
-                (process as IMSSetupPlugin)?.Activate(ControlPanel);
-            }
         }
 
         protected override void OnLoad(EventArgs e)
@@ -87,7 +78,7 @@ namespace HostStandIn
             foreach (DataTable table in tables)
             {
                 TabPage page = new TabPage(table.TableName);
-                page.Controls.Add(new DataGridView { DataSource = table, Dock = DockStyle.Fill, ReadOnly = true });
+                page.Controls.Add(new DataGridView { DataSource = table, Dock = DockStyle.Fill, ReadOnly = true, AllowUserToAddRows = false });
                 pages.TabPages.Add(page);
             }
             form.Controls.Add(pages);

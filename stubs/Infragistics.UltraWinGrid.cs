@@ -368,13 +368,24 @@ namespace Infragistics.Win.UltraWinGrid
     }
     public class ColumnChooserButtonUIElement : UIElement { }
 
-    public class UltraGridColumnChooser : Control
+    public class UltraGridColumnChooser : CheckedListBox
     {
         public ColumnChooserStyle Style { get; set; }
     }
+
+    /// <summary>Lists the grid's columns; unticking one hides it.</summary>
     public class ColumnChooserDialog : Form
     {
-        public UltraGridColumnChooser ColumnChooserControl { get; } = new UltraGridColumnChooser();
+        internal ColumnChooserDialog(UltraGrid grid, List<UltraGridColumn> columns)
+        {
+            ColumnChooserControl = new UltraGridColumnChooser { Dock = DockStyle.Fill, CheckOnClick = true };
+            foreach (UltraGridColumn c in columns) ColumnChooserControl.Items.Add(c.Header.Caption, !c.Hidden);
+            ColumnChooserControl.ItemCheck += (s, e) => grid.SetHidden(columns[e.Index], e.NewValue != CheckState.Checked);
+            Controls.Add(ColumnChooserControl);
+            FormBorderStyle = FormBorderStyle.SizableToolWindow;
+            Size = new Size(200, 300);
+        }
+        public UltraGridColumnChooser ColumnChooserControl { get; }
     }
 
     public class InitializeLayoutEventArgs : EventArgs
@@ -405,7 +416,7 @@ namespace Infragistics.Win.UltraWinGrid
     public class AfterColPosChangedEventArgs : EventArgs { }
     public class BeforeColumnChooserDisplayedEventArgs : CancelEventArgs
     {
-        public ColumnChooserDialog Dialog { get; set; }
+        public ColumnChooserDialog Dialog { get; internal set; }
     }
     public class BeforeSortChangeEventArgs : CancelEventArgs { }
 
@@ -468,7 +479,11 @@ namespace Infragistics.Win.UltraWinGrid
             view.KeyDown += (s, e) => OnKeyDown(e);
             view.KeyPress += (s, e) => OnKeyPress(e);
             view.Click += (s, e) => OnClick(e);
-            view.MouseClick += (s, e) => OnMouseClick(e);
+            view.MouseClick += (s, e) =>
+            {
+                if (view.HitTest(e.X, e.Y).Type == DataGridViewHitTestType.TopLeftHeader) ShowColumnChooser();
+                OnMouseClick(e);
+            };
             view.MouseDoubleClick += (s, e) => OnMouseDoubleClick(e);
             view.MouseUp += (s, e) => OnMouseUp(e);
             view.MouseDown += (s, e) => OnMouseDown(e);
@@ -627,7 +642,7 @@ namespace Infragistics.Win.UltraWinGrid
                 foreach (UltraGridColumn c in ordered.Where(c => !c.Hidden))
                 {
                     DataGridViewColumn dc = c.DataType == typeof(bool) ? new DataGridViewCheckBoxColumn()
-                        : c.DataType == null ? new DataGridViewImageColumn { DefaultCellStyle = { NullValue = null } }
+                        : c.DataType == null ? new DataGridViewImageColumn()
                         : (DataGridViewColumn)new DataGridViewTextBoxColumn();
                     dc.Name = c.Key;
                     dc.HeaderText = c.Header.Caption;
@@ -711,6 +726,20 @@ namespace Infragistics.Win.UltraWinGrid
             if (cellChanged && cell != null) AfterCellActivate?.Invoke(this, EventArgs.Empty);
         }
 
+        void ShowColumnChooser()
+        {
+            ColumnChooserDialog dialog = new ColumnChooserDialog(this, Rows.Band.Columns.Where(c => c.ExcludeFromColumnChooser != ExcludeFromColumnChooser.True).ToList());
+            BeforeColumnChooserDisplayedEventArgs e = new BeforeColumnChooserDisplayedEventArgs { Dialog = dialog };
+            BeforeColumnChooserDisplayed?.Invoke(this, e);
+            if (!e.Cancel) dialog.Show(FindForm());
+        }
+
+        internal void SetHidden(UltraGridColumn column, bool hidden)
+        {
+            column.Hidden = hidden;
+            RaiseColPosChanged();
+        }
+
         internal void RaiseAfterSelectChange(Type type) { AfterSelectChange?.Invoke(this, new AfterSelectChangeEventArgs(type)); }
         void RaiseColPosChanged() { AfterColPosChanged?.Invoke(this, new AfterColPosChangedEventArgs()); }
         void RaiseCellChange() { if (activeCell != null) CellChange?.Invoke(this, new CellEventArgs(activeCell)); }
@@ -736,11 +765,12 @@ namespace Infragistics.Win.UltraWinGrid
             RaiseAfterSelectChange(typeof(ColumnHeader));
         }
 
+        static readonly Image Blank = new Bitmap(1, 1);
         object DisplayValue(int row, int column)
         {
             if (row >= Rows.Count) return null;
             UltraGridCell c = CellAt(row, column);
-            if (c.Column.DataType == null) return c.appearance?.Image;
+            if (c.Column.DataType == null) return c.appearance?.Image ?? Blank;
             object v = c.Value;
             if (c.Column.DataType == typeof(bool)) return v is bool ? v : false;
             return v is DBNull ? null : Convert.ToString(v);

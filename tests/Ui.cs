@@ -17,10 +17,11 @@ namespace Tests
         static Ui()
         {
             var ready = new ManualResetEvent(false);
+            Form created = null;
             var thread = new Thread(() =>
             {
-                form = new Form();
-                var handle = form.Handle;
+                created = new Form();
+                var handle = created.Handle;
                 var timer = new System.Windows.Forms.Timer { Interval = 50 };
                 timer.Tick += (s, e) => CloseDialogs();
                 timer.Start();
@@ -31,6 +32,7 @@ namespace Tests
             thread.IsBackground = true;
             thread.Start();
             ready.WaitOne();
+            form = created;
         }
 
         static void CloseDialogs()
