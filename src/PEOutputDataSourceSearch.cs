@@ -75,7 +75,8 @@ namespace Dralaren.GarmeNex.MSSearchProcess {
         GraphOutput go = GraphOutput;
         // The removed spectrum is put back so Spectra keeps the same count and order after the
         // getter returns.
-        Spectra.Add(nids);
+        if (nids.Dataset != null)
+          Spectra.Add(nids);
         return go;
       }
     }

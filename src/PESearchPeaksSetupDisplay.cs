@@ -246,7 +246,6 @@ namespace Dralaren.GarmeNex.MSSearchProcess
         {
           RegionSearchParameters searchParams = new RegionSearchParameters();
           searchParams.Initialize(regionsTable);
-          extraData.Tag = searchParams;
 
           IMSPlugin searchPlugin = parentProcess as IMSPlugin;
           IMSPlugin plugin = parentGraph as IMSPlugin;
@@ -258,6 +257,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
 
           if (CanRun)
           {
+            extraData.Tag = searchParams;
             transformUI.CloseTransformUI(DisplayButton.dbOK, false);
             IMSPlugin parentPlugin = plugin.HostApplication.ActivePlugin;
             searchPlugin.HostApplication.ExecuteToolClick(parentPlugin, manager, toolClickEventArgs);
@@ -1505,6 +1505,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
           // moves. Their Region label is still recomputed but not stored.
           if (!(Boolean)row["OverrideComponentUpdate"])
           {
+            row["Region"] = region;
             row["Color"] = regionColor;
             row["Include"] = bInclude;
           }

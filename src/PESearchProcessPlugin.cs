@@ -217,11 +217,11 @@ namespace Dralaren.GarmeNex.MSSearchProcess
 
                 if (storage.ShouldSaveToStorage == true)
                 {
-                    // One SearchSource row is rebuilt from each best-hit row; the best-hit columns
+                    // One SearchSource row is rebuilt from each current best-hit row; the hit columns
                     // (HitCorrelation and the others added in LoadData) are left out, as
                     // SearchSource has no columns for them.
                     DataTable searchBestHitsTable = dsResults.Tables["SearchBestHits"];
-                    foreach (DataRow bestHitRow in searchBestHitsTable.Rows)
+                    foreach (DataRow bestHitRow in searchBestHitsTable.Select())
                     {
                         DataRow searchSourceRow = searchSourceTable.NewRow();
                         searchSourceRow["SearchID"] = bestHitRow["SearchID"];
@@ -583,13 +583,11 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             if (null != table)
             {
                 // Rows are marked Deleted one at a time rather than cleared, so removals stay
-                // visible as row changes; each Delete of a newly added row drops it from the
-                // collection, and the loop ends when Count reaches 0.
-                while (0 < table.Rows.Count)
+                // visible as row changes; Select gives the rows not yet deleted, since a row
+                // that was loaded rather than added stays in Rows with Deleted state.
+                foreach (DataRow row in table.Select())
                 {
-                    // A row that was loaded rather than added stays in Rows with Deleted state,
-                    // and Count does not drop for it.
-                    table.Rows[0].Delete();
+                    row.Delete();
                 }
             }
         }

@@ -986,11 +986,12 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             // create a row with the named ID String columns, and fill with column values for names and values
             DataRow dstrow = summaryTab.NewRow();
 
-            // populate each of the correct columns with data
+            // populate each of the correct columns with data, counting the searches of each kind as above
+            normalSearchCount = fomSearchCount = 0;
             for (int i = 0; i < operandCount; i++)
             {
                 DataRow searchRow = bestHitTab.Rows[i];
-                PopulateRow(searchRow, i, dstrow);
+                PopulateRow(searchRow, (SearchFlags)searchRow[PEProcessSearchResultDataNames.Flags] == SearchFlags.NORMAL ? normalSearchCount++ : fomSearchCount++, dstrow);
             }
             summaryTab.Rows.Add(dstrow);
             return summaryTab;
@@ -1048,11 +1049,12 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                 // create a row with the named ID String columns, and fill with column values for names and values
                 DataRow dstrow = summaryTab.NewRow();
 
-                // populate each of the correct columns with data
+                // populate each of the correct columns with data, counting the searches of each kind as above
+                normalSearchCount = fomSearchCount = 0;
                 for (int i = 0; i < operandCount; i++)
                 {
                     DataRow searchRow = operandSearchRows[i];
-                    PopulateRow(searchRow, i, dstrow);
+                    PopulateRow(searchRow, (SearchFlags)searchRow[PEProcessSearchResultDataNames.Flags] == SearchFlags.NORMAL ? normalSearchCount++ : fomSearchCount++, dstrow);
                 }
                 summaryTab.Rows.Add(dstrow);
             }

@@ -1718,11 +1718,11 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                     message = localString.LString(ResIds.IDS_SETUP_SEARCH_ICON_ERROR);
                     Point cellpos = (Point)FloatingButton.Tag;
                     try {
-                        tableLibraries.Rows[cellpos.X]["IconPath"] = iconFilePath;
+                        GetRowFromIndex(cellpos.X)["IconPath"] = iconFilePath;
                         FloatingButton.Hide();
 
                         // Inform any other plugins
-                        DataRow refTemplate = tableLibraries.Rows[cellpos.X];
+                        DataRow refTemplate = GetRowFromIndex(cellpos.X);
                         IMSSynch synchParent = searchProcessPlugin.HostApplication as IMSSynch;
                         if (synchParent != null && (!IsChainSetup)) {
                             SynchEventArgs parameters = new SynchEventArgs("ChangeLibraryIcon", refTemplate);
@@ -1857,8 +1857,8 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                 int t = outerRectangle.Top + (outerRectangle.Height - h) / 2;
                 FloatingButton.SetBounds(l, t, w, h, BoundsSpecified.All);
 
-                // X holds the row index and Y the column index; FloatingButton_Click reads X as
-                // the row position in tableLibraries.
+                // X holds the row index and Y the column index; FloatingButton_Click finds the
+                // library row of grid row X.
                 Point point = new Point(rowIndex, columnIndex);
                 FloatingButton.Tag = point;
                 if (ultraGrid1.ActiveRow != null && rowIndex == ultraGrid1.ActiveRow.Index) {
@@ -1965,7 +1965,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                         if (cell != null) {
                             UltraGridRow row = cell.Row;
                             DataTable table = ((DataView)ultraGrid1.DataSource).Table;
-                            DataRow dataRow = table.Rows[cell.Row.Index];
+                            DataRow dataRow = GetRowFromIndex(cell.Row.Index);
                             if (cell.Column.Key == "Include") {
                                 dataRow["Include"] = !((bool)dataRow["Include"]);
                             }
@@ -2285,6 +2285,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             // Clear the selected libraries
             for (int i = tableLibraries.Rows.Count - 1; i >= 0; i--) {
                 DataRow row = tableLibraries.Rows[i];
+                if (row.RowState == DataRowState.Deleted) continue;
                 delLibraryName += qualifier + row["Name"];
                 // Inform the library manager
                 IMSSynch synchParent = searchProcessPlugin.HostApplication as IMSSynch;
@@ -2307,7 +2308,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             // Remove the selected libraries
             for (int i = length - 1; i >= 0; i--) {
                 int row = rows[i];
-                DataRow table = tableLibraries.Rows[row];
+                DataRow table = GetRowFromIndex(row);
                 delLibraryName += qualifier + table["Name"];
 
                 // Inform the library manager

@@ -61,6 +61,17 @@ namespace HostStandIn
             list.ContextMenuStrip.Items.Add("Process chain...", null, (sender, e) => new HostChainWindow(host, this, host.Processes.Find(p => p.IsChainProcess)).Show());
             list.ContextMenuStrip.Items.Add("Search without display", null, (sender, e) => RunWithoutDisplay(host.Processes.Find(p => p.IsChainProcess)));
             list.ContextMenuStrip.Items.Add("Stop search without display", null, (sender, e) => Headless?.KillNonUIProcessThreadProcessing());
+            tabs.strip.ContextMenuStrip = new ContextMenuStrip();
+            tabs.strip.ContextMenuStrip.Items.Add("Print...", null, (sender, e) => PrintActiveTab(false));
+            tabs.strip.ContextMenuStrip.Items.Add("Print preview...", null, (sender, e) => PrintActiveTab(true));
+            tabs.strip.ContextMenuStrip.Items.Add("Send to file...", null, (sender, e) =>
+            {
+                using (SaveFileDialog dialog = new SaveFileDialog { Filter = "Text files|*.txt" })
+                    if (HostStorage.ShowDialog(dialog) == DialogResult.OK)
+                        SendActiveTabTo(dialog.FileName);
+            });
+            tabs.strip.ContextMenuStrip.Items.Add("Close tab", null, (sender, e) => CloseActiveTab());
+            tabs.strip.ContextMenuStrip.Items.Add("Show results", null, (sender, e) => ShowStoredResults());
             Enter += (sender, e) => host.ActivePlugin = this;
             AddSpectra(spectra);
         }
@@ -153,6 +164,35 @@ namespace HostStandIn
             }
         }
 
+        // The host's commands on the active process tab's panel: print or preview it, send it to a file, and
+        // close the tab (the panel keeps its layout first).
+        private Control ActivePanel
+        {
+            get
+            {
+                ProcessTab tab;
+                return tabs.ActiveTab != null && ProcessTabs.TryGetValue(tabs.ActiveTab.Key, out tab) && tab.Panel.Controls.Count > 0 ? tab.Panel.Controls[0] : null;
+            }
+        }
+
+        public void PrintActiveTab(bool preview)
+        {
+            (ActivePanel as IMSPrintReport)?.Print(preview);
+        }
+
+        public bool SendActiveTabTo(string fileName)
+        {
+            IMSReportGenerator report = ActivePanel as IMSReportGenerator;
+            return report != null && report.SendTo(new HostSendToTool(), fileName, default(SurfaceType));
+        }
+
+        public void CloseActiveTab()
+        {
+            (ActivePanel as IMSLayout)?.SaveLayout(true, true);
+            if (tabs.ActiveTab != null)
+                CloseTab(tabs.ActiveTab.Key);
+        }
+
         // The open results panels keep their layout, and each result goes back to its process (on exit).
         public void SaveResults()
         {
@@ -191,14 +231,21 @@ namespace HostStandIn
                 tab.UI.SourceGraphRenamed(oldName, name);
         }
 
-        // A new graph with copies of the spectra (same IDs) and their results.
+        // A new graph with copies of the spectra (same IDs) and their results: GetFilteredResult keeps only the
+        // first spectrum's results in the new graph's result, so the further spectra's results are added to them.
         public HostGraph CopyToNewGraph(List<NamedIDSet2C1I> spectra)
         {
             HostGraph graph = new HostGraph(host, Guid.NewGuid().ToString(), "Graph " + (host.Graphs.Count + 1), spectra.ConvertAll(NamedIDSet2C1I.DatasetCopy));
             host.AddGraph(graph);
             foreach (KeyValuePair<string, IMSProcessResult> result in results)
-                foreach (NamedIDSet2C1I spectrum in spectra)
-                    result.Value.GetFilteredResult(graph.ID, spectrum.dataSetId, graph.ConfigureResult(result.Key, host, graph.ID));
+                for (int i = 0; i < spectra.Count; i++)
+                {
+                    IMSProcessResult copy = graph.ConfigureResult(result.Key, host, graph.ID);
+                    if (i == 0)
+                        result.Value.GetFilteredResult(graph.ID, spectra[i].dataSetId, copy);
+                    else
+                        result.Value.GetFilteredResultFromAllGraphPlugin(graph.ID, spectra[i].dataSetId, copy);
+                }
             graph.ShowStoredResults();
             return graph;
         }

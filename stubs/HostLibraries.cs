@@ -73,7 +73,8 @@ namespace HostStandIn
         }
 
         // The spectra of the row's path (relative paths lie under the global libraries folder), read again
-        // when the path changes. A reference ID is the file name and the spectrum's place in that file.
+        // when the path changes. A reference ID is the file name and the spectrum's place in that file; a file
+        // that cannot be read is listed as a reference that does not load.
         private List<DSet2C1IClass> References
         {
             get
@@ -99,7 +100,11 @@ namespace HostStandIn
                                     referenceIDs.Add(Path.GetFileName(file) + "#" + i);
                                 }
                             }
-                            catch (Exception) { }
+                            catch (Exception)
+                            {
+                                references.Add(null);
+                                referenceIDs.Add(Path.GetFileName(file) + "#0");
+                            }
                         }
                         readPath = path;
                     }
@@ -120,7 +125,7 @@ namespace HostStandIn
 
         public string ReferenceName(int index)
         {
-            return References[index].Alias;
+            return References[index]?.Alias ?? referenceIDs[index];
         }
 
         public DataRow LibraryDefinition { get { return row; } }

@@ -24,7 +24,7 @@ namespace HostStandIn
         {
             this.host = host;
             Text = "Spectral library search - example host";
-            Size = new Size(1280, 860);
+            Size = new Size(1500, 860);
             split.Panel1.Controls.Add(ControlPanel);
             split.Panel2.Controls.Add(graphs);
             Controls.Add(split);
@@ -44,7 +44,8 @@ namespace HostStandIn
         protected override void OnLoad(EventArgs e)
         {
             base.OnLoad(e);
-            split.SplitterDistance = 560;
+            // The setup panel's pages are laid out for a width of about 750.
+            split.SplitterDistance = 770;
         }
 
         public void ShowGraph(HostGraph graph)

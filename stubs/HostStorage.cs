@@ -36,12 +36,15 @@ namespace HostStandIn
         public string DataFile { get { return Path.Combine(host.UserDataFolder, "HostData.xml"); } }
 
         // Reads what Save wrote into the tables the plug-ins have configured before (their column types,
-        // keys and relations stay; a table made later starts empty); the peak-label settings get their
-        // default row when none was stored.
+        // keys and relations stay; a table made later starts empty), as stored rows rather than added ones;
+        // the peak-label settings get their default row when none was stored.
         public void Load()
         {
             if (File.Exists(DataFile))
+            {
                 data.ReadXml(DataFile, XmlReadMode.IgnoreSchema);
+                data.AcceptChanges();
+            }
             DataTable peakLabels = GetDataTable("PeakLableSetup");
             if (peakLabels.Rows.Count == 0)
                 peakLabels.Rows.Add(0.05, 0.05, 0.05, 0);

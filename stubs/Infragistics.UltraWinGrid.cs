@@ -592,7 +592,13 @@ namespace Infragistics.Win.UltraWinGrid
         void OnListChanged(object sender, ListChangedEventArgs e)
         {
             if (InvokeRequired && IsHandleCreated) { BeginInvoke(new ListChangedEventHandler(OnListChanged), sender, e); return; }
-            if (e.ListChangedType == ListChangedType.ItemChanged) { view.Invalidate(); return; }
+            if (e.ListChangedType == ListChangedType.ItemChanged)
+            {
+                view.Invalidate();
+                // A changed row is initialized again, as the grid does when a row's values change.
+                if (e.NewIndex >= 0 && e.NewIndex < Rows.Count) InitializeRow?.Invoke(this, new InitializeRowEventArgs(Rows[e.NewIndex]));
+                return;
+            }
             if (e.PropertyDescriptor != null || e.ListChangedType == ListChangedType.PropertyDescriptorDeleted)
             {
                 ColumnsCollection columns = Rows.Band.Columns;
@@ -649,13 +655,20 @@ namespace Infragistics.Win.UltraWinGrid
                     dc.Width = Math.Max(c.Width, 5);
                     dc.Tag = c;
                     dc.SortMode = DataGridViewColumnSortMode.NotSortable;
-                    dc.ReadOnly = c.CellActivation != Activation.AllowEdit;
+                    dc.ReadOnly = ReadOnlyInView(c);
                     view.Columns.Add(dc);
                 }
                 view.RowCount = view.Columns.Count > 0 ? Rows.Count : 0;
             }
             finally { quiet--; }
             ShowCurrent();
+        }
+
+        // A click toggles a check box only where a click edits; where it selects, the control's own handlers do.
+        bool ReadOnlyInView(UltraGridColumn c)
+        {
+            CellClickAction a = DisplayLayout.Override.CellClickAction;
+            return c.CellActivation != Activation.AllowEdit || c.DataType == typeof(bool) && (a == CellClickAction.CellSelect || a == CellClickAction.RowSelect);
         }
 
         internal void ApplyOverride()
@@ -668,6 +681,7 @@ namespace Infragistics.Win.UltraWinGrid
                 view.RowHeadersVisible = o.RowSelectors != DefaultableBoolean.False;
                 view.AllowUserToOrderColumns = o.AllowColMoving != AllowColMoving.NotAllowed;
                 view.AllowUserToResizeColumns = o.AllowColSizing != AllowColSizing.None;
+                foreach (DataGridViewColumn dc in view.Columns) dc.ReadOnly = ReadOnlyInView((UltraGridColumn)dc.Tag);
             }
             finally { quiet--; }
             ShowSelection();
@@ -779,8 +793,12 @@ namespace Infragistics.Win.UltraWinGrid
         void OnCellValuePushed(object sender, DataGridViewCellValueEventArgs e)
         {
             UltraGridCell c = CellAt(e.RowIndex, e.ColumnIndex);
-            try { c.Value = e.Value; }
-            catch (Exception ex) when (ex is FormatException || ex is InvalidCastException || ex is OverflowException) { return; }
+            if (c == kept) kept = null;
+            else
+            {
+                try { c.Value = e.Value; }
+                catch (Exception ex) when (ex is FormatException || ex is InvalidCastException || ex is OverflowException) { return; }
+            }
             AfterCellUpdate?.Invoke(this, new CellEventArgs(c));
         }
 
@@ -829,10 +847,15 @@ namespace Infragistics.Win.UltraWinGrid
         void OnCellValidating(object sender, DataGridViewCellValidatingEventArgs e)
         {
             if (!view.IsCurrentCellInEditMode) return;
+            UltraGridCell c = CellAt(e.RowIndex, e.ColumnIndex);
+            object before = c.Value;
             BeforeExitEditModeEventArgs b = new BeforeExitEditModeEventArgs();
             BeforeExitEditMode?.Invoke(this, b);
             e.Cancel = b.Cancel;
+            // A value that the handler gave the cell is kept, not replaced by the editor's text.
+            kept = !b.Cancel && !Equals(before, c.Value) ? c : null;
         }
+        UltraGridCell kept;
 
         /// <summary>Puts the selected rows, or the selected cells, on the clipboard as tab-separated text.</summary>
         void Copy()
