@@ -479,7 +479,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                     UltraGridColumn gridColumn = detailsGrid.Rows.Band.Columns[datacolumn.ColumnName];
                     if (!gridColumn.Hidden)
                     {
-                        DataColumn dc = detailview.Table.Columns.Add(datacolumn.ColumnName);
+                        DataColumn dc = detailview.Table.Columns.Add(datacolumn.ColumnName, datacolumn.DataType);
                         dc.Caption = gridColumn.Header.Caption;
                     }
                 }

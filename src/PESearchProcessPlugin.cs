@@ -1149,7 +1149,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                     for (int count = 0; (false == enabled) && (count < libraryTable.Rows.Count); count++)
                     {
                         DataRow libraryDefinition = libraryTable.Rows[count];
-                        enabled = (bool)(libraryDefinition["Include"]);
+                        enabled = (DataRowState.Deleted != libraryDefinition.RowState) && (bool)(libraryDefinition["Include"]);
                     }
 
                     // The warning appears only when storage was found and no library is selected;

@@ -55,6 +55,7 @@ namespace HostStandIn
             Processes.ForEach(p => p.StorageLoaded());
 
             MainWindow = new HostMainWindow(this);
+            MainWindow.Shown += (sender, e) => Graphs.ForEach(g => g.ShowStoredResults());
             string lastGroup = string.Empty;
             foreach (PEProcessPluginBase process in Processes)
             {
@@ -75,7 +76,9 @@ namespace HostStandIn
                 (process as IMSGSGraphMenuSetup)?.AddCurveMenuItem("Process", graph.GraphControl);
             }
             ActivePlugin = graph;
-            graph.ShowStoredResults();
+            // Results panels are made in the shown window, where they have their size to restore their layout in.
+            if (MainWindow.Visible)
+                graph.ShowStoredResults();
         }
 
         // On exit: each graph's results panels keep their layout and its results go back to their process,

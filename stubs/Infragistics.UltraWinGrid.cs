@@ -111,11 +111,11 @@ namespace Infragistics.Win.UltraWinGrid
         public List<UltraGridBand> Bands { get; }
         public UltraGridUIElement UIElement { get; } = new UltraGridUIElement();
 
-        /// <summary>Writes each column's key, position, width and hidden state as XML.</summary>
+        /// <summary>Writes each column's key, caption, position, width and hidden state as XML.</summary>
         public void SaveAsXml(Stream stream)
         {
             new XDocument(new XElement("Layout", Bands[0].Columns.Select(c => new XElement("Column",
-                new XAttribute("Key", c.Key), new XAttribute("Position", c.Header.VisiblePosition),
+                new XAttribute("Key", c.Key), new XAttribute("Caption", c.Header.Caption), new XAttribute("Position", c.Header.VisiblePosition),
                 new XAttribute("Width", c.Width), new XAttribute("Hidden", c.Hidden))))).Save(stream);
         }
 
@@ -130,6 +130,8 @@ namespace Infragistics.Win.UltraWinGrid
                 c.Header.VisiblePosition = (int)e.Attribute("Position");
                 c.width = (int)e.Attribute("Width");
                 c.hidden = (bool)e.Attribute("Hidden");
+                if (e.Attribute("Caption") != null)
+                    c.Header.Caption = (string)e.Attribute("Caption");
             }
             grid.SyncColumns();
         }
@@ -585,6 +587,15 @@ namespace Infragistics.Win.UltraWinGrid
         {
             base.OnContextMenuStripChanged(e);
             view.ContextMenuStrip = ContextMenuStrip;
+        }
+
+        // The view moves its current cell to the first row when it rebinds on a new binding context (the
+        // grid placed in a window); the active row and the selection stay the grid's own.
+        protected override void OnBindingContextChanged(EventArgs e)
+        {
+            quiet++;
+            try { base.OnBindingContextChanged(e); } finally { quiet--; }
+            ShowCurrent();
         }
 
         // ---- model <-> view

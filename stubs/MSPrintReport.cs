@@ -45,22 +45,30 @@ namespace Dralaren.GarmeNex.MSPrintReport
             get { return dataSource != null && File.Exists(template); }
         }
 
+        // The page: the data source's title and the names of the objects handed over. The preview draws it
+        // on a picture in a dialog of its own (Mono's print preview needs an installed printer).
         public void Print(bool preview)
         {
-            using (PrintDocument document = new PrintDocument())
+            string text = dataSource.Title + "\n\n" + string.Join("\n", dataSource.DataObjects.Keys);
+            if (preview)
             {
-                document.PrintPage += (sender, e) =>
+                using (Bitmap page = new Bitmap(425, 550))
+                using (Form dialog = new Form { Text = "Print preview - " + dataSource.Title, ClientSize = page.Size })
                 {
-                    string text = dataSource.Title + "\n\n" + string.Join("\n", dataSource.DataObjects.Keys);
-                    e.Graphics.DrawString(text, SystemFonts.DefaultFont, Brushes.Black, e.MarginBounds);
-                };
-                if (preview)
-                {
-                    using (PrintPreviewDialog dialog = new PrintPreviewDialog { Document = document })
-                        dialog.ShowDialog();
+                    using (Graphics graphics = Graphics.FromImage(page))
+                    {
+                        graphics.Clear(Color.White);
+                        graphics.DrawString(text, SystemFonts.DefaultFont, Brushes.Black, new RectangleF(40, 40, 345, 470));
+                    }
+                    dialog.Controls.Add(new PictureBox { Dock = DockStyle.Fill, Image = page });
+                    dialog.ShowDialog();
                 }
-                else
+            }
+            else
+            {
+                using (PrintDocument document = new PrintDocument())
                 {
+                    document.PrintPage += (sender, e) => e.Graphics.DrawString(text, SystemFonts.DefaultFont, Brushes.Black, e.MarginBounds);
                     document.Print();
                 }
             }

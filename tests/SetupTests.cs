@@ -113,8 +113,9 @@ public class SetupTests
     {
         var b = new List<byte> { 0, 0, 1, 0, 1, 0, 16, 16, 0, 0, 1, 0, 32, 0 };
         foreach (int i in new[] { 1128, 22, 40, 16, 32, 0x200001 }) b.AddRange(BitConverter.GetBytes(i));
-        File.WriteAllBytes("/tmp/setuptests.ico", b.Concat(new byte[1112]).ToArray());
-        return "/tmp/setuptests.ico";
+        string path = Path.Combine(Path.GetTempPath(), "setuptests.ico");
+        File.WriteAllBytes(path, b.Concat(new byte[1112]).ToArray());
+        return path;
     }
 
     [Fact]

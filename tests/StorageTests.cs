@@ -75,7 +75,7 @@ namespace Tests
                 Search(t, t.Graph, 1);
                 Ui.Run(() => ResultsGrid(t.Graph).DisplayLayout.Bands[0].Columns["HitSpectrumID"].Width = 333);
             });
-            // Twice: the second start saves again what it loaded; it also removes the spectrum, whose results stay gone.
+            // Twice, each start saving again what it loaded; the second also removes the spectrum, whose results stay gone.
             for (int run = 0; run < 2; run++)
                 Session(folder, t =>
                 {
@@ -85,7 +85,9 @@ namespace Tests
                     Ui.Run(() =>
                     {
                         Assert.Equal(1, ResultsGrid(t.Graph).Rows.Count);
-                        Assert.Equal(333, ResultsGrid(t.Graph).DisplayLayout.Bands[0].Columns["HitSpectrumID"].Width);
+                        Assert.True(ResultsGrid(t.Graph).Height > 100, "the results grid is shown");
+                        UltraGridColumn column = ResultsGrid(t.Graph).DisplayLayout.Bands[0].Columns["HitSpectrumID"];
+                        Assert.Equal(new object[] { 333, "Best Hit" }, new object[] { column.Width, column.Header.Caption });
                         if (run == 1)
                             t.Graph.RemoveSpectra(t.Graph.Spectra.ToList());
                     });
@@ -225,6 +227,32 @@ namespace Tests
                     Assert.Equal(new[] { "Component", "Overlap", "Acetone", "1800 - 1000", "Polyester" }, columns.Select(c => summary.Rows[0][c].ToString()));
                 });
             }, "Sample.txt", "Component.txt");
+        }
+
+        [Fact]
+        public void AStoredLibraryRemovedInTheNextSessionLeavesTheSearchToTheOthers()
+        {
+            string folder = Session(null, t => Ui.Run(() =>
+            {
+                DataTable libraries = t.Host.Storage.GetDataTable("Libraries");
+                DataRow extra = libraries.NewRow();
+                extra["ID"] = Guid.NewGuid().ToString(); extra["Name"] = "Extra"; extra["Path"] = TestHost.Data("Extra.spl");
+                extra["Include"] = true; extra["ReadOnly"] = false;
+                libraries.Rows.Add(extra);
+            }));
+            Session(folder, t =>
+            {
+                var plugin = Plugin(t);
+                Ui.Run(() =>
+                {
+                    // The setup panel's Remove of the stored global library, then Search spectra.
+                    DataRow global = t.Host.Storage.GetDataTable("Libraries").Select("Name = 'Library 1'")[0];
+                    t.Host.FireSynch(this, new SynchEventArgs("SearchSetupBeforeRemoveLibrary", global));
+                    t.Graph.RunProcess(plugin.ProcessID);
+                });
+                Assert.True(Ui.WaitFor(() => !plugin.IsProcessing && t.Graph.ProcessResult("Search")?.NumberOfResults == 1));
+                Assert.Equal(new[] { "Hexane", "Methanol" }, t.Graph.ProcessResult("Search").Result.Tables["SearchDetails"].Rows.Cast<DataRow>().Select(r => (string)r["HitSpectrumID"]).OrderBy(n => n));
+            });
         }
     }
 }
