@@ -64,6 +64,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             this.panel1.Controls.Add(this.tableLayoutPanel1);
             this.panel1.Dock = System.Windows.Forms.DockStyle.Fill;
             this.panel1.Name = "panel1";
+            this.panel1.Size = new System.Drawing.Size(800, 500);
             // 
             // tableLayoutPanel1
             // 
@@ -74,6 +75,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             this.tableLayoutPanel1.Name = "tableLayoutPanel1";
             this.tableLayoutPanel1.RowCount = 1;
             this.tableLayoutPanel1.RowStyles.Add(new System.Windows.Forms.RowStyle(System.Windows.Forms.SizeType.Percent, 100F));
+            this.tableLayoutPanel1.Size = new System.Drawing.Size(800, 500);
             // 
             // tableLayoutPanel2
             // 
@@ -89,23 +91,30 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             this.tableLayoutPanel2.RowStyles.Add(new System.Windows.Forms.RowStyle(System.Windows.Forms.SizeType.Percent, 100F));
             this.tableLayoutPanel2.RowStyles.Add(new System.Windows.Forms.RowStyle(System.Windows.Forms.SizeType.Absolute, 30F));
             this.tableLayoutPanel2.RowStyles.Add(new System.Windows.Forms.RowStyle(System.Windows.Forms.SizeType.Absolute, 26F));
+            this.tableLayoutPanel2.Size = new System.Drawing.Size(800, 500);
             // 
             // splitContainer1
             // 
             this.splitContainer1.Dock = System.Windows.Forms.DockStyle.Fill;
+            this.splitContainer1.FixedPanel = System.Windows.Forms.FixedPanel.Panel1;
             this.splitContainer1.Name = "splitContainer1";
             this.splitContainer1.Orientation = System.Windows.Forms.Orientation.Horizontal;
             this.splitContainer1.Panel1.Controls.Add(this.splitContainer2);
             this.splitContainer1.Panel2.Controls.Add(this.splitContainer3);
+            this.splitContainer1.Size = new System.Drawing.Size(794, 438);
+            this.splitContainer1.SplitterDistance = 210;
             this.splitContainer1.SizeChanged += new System.EventHandler(this.splitContainer1_SizeChanged);
             this.splitContainer1.SplitterMoved += new System.Windows.Forms.SplitterEventHandler(this.splitContainer1_SplitterMoved);
             // 
             // splitContainer2
             // 
             this.splitContainer2.Dock = System.Windows.Forms.DockStyle.Fill;
+            this.splitContainer2.FixedPanel = System.Windows.Forms.FixedPanel.Panel1;
             this.splitContainer2.Name = "splitContainer2";
             this.splitContainer2.Panel1.Controls.Add(this.tableLayoutPanel3);
             this.splitContainer2.Panel2.Controls.Add(this.tableLayoutPanel7);
+            this.splitContainer2.Size = new System.Drawing.Size(794, 210);
+            this.splitContainer2.SplitterDistance = 397;
             this.splitContainer2.SizeChanged += new System.EventHandler(this.splitContainer2_SizeChanged);
             this.splitContainer2.SplitterMoved += new System.Windows.Forms.SplitterEventHandler(this.splitContainer2_SplitterMoved);
             // 
@@ -195,9 +204,12 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             // splitContainer3
             // 
             this.splitContainer3.Dock = System.Windows.Forms.DockStyle.Fill;
+            this.splitContainer3.FixedPanel = System.Windows.Forms.FixedPanel.Panel1;
             this.splitContainer3.Name = "splitContainer3";
             this.splitContainer3.Panel1.Controls.Add(this.axGsgraph321);
             this.splitContainer3.Panel2.Controls.Add(this.tableLayoutPanel6);
+            this.splitContainer3.Size = new System.Drawing.Size(794, 224);
+            this.splitContainer3.SplitterDistance = 560;
             this.splitContainer3.SizeChanged += new System.EventHandler(this.splitContainer3_SizeChanged);
             this.splitContainer3.SplitterMoved += new System.Windows.Forms.SplitterEventHandler(this.splitContainer3_SplitterMoved);
             // 

@@ -53,7 +53,7 @@ namespace Dralaren.GarmeNex.MSPrintReport
             if (preview)
             {
                 using (Bitmap page = new Bitmap(425, 550))
-                using (Form dialog = new Form { Text = "Print preview - " + dataSource.Title, ClientSize = page.Size })
+                using (Form dialog = new Form { Text = "Print preview - " + dataSource.Title, ClientSize = new Size(page.Width, page.Height + 30) })
                 {
                     using (Graphics graphics = Graphics.FromImage(page))
                     {
@@ -61,6 +61,8 @@ namespace Dralaren.GarmeNex.MSPrintReport
                         graphics.DrawString(text, SystemFonts.DefaultFont, Brushes.Black, new RectangleF(40, 40, 345, 470));
                     }
                     dialog.Controls.Add(new PictureBox { Dock = DockStyle.Fill, Image = page });
+                    dialog.CancelButton = new Button { Text = "Close", Dock = DockStyle.Bottom, Height = 30 };
+                    dialog.Controls.Add((Button)dialog.CancelButton);
                     dialog.ShowDialog();
                 }
             }

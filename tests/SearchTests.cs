@@ -209,12 +209,11 @@ public class SearchTests
         Ui.Run(() =>
         {
             Results(t).Rows.Band.Columns["HitCorrelation"].Hidden = false;
-            ((SplitContainer)F(Display(t), "splitContainer1")).SplitterDistance = 123;
+            foreach (var (i, d) in new[] { (1, 123), (2, 234), (3, 345) })
+                ((SplitContainer)F(Display(t), "splitContainer" + i)).SplitterDistance = d;
             Click(Results(t), 1);
             Click(Details(t), 2);
             t.Graph.CloseActiveTab();
-            DataRow layout = ((IMSLayoutStore)P(t)).GetLayout(t.Graph.ID);
-            Assert.Equal(new object[] { 123, "1", "2," }, new[] { "HorizontalSplitter", "SelectedSourceRow", "SelectedDetailsRows" }.Select(c => layout[c]));
             t.Graph.ShowStoredResults();
         });
         Ui.Run(() =>
@@ -223,6 +222,7 @@ public class SearchTests
             Assert.Equal(new[] { 1, 2 }, new[] { Results(t).ActiveRow.Index, Details(t).ActiveRow.Index });
             Assert.True(Details(t).Rows[2].Selected);
             Assert.Equal("Component", Curve(t, 1));
+            Assert.Equal(new[] { 123, 234, 345 }, new[] { 1, 2, 3 }.Select(i => ((SplitContainer)F(Display(t), "splitContainer" + i)).SplitterDistance));
         });
     }
 
