@@ -8,7 +8,7 @@ using System.Windows.Forms;
 using Infragistics.Win.UltraWinToolbars;
 
 namespace Infragistics.Win.UltraWinDataSource { internal static class NamespaceMarker { } }
-namespace Infragistics.Win.UltraWinMaskedEdit { public enum MaskMode { Raw, IncludeLiterals } }
+namespace Infragistics.Win.UltraWinMaskedEdit { public enum MaskMode { Raw } }
 namespace Infragistics.Win.UltraWinStatusBar
 {
     public class UltraStatusPanel
@@ -61,7 +61,7 @@ namespace Infragistics.Win.Misc
 
 namespace Infragistics.Win.UltraWinEditors
 {
-    public enum NumericType { Integer, Double, Decimal }
+    public enum NumericType { Integer, Double }
 
     /// <summary>Number box; Value is a boxed int, or a double when NumericType is Double.</summary>
     public class UltraNumericEditor : NumericUpDown

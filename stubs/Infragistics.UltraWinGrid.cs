@@ -14,25 +14,25 @@ using System.Xml.Linq;
 
 namespace Infragistics.Win.UltraWinGrid
 {
-    public enum Activation { AllowEdit, ActivateOnly, NoEdit, Disabled }
-    public enum AllowColMoving { Default, NotAllowed, WithinBand }
-    public enum AllowColSizing { Default, None, Free, Synchronized }
-    public enum AllowColSwapping { Default, NotAllowed, WithinBand }
+    public enum Activation { AllowEdit, NoEdit }
+    public enum AllowColMoving { Default, NotAllowed }
+    public enum AllowColSizing { Default, None }
+    public enum AllowColSwapping { Default, NotAllowed }
     public enum AllowMultiCellOperation { None, CopyWithHeaders }
-    public enum AutoFitStyle { None, ResizeAllColumns, ExtendLastColumn }
+    public enum AutoFitStyle { None, ExtendLastColumn }
     public enum CellClickAction { Default, Edit, RowSelect, CellSelect, EditAndSelectText }
     public enum ColumnChooserStyle { Default, SingleNestedList }
-    public enum ExcludeFromColumnChooser { Default, True, False }
-    public enum HeaderClickAction { Default, Select, SortSingle, SortMulti }
-    public enum RowSelectorHeaderStyle { Default, None, SeparateElement }
-    public enum RowSelectorNumberStyle { None, VisibleIndex, ListIndex, RowIndex }
-    public enum RowSizing { Default, Fixed, Free, AutoFixed, AutoFree }
-    public enum RowSizingArea { Default, RowSelectorsOnly, EntireRow }
-    public enum ScrollBounds { ScrollToLastItem, ScrollToFill }
-    public enum ScrollStyle { Deferred, Immediate }
+    public enum ExcludeFromColumnChooser { Default, True }
+    public enum HeaderClickAction { Default, SortMulti }
+    public enum RowSelectorHeaderStyle { Default, SeparateElement }
+    public enum RowSelectorNumberStyle { None, VisibleIndex }
+    public enum RowSizing { Default, Fixed, AutoFree }
+    public enum RowSizingArea { Default, EntireRow }
+    public enum ScrollBounds { ScrollToFill }
+    public enum ScrollStyle { Immediate }
     public enum SelectType { Default, None, Single, Extended }
-    public enum UpdateMode { OnRowChange, OnCellChange, OnCellChangeOrLostFocus }
-    public enum ViewStyle { SingleBand, MultiBand }
+    public enum UpdateMode { OnCellChangeOrLostFocus }
+    public enum ViewStyle { SingleBand }
     public enum UltraGridAction { Copy, ExitEditMode, EnterEditMode, BelowCell, NextRow }
     [Flags] public enum UltraGridState { None = 0, InEditMode = 1 }
 

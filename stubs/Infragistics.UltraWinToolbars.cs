@@ -8,11 +8,11 @@ using System.Windows.Forms;
 
 namespace Infragistics.Win.UltraWinToolbars
 {
-    public enum DockedPosition { Top, Bottom, Left, Right, Floating }
+    public enum DockedPosition { Top, Bottom, Left, Right }
     public enum GrabHandleStyle { Default, None }
     public enum RuntimeCustomizationOptions { Default, None }
-    public enum ToolDisplayStyle { Default, ImageOnlyOnToolbars, TextOnlyAlways, ImageAndText }
-    public enum ToolOrientation { Default, Horizontal, Vertical }
+    public enum ToolDisplayStyle { Default, ImageAndText }
+    public enum ToolOrientation { Default, Vertical }
     public enum ToolbarStyle { Default, Office2003 }
 
     public class AppearanceHolder

@@ -5,21 +5,21 @@ using System.Drawing;
 
 namespace Infragistics { internal static class NamespaceMarker { } }
 namespace Infragistics.Shared { internal static class NamespaceMarker { } }
-namespace Infragistics.Win.UltraWinTabs { public enum TabOrientation { Default, TopLeft, TopRight } }
+namespace Infragistics.Win.UltraWinTabs { public enum TabOrientation { Default, TopRight } }
 
 namespace Infragistics.Win
 {
     public enum DefaultableBoolean { Default, True, False }
-    public enum ButtonDisplayStyle { Always, Never, OnMouseEnter }
-    public enum GradientAlignment { Default, Element, Client, Form }
-    public enum GradientStyle { Default, None, Vertical, Horizontal }
-    public enum HAlign { Default, Left, Center, Right }
-    public enum VAlign { Default, Top, Middle, Bottom }
-    public enum HeaderStyle { Default, Standard, WindowsXPCommand }
-    public enum TextPlacement { LeftOfImage, RightOfImage, AboveImage, BelowImage }
-    public enum TextRenderingMode { Default, GDI, GDIPlus, AntiAliased }
-    public enum TextTrimming { Default, None, EllipsisCharacter }
-    public enum UIElementBorderStyle { Default, None, Solid, Dotted }
+    public enum ButtonDisplayStyle { Always }
+    public enum GradientAlignment { Default, Element }
+    public enum GradientStyle { Default, Vertical, Horizontal }
+    public enum HAlign { Default, Center }
+    public enum VAlign { Default, Middle }
+    public enum HeaderStyle { Default, WindowsXPCommand }
+    public enum TextPlacement { BelowImage }
+    public enum TextRenderingMode { Default, AntiAliased }
+    public enum TextTrimming { Default, EllipsisCharacter }
+    public enum UIElementBorderStyle { Default, Solid, Dotted }
     public enum UIElementButtonStyle { Default, Flat, BorderlessOS }
     [Flags] public enum DrawPhase { None = 0, BeforeDrawElement = 1 }
 

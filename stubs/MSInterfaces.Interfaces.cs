@@ -138,7 +138,6 @@ namespace Dralaren.GarmeNex.MSInterfaces
         bool Load(DataSet allResults);
         void Save(IMSHost host, string graphID);
         int NumberOfResults { get; }
-        string LastResultKey { get; }
         bool GetFilteredResult(string newGraphID, string datasetID, IMSProcessResult filteredResult);
         bool GetFilteredResultFromAllGraphPlugin(string newGraphID, string datasetID, IMSProcessResult filteredResult);
         void DeleteResult(string graphID, string keyID);
@@ -162,7 +161,6 @@ namespace Dralaren.GarmeNex.MSInterfaces
         string ProcessResultID { get; }
         bool CanRunWithPermission { get; }
         bool CanRun { get; }
-        bool HasProcessTabUI { get; }
         bool IsChainProcess { get; }
         IMSProcessResult NewProcessResult { get; }
         bool ValidateStep(DataSet processChain, DataRow step, ref string errorMessage);
@@ -187,7 +185,6 @@ namespace Dralaren.GarmeNex.MSInterfaces
 
     public interface IMSLayoutStore
     {
-        DataSet LayoutStore { get; }
         DataTable LayoutTable { get; }
         DataRow GetLayout(string graphID);
         DataRow GetDefaultLayout();
@@ -245,7 +242,6 @@ namespace Dralaren.GarmeNex.MSInterfaces
         List<NamedIDSet2C1I> SourceGraphSpectra { get; set; }
         void ShowTransformUI(Panel tabPanel);
         void CloseTransformUI(DisplayButton buttonPressed, bool overwrite);
-        bool ParametersValid();
         string DisplayName { get; }
         void UpdateGraphs();
         TransformUIClass UIClass { get; }
@@ -264,7 +260,6 @@ namespace Dralaren.GarmeNex.MSInterfaces
         ValueType HelpId { get; set; }
         IMSProcessChain ProcessChain { get; set; }
         int ExecutionOrder { get; set; }
-        string ProcessStepID { get; set; }
         void Initialize(DataRow[] chainParameters);
         void GetChainParameters(string instanceID, DataTable table);
         string ParametersSummary { get; }
@@ -272,13 +267,9 @@ namespace Dralaren.GarmeNex.MSInterfaces
         event ProcessSettingsChangedHandler ProcessSettingsChanged;
         void FireProcessSettingsChanged(object sender, ProcessSettingsChangedEventArgs e);
         bool ApplyChainSetup();
-        void TranslateParameters(string modification, string parameters, out CollectionBase centralParameters);
-        void UpdateParameters(CollectionBase centralParameters);
         bool RunTransformEx(string processChainID, string instanceID, int stepIndex, string executionSummary,
                             ref List<NamedIDSet2C1I> processingSpectra, ref List<NamedIDSet2C1I> resultSpectra,
                             out bool overwrite, bool stepVisibility);
-        bool Transform(bool bSeparateThread);
-        void UpdateResultList(ref List<NamedIDSet2C1I> processingSpectra, ref List<NamedIDSet2C1I> resultSpectra, bool overwrite);
         Dictionary<string, double[]> GetChainValuesForEquationVariables();
         string ProcessChainRunID { get; set; }
         bool IsProcessing { get; set; }
@@ -287,8 +278,6 @@ namespace Dralaren.GarmeNex.MSInterfaces
 
     public interface IMSTransformUIResultsVisibility
     {
-        ResultsVisibility ProcessResultsVisibility { get; }
-        void ReEvaluateResultsVisibility();
     }
 
     public interface IMSProcessPeakLabel
@@ -299,7 +288,6 @@ namespace Dralaren.GarmeNex.MSInterfaces
     public interface IMSTransformGsgraph32
     {
         object Gsgraph32 { get; }
-        string GraphPluginID { get; }
     }
 
     public interface IMSOutputSupport
@@ -316,7 +304,6 @@ namespace Dralaren.GarmeNex.MSInterfaces
         IMSChainTransformUIOutputSupport ChainTransformUI { get; set; }
         IMSTransformUI ChainStepTransformUI(int stepIndex);
         IMSOutputSupport OutputSupport(List<NamedIDSet2C1I> chainGraphSpectra, bool topLevelGraph, IMSTransformUI transformUIProcess, IMSTransformUI transformUIChain);
-        string OutputProcessID { get; }
         CollectionBase TransformParameters { get; }
     }
 }
