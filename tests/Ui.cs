@@ -18,20 +18,29 @@ namespace Tests
         {
             var ready = new ManualResetEvent(false);
             Form created = null;
+            Exception failed = null;
             var thread = new Thread(() =>
             {
-                created = new Form();
-                var handle = created.Handle;
-                var timer = new System.Windows.Forms.Timer { Interval = 50 };
-                timer.Tick += (s, e) => CloseDialogs();
-                timer.Start();
+                try
+                {
+                    created = new Form();
+                    var handle = created.Handle;
+                    var timer = new System.Windows.Forms.Timer { Interval = 50 };
+                    timer.Tick += (s, e) => CloseDialogs();
+                    timer.Start();
+                }
+                catch (Exception e)
+                {
+                    failed = e;
+                }
                 ready.Set();
-                Application.Run();
+                if (failed == null) Application.Run();
             });
             thread.SetApartmentState(ApartmentState.STA);
             thread.IsBackground = true;
             thread.Start();
             ready.WaitOne();
+            if (failed != null) throw new InvalidOperationException("no WinForms display", failed);
             form = created;
         }
 
