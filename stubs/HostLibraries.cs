@@ -1,6 +1,7 @@
 // Stand-in for the host application's library manager plug-in and its spectral libraries: one library per
 // row of the storage's Libraries table (found under the row's ID), reading its reference spectra from a
-// folder (one spectrum per file) or a library file (several spectra) in the text format of PROJECT.md.
+// folder (one spectrum per file) or a library file (several spectra) in the spectrum text format that
+// the data-server stand-in (PEDataServer.cs) reads.
 using System;
 using System.Collections.Generic;
 using System.Data;

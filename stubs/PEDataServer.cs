@@ -1,4 +1,5 @@
-// Stand-in for PEDATASERVERLib (the COM spectrum data server): spectra read from the text format of PROJECT.md.
+// Stand-in for PEDATASERVERLib (the COM spectrum data server): spectra read from text files, each spectrum
+// `#` header lines (name, description, `Name: value` custom fields) then `x y` lines evenly spaced in x.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -176,7 +177,7 @@ namespace PEDATASERVERLib
             ys.Clear();
         }
 
-        // ISpectrum16Support: the Windows shared-memory transfer cannot run here (see issue 8).
+        // ISpectrum16Support: the Windows shared-memory transfer (a 32-bit pointer) cannot run here.
         public void SaveForSpectrum16(ref string fileName) { }
         public void LoadFromSpectrum16Memory(uint length, int ptrToPtr) { throw new NotSupportedException(); }
         public void SaveForSpectrum16Completed() { }
