@@ -1,5 +1,5 @@
-// Stand-in for PEDATASERVERLib (the COM spectrum data server): spectra read from text files, each spectrum
-// `#` header lines (name, description, `Name: value` custom fields) then `x y` lines evenly spaced in x.
+// Stand-in for PEDATASERVERLib (the COM spectrum data server): spectra read from text files; a spectrum is
+// its `#` header lines (name, description, `Name: value` custom fields), then `x y` lines evenly spaced in x.
 using System;
 using System.Collections;
 using System.Collections.Generic;
