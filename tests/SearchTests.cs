@@ -246,6 +246,10 @@ public class SearchTests
         string dir = Temp();
         Write(dir, "Extra2300.txt", "Extra2300", (x, y) => y + Band(x, 2300));
         File.Copy(TestHost.Data("Component.txt"), Path.Combine(dir, "Component.txt"));
+        // ascending, twice as fine, 3y + 2 at the sample's x and 0 between: read at the sample's x, it has the sample's shape
+        var points = File.ReadAllLines(TestHost.Data("Sample.txt")).Where(l => !l.StartsWith("#")).Select(l => l.Split(' ').Select(double.Parse).ToArray()).Reverse();
+        File.WriteAllLines(Path.Combine(dir, "Fine.txt"), new[] { "# Fine" }.Concat(points.SelectMany(v =>
+            new[] { FormattableString.Invariant($"{v[0] - 10} 0"), FormattableString.Invariant($"{v[0]} {3 * v[1] + 2}") }).Skip(1)));
         using var t = Start("Sample.txt");
         Library(t, "Rules", dir);
         Assert.True(Run(t)); // overlap: all points
@@ -258,6 +262,7 @@ public class SearchTests
         Assert.True(Run(t)); // 3100-2800 and 1850-1600: the gap left out
         Assert.Equal(new[] { false, true, true, true }, Enumerable.Range(0, 4).Select(row => Hit(t, row, "Extra2300") == 1));
         Assert.Equal(new[] { false, true, false, false }, Enumerable.Range(0, 4).Select(row => Hit(t, row, "Component") == 1));
+        Assert.All(Enumerable.Range(0, 4), row => Assert.Equal(1, Hit(t, row, "Fine")));
         Ui.Run(() => Assert.Equal(new[] { "0", "1", "0", "2" }, Column(Results(t), "Flags")));
     }
 

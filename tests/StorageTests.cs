@@ -149,22 +149,23 @@ namespace Tests
         [Fact]
         public void BestHitIsRebuiltOnLoadFromTheDetailRowOfItsGraph()
         {
-            string copyID = null;
+            string copyID = null, shown = null;
             string folder = Session(null, t =>
             {
                 Search(t, t.Graph, 1);
                 HostGraph copy = Ui.Run(() => t.Graph.CopyToNewGraph(t.Graph.Spectra.ToList()));
                 copyID = copy.ID;
                 // "Set as result" on the copy: Acetone, not the top hit, becomes its best hit.
-                Ui.Run(() => copy.ProcessResult("Search").ModifyBestHitResult("0", t.Graph.Spectra[0].dataSetId,
-                    copy.ProcessResult("Search").Result.Tables["SearchDetails"].Select("HitSpectrumID = 'Acetone'")[0]));
+                DataRow acetone = Ui.Run(() => copy.ProcessResult("Search").Result.Tables["SearchDetails"].Select("HitSpectrumID = 'Acetone'")[0]);
+                shown = acetone["HitCorrelation"].ToString();
+                Ui.Run(() => copy.ProcessResult("Search").ModifyBestHitResult("0", t.Graph.Spectra[0].dataSetId, acetone));
             });
             Session(folder, t =>
             {
                 DataTable hits = Plugin(t).Results.Tables["SearchBestHits"];
                 string[] columns = { "HitSpectrumID", "HitCorrelation", "ReferenceID" };
                 Assert.Equal(new[] { "Polyester", "1", "Polyester.txt#0" }, columns.Select(c => Column(hits, c, "GraphID = '" + t.Graph.ID + "'")[0]));
-                Assert.Equal(new[] { "Acetone", "0.623885", "Acetone.txt#0" }, columns.Select(c => Column(hits, c, "GraphID = '" + copyID + "'")[0]));
+                Assert.Equal(new[] { "Acetone", shown, "Acetone.txt#0" }, columns.Select(c => Column(hits, c, "GraphID = '" + copyID + "'")[0]));
             });
         }
 
