@@ -75,16 +75,17 @@ namespace Dralaren.GarmeNex.MSSearchProcess
           }
           if (count > 0)
           {
-            // The regions are stored as start and end pairs, in table order.
+            // The regions are stored as start and end pairs, in descending Start order.
+            DataRow[] rows = tbRegions.Select("", "Start DESC");
             searchRegions = new double[count*2];
             int iOut = 0;
-            for (int i = 0; i < tbRegions.Rows.Count; i++)
+            for (int i = 0; i < rows.Length; i++)
             {
-              if ((bool)tbRegions.Rows[i]["Include"])
+              if ((bool)rows[i]["Include"])
               {
-                searchRegions[iOut] = double.Parse(tbRegions.Rows[i]["Start"].ToString());
+                searchRegions[iOut] = double.Parse(rows[i]["Start"].ToString());
                 iOut++;
-                searchRegions[iOut] = double.Parse(tbRegions.Rows[i]["End"].ToString());
+                searchRegions[iOut] = double.Parse(rows[i]["End"].ToString());
                 iOut++;
               }
             }
@@ -135,7 +136,6 @@ namespace Dralaren.GarmeNex.MSSearchProcess
       {
         double val = 0;
         // This returns the end of the last included region, or 0 when there are no regions.
-        // Neither end is sorted, so the order of the table rows decides the values.
         if ((searchRegions != null) && (searchRegions.Length > 1))
         {
           val = searchRegions[(searchRegions.Length-1)];

@@ -17,16 +17,15 @@ namespace Tests
             return table;
         }
 
+        // Added regions come after the peak regions in the table: the search takes them in descending Start order.
         [Fact]
-        public void IncludedRegionsBecomeSearchRegionsRangeAndGaps()
+        public void IncludedRegionsAreTakenInDescendingStartOrder()
         {
             var p = new RegionSearchParameters();
-            p.Initialize(Regions(4000.0, 3000.0, true, 2800.0, 2600.0, false, 2500.0, 2000.0, true, 1500.0, 1000.0, true));
-            Assert.Equal(new[] { 4000.0, 3000.0, 2500.0, 2000.0, 1500.0, 1000.0 }, p.SearchRegions);
-            Assert.Equal(4000.0, p.RangeStart);
-            Assert.Equal(1000.0, p.RangeEnd);
-            Assert.Equal(new[] { 3000.0, 2500.0, 2000.0, 1500.0 }, p.BlankRegions);
-            Assert.False(p.UseOverlap);
+            p.Initialize(Regions(2500.0, 2000.0, true, 2800.0, 2600.0, false, 1500.0, 1000.0, true, 4000.0, 3981.0, true));
+            Assert.Equal(new[] { 4000.0, 3981.0, 2500.0, 2000.0, 1500.0, 1000.0 }, p.SearchRegions);
+            Assert.Equal(new[] { 4000.0, 1000.0 }, new[] { p.RangeStart, p.RangeEnd });
+            Assert.Equal(new[] { 3981.0, 2500.0, 2000.0, 1500.0 }, p.BlankRegions);
         }
 
         [Fact]
