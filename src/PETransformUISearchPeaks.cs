@@ -44,8 +44,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
 
         #region IMSTransformUI Construction / Initialization
         /// <summary>
-        /// May run more than once. Each call appends the selected spectra to operandData without
-        /// clearing it, so a second call with the same source list adds duplicates.
+        /// May run more than once. Each call replaces operandData with the selected spectra.
         /// </summary>
         public void Initialize(IMSPlugin pGraph, string tabID, IMSProcess pProcess, List<NamedIDSet2C1I> sourceGraphSpectra,
                                System.Collections.CollectionBase centralParameters)
@@ -54,6 +53,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             this.tabID = tabID;
             parentProcess = pProcess;
 
+            operandData.Clear();
             // A null sourceGraphSpectra throws here, after the graph, tab and process references
             // have already been stored.
             foreach (NamedIDSet2C1I idSet in sourceGraphSpectra)

@@ -101,6 +101,8 @@ namespace Tests
             Assert.Equal(new object[] { 1, true }, new[] { region["ID"], region["Include"] });
             Assert.InRange(2200.0, (double)region["End"], (double)region["Start"]);
             Assert.True(F<Button>(p, "ultraButton1").Enabled);
+            // chosen again while the panel shows: still the one spectrum
+            Assert.True(F<Button>(Open(t), "ultraButton1").Enabled);
         }, TestHost.Data("Sample.txt"), TestHost.Data("Component.txt"));
 
         [Fact]
