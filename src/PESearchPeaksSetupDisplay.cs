@@ -805,7 +805,8 @@ namespace Dralaren.GarmeNex.MSSearchProcess
       displayMode = ProcessingDisplayDisplayMode.pdSplit;
       splitContainer1.Panel2Collapsed = false;
       splitContainer1.IsSplitterFixed = false;
-      splitContainer1.SplitterDistance = splitterDistance;
+      if (splitterDistance > 0)
+        splitContainer1.SplitterDistance = splitterDistance;
       axGsgraph321.Caption = LString(ResIds.IDS_GRAPH_SPECTRA);
       axGsgraph322.Caption = LString(ResIds.IDS_GRAPH_COMPONENTS);
 
@@ -855,9 +856,9 @@ namespace Dralaren.GarmeNex.MSSearchProcess
     }
 
     /// <summary>
-    /// Split mode syncs each graph with its own list. Overlaid mode only adds component curves to
-    /// the source graph. Switching back to split removes them again through ClearStrangers, because
-    /// they are not in sourceGraphSpectra.
+    /// Split mode syncs each graph with its own list. Overlaid mode clears the source graph down to
+    /// sourceGraphSpectra and adds the component curves to it. Switching back to split removes them
+    /// again through ClearStrangers, because they are not in sourceGraphSpectra.
     /// </summary>
     public virtual void UpdateGraphs()
     {
@@ -883,6 +884,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
         case ProcessingDisplayDisplayMode.pdOverlaid:
           {
             // Overlay component graphs.
+            ClearStrangers(SourceGraph, sourceGraphSpectra);
             EnsurePresent(SourceGraph, componentGraphSpectra);
             SourceGraph.NumberOfReadoutLines = (short)SourceGraph.NumberOfCurves;
             SourceGraph.AutorangeX();
@@ -1498,11 +1500,11 @@ namespace Dralaren.GarmeNex.MSSearchProcess
           row["Start"] = start;
           row["End"] = end;
           string region = "";
-          bool bInclude = !IsComponentPeakRegion(row, ref region);
+          bool bInclude = (Boolean)row["OverrideComponentUpdate"] ? (bool)row["Include"] : !IsComponentPeakRegion(row, ref region);
           System.Drawing.Color regionColor = includeRegionColor;
           if (!bInclude) regionColor = excludeRegionColor;
           // Rows whose Include the user set by hand keep it and their colour when the marker
-          // moves. Their Region label is still recomputed but not stored.
+          // moves. Their Region label is not recomputed.
           if (!(Boolean)row["OverrideComponentUpdate"])
           {
             row["Region"] = region;

@@ -461,7 +461,7 @@ namespace Infragistics.Win.UltraWinGrid
             view.CurrentCellChanged += (s, e) => { if (quiet == 0 && view.CurrentCell != null) SetActive(Rows[view.CurrentCell.RowIndex], CellAt(view.CurrentCell.RowIndex, view.CurrentCell.ColumnIndex), true); };
             view.SelectionChanged += OnViewSelectionChanged;
             view.ColumnHeaderMouseClick += OnColumnHeaderMouseClick;
-            view.CellBeginEdit += (s, e) => { CancelEventArgs c = new CancelEventArgs(); BeforeEnterEditMode?.Invoke(this, c); e.Cancel = c.Cancel; };
+            view.CellBeginEdit += (s, e) => { SetActive(Rows[e.RowIndex], CellAt(e.RowIndex, e.ColumnIndex), true); CancelEventArgs c = new CancelEventArgs(); BeforeEnterEditMode?.Invoke(this, c); e.Cancel = c.Cancel; };
             view.EditingControlShowing += OnEditingControlShowing;
             view.CellValidating += OnCellValidating;
             view.CellEndEdit += (s, e) => AfterExitEditMode?.Invoke(this, EventArgs.Empty);

@@ -65,8 +65,7 @@ namespace Tests
 
         static void Edit(UltraGrid g, int row, string key, string text)
         {
-            g.ActiveCell = g.Rows[row].Cells[key];
-            g.PerformAction(UltraGridAction.EnterEditMode);
+            Click(g, row, key);
             g.ActiveCell.SelText = text;
             g.PerformAction(UltraGridAction.ExitEditMode);
         }
@@ -138,11 +137,12 @@ namespace Tests
             Press(p, "ultraButton7");
             Assert.Equal(new[] { true, false, true, true }, Included(p));
             Press(p, "ultraButton3");
+            // the first edit in the added row: a Start below its End is refused
+            Edit(grid, 4, "Start", "3900");
+            Assert.Equal(4000.0, Regions(p).Rows[4]["Start"]);
+            F<DataGridView>(grid, "view").CancelEdit();
             Edit(grid, 4, "End", "3800");
             Assert.Equal(new[] { 4000.0, 3800.0 }, Marker(g, 5).Take(2));
-            Edit(grid, 4, "End", "4100");
-            Assert.Equal(3800.0, Regions(p).Rows[4]["End"]);
-            F<DataGridView>(grid, "view").CancelEdit();
 
             // dragged onto the component's band the region is left out; the user pins it back in
             Drag(g, 3900, 1740);
@@ -153,6 +153,8 @@ namespace Tests
             Click(grid, 4, "Include");
             Assert.Equal(new object[] { true, true, "User defined" }, new[] { "Include", "OverrideComponentUpdate", "Region" }.Select(c => moved[c]));
             Assert.NotEqual(Red, Marker(g, 5)[2]);
+            Drag(g, 1740, 1760);
+            Assert.NotEqual(Red, Marker(g, 5)[2]);
 
             grid.ActiveRow = grid.Rows[0];
             grid.Rows[0].Selected = true;
@@ -161,10 +163,17 @@ namespace Tests
             Assert.Equal(4, g.GetRangeMarkerCount());
 
             var views = F<UltraToolbarsManager>(p, "ultraToolbarsManager1").Toolbars[0].Tools;
+            var split = F<SplitContainer>(p, "splitContainer1");
+            int distance = split.SplitterDistance;
+            Call(views["Split"], "Click");
+            Assert.Equal(distance, split.SplitterDistance);
             Call(views["Overlaid"], "Click");
             Assert.Equal(new object[] { 2, false }, new object[] { g.NumberOfCurves, Graph(p, 2).Visible });
+            F<UltraGrid>(p, "ultraGrid2").Rows[0].Selected = true;
+            Press(p, "ultraButton6");
+            Assert.Equal(1, g.NumberOfCurves);
             Call(views["Split"], "Click");
-            Assert.Equal(new[] { 1, 1 }, new[] { g.NumberOfCurves, Graph(p, 2).NumberOfCurves });
+            Assert.Equal(new[] { 1, 0 }, new[] { g.NumberOfCurves, Graph(p, 2).NumberOfCurves });
         });
 
         // The sample with its bands in [from, to] flattened to the baseline, as a library file.
