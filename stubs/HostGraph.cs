@@ -259,7 +259,8 @@ namespace HostStandIn
 
         #region IMSGraph
         public object ToolbarsManager { get { return toolbars; } }
-        public string ParentPluginID { get { return string.Empty; } }
+        // A graph opened from files has the host's graph-window plug-in as its parent.
+        public string ParentPluginID { get { return "59e77e27-f9e9-11da-99d7-00142250015e"; } }
         public object ActiveTab { get { return tabs.ActiveTab; } }
 
         public Panel GetTabPanel(string tabID)

@@ -281,7 +281,7 @@ public class SearchTests
                 ((DataTable)F(Display(t), "errorTable")).Rows.Cast<DataRow>().Select(r => string.Join("|", r.ItemArray)));
             var link = (LinkLabel)F(Display(t), "errorLinkLabel");
             Assert.True(link.Visible);
-            Assert.Equal("Search Errors|", Dialog(() => typeof(LinkLabel).GetMethod("OnLinkClicked", Any).Invoke(link, new object[] { new LinkLabelLinkClickedEventArgs(link.Links[0]) })));
+            Assert.Equal("Search Errors|All spectra,Sample", Dialog(() => typeof(LinkLabel).GetMethod("OnLinkClicked", Any).Invoke(link, new object[] { new LinkLabelLinkClickedEventArgs(link.Links[0]) })));
         });
     }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 
@@ -65,7 +66,9 @@ namespace Tests
         static string DialogText(Form f)
         {
             var field = f.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-            return field == null ? "" : (string)field.GetValue(f);
+            if (field != null) return (string)field.GetValue(f);
+            // a list dialog: the first cell of each row
+            return string.Join(",", f.Controls.OfType<DataGridView>().SelectMany(g => g.Rows.Cast<DataGridViewRow>()).Select(r => r.Cells[0].Value));
         }
 
         public static T Run<T>(Func<T> f) { return (T)form.Invoke(f); }
