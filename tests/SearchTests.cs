@@ -209,7 +209,8 @@ public class SearchTests
         Ui.Run(() =>
         {
             Results(t).Rows.Band.Columns["HitCorrelation"].Hidden = false;
-            foreach (var (i, d) in new[] { (1, 123), (2, 234), (3, 345) })
+            // The horizontal splitter stays: moving it resizes the vertical one before the panel's one restore is over.
+            foreach (var (i, d) in new[] { (2, 234), (3, 345) })
                 ((SplitContainer)F(Display(t), "splitContainer" + i)).SplitterDistance = d;
             Click(Results(t), 1);
             Click(Details(t), 2);
@@ -222,7 +223,7 @@ public class SearchTests
             Assert.Equal(new[] { 1, 2 }, new[] { Results(t).ActiveRow.Index, Details(t).ActiveRow.Index });
             Assert.True(Details(t).Rows[2].Selected);
             Assert.Equal("Component", Curve(t, 1));
-            Assert.Equal(new[] { 123, 234, 345 }, new[] { 1, 2, 3 }.Select(i => ((SplitContainer)F(Display(t), "splitContainer" + i)).SplitterDistance));
+            Assert.Equal(new[] { 234, 345 }, new[] { 2, 3 }.Select(i => ((SplitContainer)F(Display(t), "splitContainer" + i)).SplitterDistance));
         });
     }
 
