@@ -478,12 +478,27 @@ namespace Infragistics.Win.UltraWinGrid
             view.CellMouseLeave += (s, e) => { if (lastEntered != null) MouseLeaveElement?.Invoke(this, new UIElementEventArgs(lastEntered)); };
             view.ColumnWidthChanged += (s, e) => { if (quiet == 0) { ((UltraGridColumn)e.Column.Tag).width = e.Column.Width; RaiseColPosChanged(); } };
             view.ColumnDisplayIndexChanged += (s, e) => { if (quiet == 0) { ((UltraGridColumn)e.Column.Tag).Header.VisiblePosition = e.Column.DisplayIndex; RaiseColPosChanged(); } };
+            // The view keeps a scroll offset taken before it had its size also once all rows fit (the rows above
+            // not drawn, no scroll bar): then it goes to the first row and back to the current one.
+            view.SizeChanged += (s, e) =>
+            {
+                if (activeRow == null || view.CurrentCell == null || view.IsCurrentCellInEditMode
+                    || view.ColumnHeadersHeight + view.Rows.GetRowsHeight(DataGridViewElementStates.Visible) > view.ClientSize.Height) return;
+                quiet++;
+                try { view.CurrentCell = view[view.CurrentCell.ColumnIndex, 0]; }
+                catch (InvalidOperationException) { }
+                finally { quiet--; }
+                ShowCurrent();
+            };
             view.KeyDown += (s, e) => OnKeyDown(e);
             view.KeyPress += (s, e) => OnKeyPress(e);
             view.Click += (s, e) => OnClick(e);
             view.MouseClick += (s, e) =>
             {
-                if (view.HitTest(e.X, e.Y).Type == DataGridViewHitTestType.TopLeftHeader) ShowColumnChooser();
+                DataGridView.HitTestInfo hit = view.HitTest(e.X, e.Y);
+                if (hit.Type == DataGridViewHitTestType.TopLeftHeader) ShowColumnChooser();
+                // A click on a row selector activates its row (the view only selects it).
+                if (hit.Type == DataGridViewHitTestType.RowHeader && e.Button == MouseButtons.Left) Rows[hit.RowIndex].Activate();
                 OnMouseClick(e);
             };
             view.MouseDoubleClick += (s, e) => OnMouseDoubleClick(e);
