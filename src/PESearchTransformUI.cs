@@ -473,8 +473,6 @@ namespace Dralaren.GarmeNex.MSSearchProcess
       bRet = this.IsNonUIProcessThreadProcessing();
       if ((bRet == true) && (this.searchWorkerForRunTransformWithNoUI != null))
       {
-        this.searchWorkerForRunTransformWithNoUI.Abort();
-
         DateTime endTime = DateTime.Now.AddMilliseconds(1000);
         while ((bRet == true) && (DateTime.Now < endTime))
         {
