@@ -20,6 +20,9 @@ namespace Dralaren.GarmeNex.MSSearchProcess {
   /// </summary>
   class PEOutputDataSourceSearch : PEOutputDataSourceResultsBase {
 
+    // True when the constructor added the reference spectrum at the end of Spectra.
+    private bool referenceAdded;
+
     /// <summary>
     /// PEOutputDataSourceSearch Constructor
     /// </summary>
@@ -49,6 +52,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess {
             // the measured spectra are left unchanged.
             if (nidset2.Dataset != null) {
               this.Spectra.Add(nidset2);
+              referenceAdded = true;
             }
           }
         }
@@ -66,9 +70,9 @@ namespace Dralaren.GarmeNex.MSSearchProcess {
     public override GraphOutput UserGraphOutput {
       get {
         NamedIDSet2C1I nids = new NamedIDSet2C1I();
-        // When more than one spectrum is present, the last one (the reference added in the
-        // constructor) is taken out so the user graph is built from the measured spectra only.
-        if (spectra.Count > 1) {
+        // When the constructor added the reference, the last spectrum (that reference) is taken
+        // out so the user graph is built from the measured spectra only.
+        if (referenceAdded) {
           nids = Spectra[Spectra.Count - 1];
           Spectra.RemoveAt(Spectra.Count - 1);
         }
@@ -194,15 +198,15 @@ namespace Dralaren.GarmeNex.MSSearchProcess {
               for (int sampleIndex = 0; sampleIndex < spectra.Count; sampleIndex++) {
                 string filter = string.Empty;
                 // The looked-up value only decides whether this spectrum is processed. The filter
-                // is then rebuilt below from the run and step.
+                // is then rebuilt below from the run, the step and the spectrum (its Operand).
                 spectrumRunIDs.TryGetValue(spectra[sampleIndex].dataSetId, out filter);
                 if (filter != string.Empty) {
                   DataTable searchBestHitsTable = processResult.Result.Tables["SearchBestHits"];
-                  filter = string.Format("{0} = '{1}' AND {2} = {3}",
-                    SearchBestHitIDs.ProcessChainRunID, RunID, SearchBestHitIDs.ExecutionOrder, StepIndex);
+                  filter = string.Format("{0} = '{1}' AND {2} = {3} AND {4} = '{5}'",
+                    SearchBestHitIDs.ProcessChainRunID, RunID, SearchBestHitIDs.ExecutionOrder, StepIndex, "Operand", spectra[sampleIndex].dataSetId);
                   DataRow[] rows = searchBestHitsTable.Select(filter);
-                  // Details are built only when exactly one best-hit row matches this run and
-                  // step.
+                  // Details are built only when exactly one best-hit row matches this run, step
+                  // and spectrum.
                   if (rows.Length == 1) {
                     string locatorSearchId = rows[0]["SearchID"].ToString();
                     // Filter the search details table
