@@ -80,11 +80,18 @@ namespace HostStandIn
             return process.ValidateStep(ProcessChain, step, ref message) ? setupUI.ParametersSummary : message;
         }
 
-        // Runs the saved step on the graph's selected spectra as a chain-only step, then shows what it gave.
+        // Runs the saved step on the graph's selected spectra as a chain-only step, then shows what it gave; a step
+        // that ValidateStep refuses is not run, its refusal is shown.
         public IMSTransformUI Run()
         {
             if (ProcessChain.Tables["ProcessStepParameters"].Rows.Count == 0)
                 SaveStep();
+            string message = string.Empty;
+            if (!process.ValidateStep(ProcessChain, ProcessChain.Tables["ProcessSteps"].Rows[0], ref message))
+            {
+                MessageBox.Show(this, message);
+                return null;
+            }
             string runID = Guid.NewGuid().ToString();
             List<NamedIDSet2C1I> processing = graph.Spectra.FindAll(s => s.Selected == CurveSelected.CS_SELECTED);
             List<NamedIDSet2C1I> result = new List<NamedIDSet2C1I>();
