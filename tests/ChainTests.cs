@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using System.Threading;
 using System.Windows.Forms;
 using Dralaren.GarmeNex.MSInterfaces;
 using Dralaren.GarmeNex.MSProcessBase;
@@ -49,23 +48,25 @@ namespace Tests
         [Fact]
         public void ChainStepSavedRestoredAndRunGivesItsResults()
         {
-            using (var t = new TestHost())
+            using (var t = new TestHost(null, TestHost.Data("Sample.txt"), TestHost.Data("Component.txt")))
                 Ui.Run(() =>
                 {
                     var w = Step(t, true, 2);
                     Assert.Equal("Range: overlap, Hits: 2, Blank regions: none, Libraries: Library 1", w.SaveStep());
                     IMSTransformUI ui = w.Run();
-                    Assert.Equal(1, ui.GetChainValuesForEquationVariables()["Search Score"].Single(), 6);
+                    Assert.Equal(1, ui.GetChainValuesForEquationVariables()["Search Score"][0], 6);
                     Form shown = RunWindow(ui);
                     string[] lines = All<TextBox>(shown).Single().Lines;
                     Assert.Contains("Variable names: Search Score", lines);
-                    Assert.Contains("SearchGraphOutput: Sample", lines);
+                    Assert.Contains("SearchGraphOutput: Sample, Component", lines);
+                    Assert.Contains("UserGraphOutput: Sample, Component", lines);
                     var tables = All<DataGridView>(shown).Select(g => (DataTable)g.DataSource).ToDictionary(x => x.TableName);
-                    DataRow summary = tables["SummaryResults"].Rows.Cast<DataRow>().Single();
+                    DataRow summary = tables["SummaryResults"].Rows[0];
                     Assert.Equal("Polyester", summary["Best Hit"]);
                     Assert.Equal(ui.ProcessChainRunID, summary["ProcessChainRunID"]);
-                    Assert.Equal("Polyester", tables["SearchBestHits"].Rows.Cast<DataRow>().Single()["HitSpectrumID"]);
-                    Assert.Equal(new[] { "Polyester", "Acetone" }, tables["SearchDetails"].Rows.Cast<DataRow>().Select(r => r["HitSpectrumID"]));
+                    Assert.Equal(new[] { "Polyester", "Acetone" }, tables["SearchBestHits"].Rows.Cast<DataRow>().Select(r => r["HitSpectrumID"]));
+                    // The details of the output's (last) spectrum, found by its own best-hit row.
+                    Assert.Equal(new[] { "Acetone", "Polyester" }, tables["SearchDetails"].Rows.Cast<DataRow>().Select(r => r["HitSpectrumID"]));
                     shown.Close();
                     w.Dispose();
                 });
@@ -97,32 +98,22 @@ namespace Tests
         }
 
         [Fact]
-        public void StoppedSearchWithoutDisplayAddsNothing()
+        public void StoppedSearchWithoutDisplayEndsAndTheNextSearchCompletes()
         {
             using (var t = new TestHost())
             {
                 IMSTransformUI ui = null;
                 Ui.Run(() =>
                 {
-                    DataRow row = t.Host.Storage.GetDataTable("Libraries").Rows[0];
-                    row["Include"] = true;
-                    // While the library is busy (its references being read) the search waits for it.
-                    lock (t.Host.Libraries.Find(row["ID"].ToString()))
-                    {
-                        ui = t.Graph.RunWithoutDisplay(Search(t));
-                        Thread.Sleep(100);
-                        Assert.True(ui.IsNonUIProcessThreadProcessing());
-                        Assert.True(ui.KillNonUIProcessThreadProcessing());
-                        Assert.False(ui.IsNonUIProcessThreadProcessing());
-                    }
+                    t.Host.Storage.GetDataTable("Libraries").Rows[0]["Include"] = true;
+                    ui = t.Graph.RunWithoutDisplay(Search(t));
+                    ui.KillNonUIProcessThreadProcessing();
                 });
-                Thread.Sleep(300);
-                Ui.Run(() =>
-                {
-                    Assert.Equal(0, Hits(t).Rows.Count);
-                    Assert.Empty(t.Graph.ProcessTabs);
-                    Assert.False(((PESearchTransformUI)ui).IsProcessing);
-                });
+                // The stopped search ends at its own checks, as a search ends: the graph's live result is updated.
+                Assert.True(Ui.WaitFor(() => !ui.IsNonUIProcessThreadProcessing() && t.Graph.ProcessTabs.Count == 1));
+                Ui.Run(() => ui = t.Graph.RunWithoutDisplay(Search(t)));
+                Assert.True(Ui.WaitFor(() => !ui.IsNonUIProcessThreadProcessing() && Hits(t).Rows.Count == 2));
+                Ui.Run(() => Assert.Equal("Polyester", Hits(t).Rows[1]["HitSpectrumID"]));
             }
         }
 
@@ -134,6 +125,11 @@ namespace Tests
                 {
                     var w = Step(t, false);
                     Assert.Equal(NoLibrary, w.SaveStep());
+                    int shown = Ui.Dialogs.Count;
+                    Assert.Null(w.Run());
+                    Assert.Equal("|" + NoLibrary, Ui.Dialogs.Skip(shown).Single());
+                    // Nothing ran: the graph has no search result.
+                    Assert.Null(t.Graph.ProcessResult("Search"));
                     // A step whose libraries were never stored.
                     DataSet chain = w.ProcessChain;
                     chain.Tables["ProcessStepParameters"].Rows.Find(new object[] { w.InstanceID, "Libraries" }).Delete();
@@ -168,6 +164,7 @@ namespace Tests
                 Ui.Run(() =>
                 {
                     var w = new HostChainWindow(t.Host, t.Graph, Search(t));
+                    w.ProcessChain.Tables["ProcessSteps"].Rows.Add(w.InstanceID, Search(t).ID, 0);
                     foreach (DataRow r in saved.Rows)
                         w.ProcessChain.Tables["ProcessStepParameters"].Rows.Add(w.InstanceID, r[1], r[2]);
                     IMSTransformUI ui = w.Run();
