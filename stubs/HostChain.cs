@@ -115,10 +115,20 @@ namespace HostStandIn
             foreach (PropertyInfo property in output.GetType().GetProperties())
             {
                 object value = property.GetValue(output, null);
-                if (value is DataTable)
+                if (value is DataTable && property.Name != "SearchDetails")
                     tables.Add((DataTable)value);
                 else if (value is GraphOutput)
                     lines.Add(property.Name + ": " + string.Join(", ", ((GraphOutput)value).Spectra.ConvertAll(s => s.DisplayName)));
+            }
+            // A details table is one spectrum's: each spectrum's own output gives it.
+            foreach (NamedIDSet2C1I spectrum in processing)
+            {
+                object own = outputSupport.OutputSupport(new List<NamedIDSet2C1I> { spectrum }, true, ui, null);
+                if (own.GetType().GetProperty("SearchDetails").GetValue(own, null) is DataTable details)
+                {
+                    details.TableName += " " + spectrum.DisplayName;
+                    tables.Add(details);
+                }
             }
             HostMainWindow.TablesWindow("Chain run " + runID, lines, tables).Show(this);
             return ui;

@@ -65,8 +65,8 @@ namespace Tests
                     Assert.Equal("Polyester", summary["Best Hit"]);
                     Assert.Equal(ui.ProcessChainRunID, summary["ProcessChainRunID"]);
                     Assert.Equal(new[] { "Polyester", "Acetone" }, tables["SearchBestHits"].Rows.Cast<DataRow>().Select(r => r["HitSpectrumID"]));
-                    // The details of the output's (last) spectrum, found by its own best-hit row.
-                    Assert.Equal(new[] { "Acetone", "Polyester" }, tables["SearchDetails"].Rows.Cast<DataRow>().Select(r => r["HitSpectrumID"]));
+                    // Each spectrum's details, found by its own best-hit row.
+                    Assert.Equal(new[] { "Polyester", "Acetone" }, new[] { "Sample", "Component" }.Select(s => tables["SearchDetails " + s].Rows[0]["HitSpectrumID"]));
                     shown.Close();
                     w.Dispose();
                 });
