@@ -272,9 +272,10 @@ public class SearchTests
     {
         string dir = Temp();
         Write(dir, "C_Far.txt", "Far", (x, y) => y, 6000);
+        File.WriteAllLines(Path.Combine(dir, "C_Two.txt"), new[] { "# Two", "3000 1", "2980 0.5" });
         File.WriteAllText(Path.Combine(dir, "A_Broken.txt"), "not a spectrum");
         File.Copy(TestHost.Data("Component.txt"), Path.Combine(dir, "B_Component.txt"));
-        // 15 references: read in batches of 2, the unloadable one with a loadable one
+        // 16 references: read in batches of 2, the unloadable one with a loadable one
         for (int i = 0; i < 12; i++)
             Write(dir, "D" + i + ".txt", "Band" + i, (x, y) => Band(x, 3600 - 100 * i));
         using var t = Start("Sample.txt");
@@ -283,11 +284,12 @@ public class SearchTests
         Assert.Equal("Component", Hits(t, 0)[0].Name);
         Ui.Run(() =>
         {
-            Assert.Equal(new[] { "All spectra|A_Broken.txt#0|Bad|The reference spectrum is not valid.", "Sample|Far|Bad|The x-ranges of the spectra do not overlap." },
+            Assert.Equal(new[] { "All spectra|A_Broken.txt#0|Bad|The reference spectrum is not valid.", "Sample|Far|Bad|The x-ranges of the spectra do not overlap.",
+                "Sample|Two|Bad|Too few points to compare." },
                 ((DataTable)F(Display(t), "errorTable")).Rows.Cast<DataRow>().Select(r => string.Join("|", r.ItemArray)));
             var link = (LinkLabel)F(Display(t), "errorLinkLabel");
             Assert.True(link.Visible);
-            Assert.Equal("Search Errors|All spectra,Sample", Dialog(() => typeof(LinkLabel).GetMethod("OnLinkClicked", Any).Invoke(link, new object[] { new LinkLabelLinkClickedEventArgs(link.Links[0]) })));
+            Assert.Equal("Search Errors|All spectra,Sample,Sample", Dialog(() => typeof(LinkLabel).GetMethod("OnLinkClicked", Any).Invoke(link, new object[] { new LinkLabelLinkClickedEventArgs(link.Links[0]) })));
         });
     }
 
