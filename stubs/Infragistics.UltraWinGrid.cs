@@ -447,6 +447,7 @@ namespace Infragistics.Win.UltraWinGrid
         UltraGridCell activeCell;
         UIElement lastEntered;
         int quiet;
+        bool pressed;
 
         public UltraGrid()
         {
@@ -475,7 +476,7 @@ namespace Infragistics.Win.UltraWinGrid
             };
             view.CellDoubleClick += (s, e) => { if (e.RowIndex >= 0 && e.ColumnIndex >= 0) DoubleClickCell?.Invoke(this, new DoubleClickCellEventArgs(CellAt(e.RowIndex, e.ColumnIndex))); };
             view.CellMouseEnter += OnCellMouseEnter;
-            view.CellMouseLeave += (s, e) => { if (lastEntered != null) MouseLeaveElement?.Invoke(this, new UIElementEventArgs(lastEntered)); };
+            view.CellMouseLeave += (s, e) => { if (!Controls.Cast<Control>().Any(c => c != view && c.Visible && c.Bounds.Contains(PointToClient(MousePosition)))) RaiseMouseLeave(); };
             view.ColumnWidthChanged += (s, e) => { if (quiet == 0) { ((UltraGridColumn)e.Column.Tag).width = e.Column.Width; RaiseColPosChanged(); } };
             view.ColumnDisplayIndexChanged += (s, e) => { if (quiet == 0) { ((UltraGridColumn)e.Column.Tag).Header.VisiblePosition = e.Column.DisplayIndex; RaiseColPosChanged(); } };
             view.KeyDown += (s, e) => OnKeyDown(e);
@@ -487,8 +488,10 @@ namespace Infragistics.Win.UltraWinGrid
                 OnMouseClick(e);
             };
             view.MouseDoubleClick += (s, e) => OnMouseDoubleClick(e);
-            view.MouseUp += (s, e) => OnMouseUp(e);
-            view.MouseDown += (s, e) => OnMouseDown(e);
+            view.MouseUp += (s, e) => { pressed = false; OnMouseUp(e); };
+            view.MouseDown += (s, e) => { pressed = true; OnMouseDown(e); };
+            // The cell entering edit mode is the active cell; what was selected is no longer.
+            view.CellBeginEdit += (s, e) => { if (!e.Cancel && Selected.Rows.Count + Selected.Cells.Count > 0) { Selected.Rows.Items.Clear(); Selected.Cells.Items.Clear(); ShowSelection(); RaiseAfterSelectChange(typeof(UltraGridCell)); } };
             ApplyOverride();
         }
 
@@ -582,6 +585,16 @@ namespace Infragistics.Win.UltraWinGrid
 
         public void BeginInit() { }
         public void EndInit() { }
+
+        // A control placed on the grid (a button over a cell) shows above the rows; the pointer over it has
+        // not left the cell below, which it leaves with the control.
+        protected override void OnControlAdded(ControlEventArgs e)
+        {
+            base.OnControlAdded(e);
+            if (e.Control == view) return;
+            e.Control.BringToFront();
+            e.Control.MouseLeave += (s, a) => RaiseMouseLeave();
+        }
 
         protected override void OnContextMenuStripChanged(EventArgs e)
         {
@@ -767,11 +780,15 @@ namespace Infragistics.Win.UltraWinGrid
 
         internal void RaiseAfterSelectChange(Type type) { AfterSelectChange?.Invoke(this, new AfterSelectChangeEventArgs(type)); }
         void RaiseColPosChanged() { AfterColPosChanged?.Invoke(this, new AfterColPosChangedEventArgs()); }
+        void RaiseMouseLeave() { if (lastEntered != null) MouseLeaveElement?.Invoke(this, new UIElementEventArgs(lastEntered)); }
         void RaiseCellChange() { if (activeCell != null) CellChange?.Invoke(this, new CellEventArgs(activeCell)); }
 
+        // Only what the user selects with the pointer outside edit mode counts; the view's own highlight of its
+        // current cell (on binding, in and after an edit, after a key) is not a selection.
         void OnViewSelectionChanged(object sender, EventArgs e)
         {
-            if (quiet > 0) return;
+            if (quiet > 0 || Disposing) return;
+            if (!pressed || view.IsCurrentCellInEditMode) { ShowSelection(); return; }
             Selected.Rows.Items = view.SelectedRows.Cast<DataGridViewRow>().OrderBy(r => r.Index).Select(r => Rows[r.Index]).ToList();
             Selected.Cells.Items = view.SelectedCells.Cast<DataGridViewCell>().Where(c => !c.OwningRow.Selected)
                 .OrderBy(c => c.RowIndex).ThenBy(c => c.ColumnIndex).Select(c => CellAt(c.RowIndex, c.ColumnIndex)).ToList();

@@ -143,11 +143,12 @@ namespace Dralaren.GarmeNex.Support
     {
         public const string LibraryIndexerName = "library.index";
 
+        // The global libraries folder and what lies under it.
         public static bool IsGlobalLibrary(string path)
         {
             string global = SearchLibraryUtils.GlobalLibrariesFolder;
             return global.Length > 0 && !string.IsNullOrEmpty(path)
-                   && SearchLibraryUtils.GetLibRootedPath(path).StartsWith(global + Path.DirectorySeparatorChar);
+                   && (SearchLibraryUtils.GetLibRootedPath(path) + Path.DirectorySeparatorChar).StartsWith(global + Path.DirectorySeparatorChar);
         }
 
         public static void EnableTabControls(UltraTab tab, bool enable)
