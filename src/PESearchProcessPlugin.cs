@@ -792,9 +792,10 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                 {
                     DataTable targetLibraryTable = storage.GetDataTable("Libraries");
 
-                    // A folder is registered only when no library row already has this exact path,
-                    // so scanning again on later starts adds no duplicates.
-                    if (false == PESearchProcessPlugin.ExistsInTable(targetLibraryTable, "Path", folderPath))
+                    // A folder is registered only when no library row already has this path, full or
+                    // relative to the global folder, so scanning again on later starts adds no duplicates.
+                    if (false == PESearchProcessPlugin.ExistsInTable(targetLibraryTable, "Path", folderPath)
+                        && false == PESearchProcessPlugin.ExistsInTable(targetLibraryTable, "Path", folderPath.Replace(SearchLibraryUtils.GlobalLibrariesFolder + Path.DirectorySeparatorChar, String.Empty)))
                     {
                         String iconPath = String.Format("{0}{1}", Locations.ImagesFolder, @"Search Libraries Tab - User-defined Library_n.ico");
                         String strName = MakeName(targetLibraryTable);
@@ -873,7 +874,8 @@ namespace Dralaren.GarmeNex.MSSearchProcess
 
                     for (int count = 0; count < files.Length; count++)
                     {
-                        if (false == PESearchProcessPlugin.ExistsInTable(targetLibraryTable, "Path", files[count]))
+                        if (false == PESearchProcessPlugin.ExistsInTable(targetLibraryTable, "Path", files[count])
+                            && false == PESearchProcessPlugin.ExistsInTable(targetLibraryTable, "Path", files[count].Replace(SearchLibraryUtils.GlobalLibrariesFolder + Path.DirectorySeparatorChar, String.Empty)))
                         {
                             String iconPath = String.Format("{0}{1}", Locations.ImagesFolder, @"Search Libraries Tab - Library sub-folder Open_n.ico");
                             String strCommercialIconPath = String.Format("{0}{1}", Locations.ImagesFolder, @"Search Libraries Tab - Commercial Libraries_n.ico");
