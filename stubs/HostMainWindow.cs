@@ -1,11 +1,13 @@
 // Stand-in for the host application's main window: the main menu (a toolbars manager whose "Process" menu the
-// plug-ins fill), the control panel that the setup plug-in fills, the graph windows and the status bar; on
-// closing it saves the results, the plug-ins and the storage.
+// plug-ins fill), the control panel that the setup plug-in fills (F1 asks it for help), the graph windows and
+// the status bar; on closing it saves the results, the plug-ins and the storage.
 using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
+using Dralaren.GarmeNex.MSInterfaces;
 using Infragistics.Win.UltraWinToolbars;
 
 namespace HostStandIn
@@ -46,6 +48,15 @@ namespace HostStandIn
             base.OnLoad(e);
             // The setup panel's pages are laid out for a width of about 750.
             split.SplitterDistance = 770;
+        }
+
+        // F1: help for the control panel, from the setup plug-in that fills it.
+        protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
+        {
+            if (keyData != Keys.F1)
+                return base.ProcessCmdKey(ref msg, keyData);
+            host.Processes.OfType<IMSSetupPlugin>().LastOrDefault()?.DisplayHelp();
+            return true;
         }
 
         public void ShowGraph(HostGraph graph)

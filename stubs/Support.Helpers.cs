@@ -99,10 +99,13 @@ namespace Dralaren.GarmeNex.Support
         IDR_PEAKS_FROM_CORRELATION_SEARCH
     }
 
-    // The host's help system is not part of the project: no topic is shown.
+    // The host's help viewer: it shows which topic was asked for.
     public static class AppHelp
     {
-        public static void ShowTopic(ValueType topic) { }
+        public static void ShowTopic(ValueType topic)
+        {
+            MessageBox.Show("Help topic: " + topic, "Help");
+        }
     }
 
     public static class Locations
