@@ -90,12 +90,19 @@ public class SetupTests
         Call(((PopupMenuTool)add.PopupItemProvider.Tools[add.PopupItemKey]).Tools[key], "Click");
     }
 
-    // The panel's file dialog, once open, gets the names typed and Open pressed.
+    // The panel's file dialog, once shown, gets the names typed and Open pressed.
     static void Answer(P p, Action open, params string[] files)
     {
         var dialog = F<OpenFileDialog>(p, "openFileDialog1");
-        p.BeginInvoke(new Action(() => { F<ComboBox>(dialog, "fileNameComboBox").Text = string.Join(" ", files.Select(f => $"\"{f}\""));
-                                         F<Button>(dialog, "openSaveButton").PerformClick(); }));
+        var form = F<Form>(dialog, "form");
+        EventHandler shown = null;
+        shown = (s, e) =>
+        {
+            form.VisibleChanged -= shown;
+            F<ComboBox>(dialog, "fileNameComboBox").Text = string.Join(" ", files.Select(f => $"\"{f}\""));
+            F<Button>(dialog, "openSaveButton").PerformClick();
+        };
+        form.VisibleChanged += shown;
         open();
     }
 
@@ -165,6 +172,7 @@ public class SetupTests
             int n = Ui.Dialogs.Count;
             var grid = Grid(p, 1);
             DataRow file = Row(t, Extra);
+            Assert.False(F<Button>(p, "ultraButtonRemove").Enabled);
             Click(grid, "Name", 1);
             Press(p, "ultraButtonRemove");
             Assert.Equal(new[] { "Library 1", "Library 3" }, grid.Rows.Select(r => r.Cells["Name"].Text));
@@ -178,7 +186,7 @@ public class SetupTests
             Assert.Equal(DataRowState.Deleted, file.RowState);
             Press(p, "ultraButtonClear");
             Assert.Equal(0, grid.Rows.Count);
-            Assert.Equal(new[] { "Remove Global Library|Library 2 is a global library. Remove it from the list?" }, Dialogs(n));
+            Assert.Equal(new[] { 2, 1 }.Select(i => $"Remove Global Library|Library {i} is a global library. Remove it from the list?"), Dialogs(n));
         }, null, folder);
     }
 
@@ -197,6 +205,7 @@ public class SetupTests
         Edit(grid, 0, "Description", "Reference polymers");
         Assert.Equal(new object[] { true, true, "Polymers", "Reference polymers" }, Values(global, "Include", "ReadOnly", "Name", "Description"));
         Click(grid, "Icon", 0);
+        Assert.Equal(0, grid.Controls.GetChildIndex(F<Control>(p, "FloatingButton")));
         Answer(p, () => Press(p, "FloatingButton"), IconFile());
         Assert.Equal(IconFile(), global["IconPath"]);
         Assert.NotNull(grid.Rows[0].Cells["Icon"].Appearance.Image);
@@ -218,10 +227,13 @@ public class SetupTests
         F<NumericUpDown>(p, "EndNum").Value = 800;
         Press(p, "AddBlankRegionBut");
         Press(p, "AddBlankRegionBut");
+        Click(Grid(p, 2), "Start", 1);
         Edit(Grid(p, 2), 1, "Start", "abc");
         Assert.True(Grid(p, 2).ActiveCell.IsInEditMode);
         Edit(Grid(p, 2), 1, "Start", "1900.456");
         Edit(Grid(p, 2), 1, "End", "1800");
+        Press(p, "AddBlankRegionBut");
+        Press(p, "RemoveBlankRegionBut");
         var central = Plugin(t).CentralTransformParameters;
         IEnumerable<double> regions() => ((ArrayList)central["BlankRegions"]).Cast<BlankRegion>().SelectMany(b => new[] { b.Start, b.End });
         Assert.Equal(new[] { 2330, 2320, 1900.46, 1800 }, regions());
@@ -237,15 +249,23 @@ public class SetupTests
     });
 
     [Fact]
-    public void U6_GlobalLibraryFolderIsRegisteredOnceAtStart()
+    public void U6_GlobalLibrariesAreRegisteredOnceAtStartAlsoWhenMadeRelative()
     {
-        string folder = null, global = SearchLibraryUtils.GlobalLibrariesFolder;
-        Run((t, p) =>
+        string folder = null, global = SearchLibraryUtils.GlobalLibrariesFolder, sub = Path.Combine(global, "U6"), file = sub + ".spl";
+        Directory.CreateDirectory(sub);
+        File.Copy(Extra, file, true);
+        try
         {
-            folder = t.UserData;
-            Assert.Equal(new object[] { "Library 1", LibraryType.LibraryUnknown, false, false }, Values(Row(t, global), Keys));
-        });
-        Run((t, p) => Assert.Equal("Library 1", Row(t, global)["Name"]), null, folder);
+            Run((t, p) =>
+            {
+                folder = t.UserData;
+                Assert.Equal(new object[] { "Library 1", LibraryType.LibraryUnknown, false, false }, Values(Row(t, global), Keys));
+                Row(t, sub)["Path"] = "U6";
+                Row(t, file)["Path"] = "U6.spl";
+            });
+            Run((t, p) => Assert.Equal(new[] { global, "U6.spl", "U6" }, Libraries(t).Rows.Cast<DataRow>().Select(r => r["Path"])), null, folder);
+        }
+        finally { Directory.Delete(sub); File.Delete(file); }
     }
 
     [Fact]
@@ -261,14 +281,14 @@ public class SetupTests
         Assert.Equal(new[] { "True False False False", "False True True True" }, seen);
         Ui.Run(() =>
         {
-            Plugin(t).DisplayHelp();
+            Call(t.Host.MainWindow, "ProcessCmdKey", new Message(), System.Windows.Forms.Keys.F1);
             Edit(Grid(p, 1), 0, "Name", " ");
             Assert.False(Plugin(t).CanClose);
             Edit(Grid(p, 1), 0, "Name", "Polymers");
             Assert.True(Plugin(t).CanClose);
         });
         string empty = "Search|The library name cannot be empty.";
-        Assert.Equal(new[] { "Search Running|A search is running. Wait until it has finished.", empty, empty }, Dialogs(n));
+        Assert.Equal(new[] { "Search Running|A search is running. Wait until it has finished.", "Help|Help topic: SpectralLibrariesSetupView", empty, empty }, Dialogs(n));
     });
 
     [Fact]

@@ -48,7 +48,8 @@ namespace Tests
         {
             foreach (Form f in new List<Form>(Forms()))
             {
-                if (f.Modal)
+                // One that a test has answered is closing already.
+                if (f.Modal && !(bool)typeof(Form).GetField("closing", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(f))
                 {
                     lock (Dialogs) Dialogs.Add(f.Text + "|" + DialogText(f));
                     f.DialogResult = DialogResult.OK;
