@@ -99,10 +99,13 @@ namespace Dralaren.GarmeNex.Support
         IDR_PEAKS_FROM_CORRELATION_SEARCH
     }
 
-    // The host's help system is not part of the project: no topic is shown.
+    // The host's help viewer: it shows which topic was asked for.
     public static class AppHelp
     {
-        public static void ShowTopic(ValueType topic) { }
+        public static void ShowTopic(ValueType topic)
+        {
+            MessageBox.Show("Help topic: " + topic, "Help");
+        }
     }
 
     public static class Locations
@@ -143,11 +146,12 @@ namespace Dralaren.GarmeNex.Support
     {
         public const string LibraryIndexerName = "library.index";
 
+        // The global libraries folder and what lies under it.
         public static bool IsGlobalLibrary(string path)
         {
             string global = SearchLibraryUtils.GlobalLibrariesFolder;
             return global.Length > 0 && !string.IsNullOrEmpty(path)
-                   && SearchLibraryUtils.GetLibRootedPath(path).StartsWith(global + Path.DirectorySeparatorChar);
+                   && (SearchLibraryUtils.GetLibRootedPath(path) + Path.DirectorySeparatorChar).StartsWith(global + Path.DirectorySeparatorChar);
         }
 
         public static void EnableTabControls(UltraTab tab, bool enable)
