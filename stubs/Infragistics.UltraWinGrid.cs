@@ -462,7 +462,15 @@ namespace Infragistics.Win.UltraWinGrid
             view.CurrentCellChanged += (s, e) => { if (quiet == 0 && view.CurrentCell != null) SetActive(Rows[view.CurrentCell.RowIndex], CellAt(view.CurrentCell.RowIndex, view.CurrentCell.ColumnIndex), true); };
             view.SelectionChanged += OnViewSelectionChanged;
             view.ColumnHeaderMouseClick += OnColumnHeaderMouseClick;
-            view.CellBeginEdit += (s, e) => { SetActive(Rows[e.RowIndex], CellAt(e.RowIndex, e.ColumnIndex), true); CancelEventArgs c = new CancelEventArgs(); BeforeEnterEditMode?.Invoke(this, c); e.Cancel = c.Cancel; };
+            // The cell entering edit mode is the active cell; what was selected is no longer.
+            view.CellBeginEdit += (s, e) =>
+            {
+                SetActive(Rows[e.RowIndex], CellAt(e.RowIndex, e.ColumnIndex), true);
+                CancelEventArgs c = new CancelEventArgs();
+                BeforeEnterEditMode?.Invoke(this, c);
+                e.Cancel = c.Cancel;
+                if (!e.Cancel && Selected.Rows.Count + Selected.Cells.Count > 0) { Selected.Rows.Items.Clear(); Selected.Cells.Items.Clear(); ShowSelection(); RaiseAfterSelectChange(typeof(UltraGridCell)); }
+            };
             view.EditingControlShowing += OnEditingControlShowing;
             view.CellValidating += OnCellValidating;
             view.CellEndEdit += (s, e) => AfterExitEditMode?.Invoke(this, EventArgs.Empty);
@@ -505,8 +513,6 @@ namespace Infragistics.Win.UltraWinGrid
             view.MouseDoubleClick += (s, e) => OnMouseDoubleClick(e);
             view.MouseUp += (s, e) => { pressed = false; OnMouseUp(e); };
             view.MouseDown += (s, e) => { pressed = true; OnMouseDown(e); };
-            // The cell entering edit mode is the active cell; what was selected is no longer.
-            view.CellBeginEdit += (s, e) => { if (!e.Cancel && Selected.Rows.Count + Selected.Cells.Count > 0) { Selected.Rows.Items.Clear(); Selected.Cells.Items.Clear(); ShowSelection(); RaiseAfterSelectChange(typeof(UltraGridCell)); } };
             ApplyOverride();
         }
 
