@@ -1423,10 +1423,10 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                 string globalLibrariesFolder = SearchLibraryUtils.GlobalLibrariesFolder;
                 if (!string.IsNullOrEmpty(globalLibrariesFolder))
                 {
-                    // The trailing backslash stops a sibling such as D:\LibsOld from counting as a
+                    // The trailing separator stops a sibling such as D:\LibsOld from counting as a
                     // child of D:\Libs.
-                    if (!globalLibrariesFolder.EndsWith("\\"))
-                        globalLibrariesFolder += "\\";
+                    if (!globalLibrariesFolder.EndsWith(Path.DirectorySeparatorChar.ToString()))
+                        globalLibrariesFolder += Path.DirectorySeparatorChar;
                     if (folderPath != globalLibrariesFolder && folderPath.StartsWith(globalLibrariesFolder))
                         commonFolderPath = folderPath.Replace(globalLibrariesFolder, string.Empty).Trim();
                 }

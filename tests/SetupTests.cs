@@ -156,10 +156,13 @@ public class SetupTests
         AddFolder(p, Data);
         AddFiles(p, Extra, TestHost.Data("Component.txt"));
         AddFiles(p, Extra);
-        Assert.Equal(3, Libraries(t).Rows.Count);
+        AddFolder(p, Sub);
+        Row(t, Sub)["Path"] = "Polymers"; // as Make Path Relative stores it
+        AddFolder(p, Sub);
+        Assert.Equal(4, Libraries(t).Rows.Count);
         Assert.Equal(new object[] { "Library 2", LibraryType.UserDefined, false, true }, Values(Row(t, Data), Keys));
         Assert.Equal(new object[] { "Library 3", LibraryType.Proprietary, true, true }, Values(Row(t, Extra), Keys));
-        Assert.Equal(new[] { Exists, NotSupported, Exists }, Dialogs(n));
+        Assert.Equal(new[] { Exists, NotSupported, Exists, Exists }, Dialogs(n));
     });
 
     [Fact]
