@@ -168,7 +168,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
       this.panel1.Controls.Add(this._panel1_Toolbars_Dock_Area_Right);
       this.panel1.Controls.Add(this._panel1_Toolbars_Dock_Area_Top);
       this.panel1.Controls.Add(this._panel1_Toolbars_Dock_Area_Bottom);
-      this.panel1.Cursor = System.Windows.Forms.Cursors.No;
+      this.panel1.Cursor = System.Windows.Forms.Cursors.Default;
       this.panel1.Dock = System.Windows.Forms.DockStyle.Fill;
       this.panel1.Location = new System.Drawing.Point(3, 233);
       this.panel1.Name = "panel1";

@@ -602,9 +602,9 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             int clr = 0;
             axGsgraph321.GetRangeMarkerValues(index, ref start, ref end, ref clr);
             if (cell.Column.Key == "Start")
-              cell.Value = string.Format("{0:F2}", xStart);
+              cell.Value = string.Format("{0:F2}", start);
             else if (cell.Column.Key == "End")
-              cell.Value = string.Format("{0:F2}", xEnd);
+              cell.Value = string.Format("{0:F2}", end);
           }
         }
       }
@@ -820,7 +820,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
       splitterDistance = splitContainer1.SplitterDistance;
       splitContainer1.Panel2Collapsed = true;
       splitContainer1.IsSplitterFixed = true;
-      axGsgraph322.Caption = LString(ResIds.IDS_GRAPH_SPECTRA_AND_COMPONENTS);
+      axGsgraph321.Caption = LString(ResIds.IDS_GRAPH_SPECTRA_AND_COMPONENTS);
 
       UpdateGraphs();
     }
@@ -1011,7 +1011,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
 
           column = ultraGrid1.Rows.Band.Columns["End"];
           column.Header.Caption = LString(ResIds.IDS_END_REGION_COLUMN);
-          column.Header.Tag = LString(ResIds.IDS_START_REGION_TOOLTIP);
+          column.Header.Tag = LString(ResIds.IDS_END_REGION_TOOLTIP);
           column.Width = 70;
           if (layoutRow != null)
             column.Width = (int)layoutRow["End"];

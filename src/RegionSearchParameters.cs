@@ -93,6 +93,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             // region and the start of the next. For example, search {4000,3000, 2500,2000,
             // 1500,1000} gives blank {3000,2500, 2000,1500}. A single included region produces no
             // blank regions.
+            blankRegions = null;
             if (count > 1)
             {
               blankRegions = new double[(count-1)*2];
