@@ -6,6 +6,7 @@ using System.Data;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Soap;
 using System.Threading;
 using System.Windows.Forms;
@@ -656,12 +657,31 @@ namespace Dralaren.GarmeNex.MSSearchProcess
         sw.Flush();
         stream.Position = 0;
         SoapFormatter soapFormatter = new SoapFormatter();
+        soapFormatter.Binder = new LibrariesBinder();
         table = (DataTable)soapFormatter.Deserialize(stream);
       }
       catch (Exception)
       {
       }
       return table;
+    }
+
+    /// <summary>
+    /// Binds only the types GetChainParameters writes: the libraries table and its remoting version.
+    /// </summary>
+    private class LibrariesBinder : SerializationBinder
+    {
+      public override Type BindToType(string assemblyName, string typeName)
+      {
+        foreach (Type type in new Type[] { typeof(DataTable), typeof(Version) })
+        {
+          if (type.FullName == typeName && new AssemblyName(assemblyName).Name == type.Assembly.GetName().Name)
+          {
+            return type;
+          }
+        }
+        throw new SerializationException(typeName);
+      }
     }
     #endregion
 

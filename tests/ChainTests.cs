@@ -1,6 +1,9 @@
 using System.Collections.Generic;
 using System.Data;
+using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Soap;
 using System.Windows.Forms;
 using Dralaren.GarmeNex.MSInterfaces;
 using Dralaren.GarmeNex.MSProcessBase;
@@ -136,6 +139,34 @@ namespace Tests
                     string message = "";
                     Assert.False(Search(t).ValidateStep(chain, chain.Tables["ProcessSteps"].Rows[0], ref message));
                     Assert.Equal(NoLibrary, message);
+                    w.Dispose();
+                });
+        }
+
+        // A value that a step's libraries row can hold but the step never writes: any type but the libraries table.
+        [System.Serializable]
+        class Stored : IDeserializationCallback
+        {
+            public static bool Read;
+            public void OnDeserialization(object sender) { Read = true; }
+        }
+
+        [Fact]
+        public void StepLibrariesOfAnotherTypeAreNotRead()
+        {
+            using (var t = new TestHost())
+                Ui.Run(() =>
+                {
+                    var w = Step(t, true);
+                    w.SaveStep();
+                    var stream = new MemoryStream();
+                    new SoapFormatter().Serialize(stream, new Stored());
+                    DataSet chain = w.ProcessChain;
+                    chain.Tables["ProcessStepParameters"].Rows.Find(new object[] { w.InstanceID, "Libraries" })["Value"] = System.Text.Encoding.UTF8.GetString(stream.ToArray());
+                    string message = "";
+                    Assert.False(Search(t).ValidateStep(chain, chain.Tables["ProcessSteps"].Rows[0], ref message));
+                    Assert.Equal(NoLibrary, message);
+                    Assert.False(Stored.Read);
                     w.Dispose();
                 });
         }
