@@ -501,9 +501,8 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                   foreach (var resultsList in resultsLists)
                   {
                      var list = resultsList.Value;
-                     // This assumes every list has at least one hit. An empty list here would
-                     // throw, and the outer catch would swallow the exception.
-                     correlationValues[i++] = list[list.Count - 1].correlation;
+                     // A spectrum with no hit keeps 0.
+                     correlationValues[i++] = list.Count > 0 ? list[list.Count - 1].correlation : 0;
                   }
                }
                processDisplay.UpdateLiveDisplayResultsGrid(true);
@@ -680,7 +679,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                      foreach (var resultsList in resultsLists)
                      {
                         var list = resultsList.Value;
-                        correlationValues[i++] = list[list.Count - 1].correlation;
+                        correlationValues[i++] = list.Count > 0 ? list[list.Count - 1].correlation : 0;
                      }
                   }
                   // This last progress post makes the window update after the final batch.
@@ -787,9 +786,13 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                      }
                      if (PEExecutionEnvironment.TouchExecution && hasTouchError) break;
                   }
-                  // This check runs before the progress and disposal steps, so the current batch's
-                  // synch object is not disposed on this path.
-                  if (PEExecutionEnvironment.TouchExecution && hasTouchError) break;
+                  // This check runs before the progress step, so the current batch's synch object is
+                  // disposed here on this path.
+                  if (PEExecutionEnvironment.TouchExecution && hasTouchError)
+                  {
+                     synch.Dispose();
+                     break;
+                  }
                   progressCount = progressCount + nextReferenceToGet;
                   i += nextReferenceToGet;
                   // Send waits until the progress step has run on the UI thread before the next
@@ -1029,9 +1032,9 @@ namespace Dralaren.GarmeNex.MSSearchProcess
          }
          catch (Exception)
          {
-            // If the native call or the result casts fail, the error array has a single -2.
-            // Callers then index past it when there are several pairs.
-            searchError = new int[1] { -2 };
+            // If the native call or the result casts fail, every pair gets the error -2.
+            searchError = new int[source.Length * reference.Length];
+            for (int j = 0; j < searchError.Length; j++) searchError[j] = -2;
          }
       }
    }

@@ -83,7 +83,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                           MessageBoxButtons.OK,
                           MessageBoxIcon.Warning);
         }
-        else
+        else if (searchSourceGraphSpectra.Count > 0)
         {
           bRet = false;
         }
@@ -883,10 +883,11 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                     string parameterName = "Libraries";
                     object[] values = new object[] { instanceID, parameterName };
                     DataRow rowParameter = tableProcessStepParameters.Rows.Find(values);
+                    if (rowParameter == null) continue;
                     string sz = rowParameter[ProcessStepParameterIDs.Value].ToString();
 
                     DataTable chainLibraries = PESearchTransformUI.DecodeReferences(sz);
-                    this.tableLibraries.Merge(chainLibraries, false, MissingSchemaAction.Ignore); //merge without regard to any changes made to any row - thus retaining current state of things
+                    if (chainLibraries != null) this.tableLibraries.Merge(chainLibraries, false, MissingSchemaAction.Ignore); //merge without regard to any changes made to any row - thus retaining current state of things
                 }
             }
       catch (Exception)
