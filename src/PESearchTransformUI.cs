@@ -6,6 +6,7 @@ using System.Data;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Soap;
 using System.Threading;
 using System.Windows.Forms;
@@ -82,7 +83,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                           MessageBoxButtons.OK,
                           MessageBoxIcon.Warning);
         }
-        else
+        else if (searchSourceGraphSpectra.Count > 0)
         {
           bRet = false;
         }
@@ -656,12 +657,31 @@ namespace Dralaren.GarmeNex.MSSearchProcess
         sw.Flush();
         stream.Position = 0;
         SoapFormatter soapFormatter = new SoapFormatter();
+        soapFormatter.Binder = new LibrariesBinder();
         table = (DataTable)soapFormatter.Deserialize(stream);
       }
       catch (Exception)
       {
       }
       return table;
+    }
+
+    /// <summary>
+    /// Binds only the types GetChainParameters writes: the libraries table and its remoting version.
+    /// </summary>
+    private class LibrariesBinder : SerializationBinder
+    {
+      public override Type BindToType(string assemblyName, string typeName)
+      {
+        foreach (Type type in new Type[] { typeof(DataTable), typeof(Version) })
+        {
+          if (type.FullName == typeName && new AssemblyName(assemblyName).Name == type.Assembly.GetName().Name)
+          {
+            return type;
+          }
+        }
+        throw new SerializationException(typeName);
+      }
     }
     #endregion
 
@@ -863,10 +883,11 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                     string parameterName = "Libraries";
                     object[] values = new object[] { instanceID, parameterName };
                     DataRow rowParameter = tableProcessStepParameters.Rows.Find(values);
+                    if (rowParameter == null) continue;
                     string sz = rowParameter[ProcessStepParameterIDs.Value].ToString();
 
                     DataTable chainLibraries = PESearchTransformUI.DecodeReferences(sz);
-                    this.tableLibraries.Merge(chainLibraries, false, MissingSchemaAction.Ignore); //merge without regard to any changes made to any row - thus retaining current state of things
+                    if (chainLibraries != null) this.tableLibraries.Merge(chainLibraries, false, MissingSchemaAction.Ignore); //merge without regard to any changes made to any row - thus retaining current state of things
                 }
             }
       catch (Exception)
