@@ -343,6 +343,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                     string keyname = row.Cells["Name(ID)"].Value.ToString();
                     AddGraph(operand, keyname);
                     axGsgraph321.YUnits = (int)GetGraphYDisplayUnit();
+                    axGsgraph321.CurveMenuItemSelected -= new _DGsgraph32Events_CurveMenuItemSelectedEventHandler(OnCurveMenuItemSelected);
                     axGsgraph321.CurveMenuItemSelected += new _DGsgraph32Events_CurveMenuItemSelectedEventHandler(OnCurveMenuItemSelected);
 
                     int displayType = (int)row.Cells["Flags"].Value;

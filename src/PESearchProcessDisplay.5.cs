@@ -41,7 +41,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             if (parentIsSingleGraph)
             {
                 string filter = "SourceSpectrumName = '{0}'";
-                filteredErrorView.RowFilter = String.Format(filter, graphPlugin.DisplayName);
+                filteredErrorView.RowFilter = String.Format(filter, graphPlugin.DisplayName.Replace("'", "''"));
             }
             errorReport.DataView = filteredErrorView;
             errorReport.ShowDialog();
@@ -102,7 +102,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                                 // user of that table's default view, including the host display.
                                 DataView filteredErrorView = errorTable.DefaultView;
                                 string filter = "SourceSpectrumName = '{0}'";
-                                filteredErrorView.RowFilter = String.Format(filter, graphPlugin.DisplayName);
+                                filteredErrorView.RowFilter = String.Format(filter, graphPlugin.DisplayName.Replace("'", "''"));
                                 ShowErrorLinkControl(filteredErrorView.Count > 0);
                             }
                             else //no error table this graph

@@ -326,12 +326,12 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             // A results row must be selected or active before hits can be sent. The hits
             // themselves come from the details grid.
             if ((resultsGrid.Selected.Rows.Count >= 1) 
-                || (this.resultsGrid.ActiveRow.Selected))
+                || (this.resultsGrid.ActiveRow != null && this.resultsGrid.ActiveRow.Selected))
             {
                 //get list of active rows.
                 Infragistics.Win.UltraWinGrid.SelectedRowsCollection tmpSelectedRows = detailsGrid.Selected.Rows;
                 
-                if (tmpSelectedRows.Count == 0)
+                if (tmpSelectedRows.Count == 0 && detailsGrid.ActiveRow != null)
                 {
                     // With no selected hits, the active details row is added to the selection and
                     // then sent on its own.

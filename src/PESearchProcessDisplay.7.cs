@@ -283,9 +283,9 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             UltraGridRow activeRow = resultsGrid.ActiveRow;
             string operand = (string)activeRow.Cells["Operand"].Value;
             NamedIDSet2C1I sourceIDSet = default(NamedIDSet2C1I);
-            // The operand is passed as both lookup arguments. If no set is found, the list holds
-            // only the library hit.
-            if (LookupNamedIDSet2C1I(operand, operand, ref sourceIDSet))
+            // The source is looked up by its operand, then by its Name(ID). If no set is found, the
+            // list holds only the library hit.
+            if (LookupNamedIDSet2C1I(operand, activeRow.Cells["Name(ID)"].Value.ToString(), ref sourceIDSet))
             {
                 newSetList.Add(sourceIDSet);
             }
@@ -326,12 +326,10 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                     //Get the peakfind options and call SetPeakFindOptions
                     axGsgraph321.SetPeakFindOptions(double.Parse(propbag["ThresholdPercentT"].ToString()), double.Parse(propbag["ThresholdAbs"].ToString()), double.Parse(propbag["OtherUnits"].ToString()), bool.Parse(propbag["FindPeaks"].ToString()), bool.Parse(propbag["FindBases"].ToString()), bool.Parse(propbag["DisplayAbscissa"].ToString()), bool.Parse(propbag["DisplayOrdinate"].ToString()));
 
-                    // The setting may be stored as a string or as the enum. The string check runs
-                    // first, so the cast is only reached when the text is not "ALL". If the value
-                    // is then neither that enum nor a match, the cast throws and the catch below
-                    // ends the update, leaving ShowAllPeaks and the algorithm as they were.
+                    // The setting may be stored as the enum, its name or its number, so it is
+                    // compared as text with both the name and the number of ALL.
                     if (propbag["DisplayPeaks"].ToString() == PeakLabelDisplayPeaks.ALL.ToString() || 
-                        (PeakLabelDisplayPeaks)propbag["DisplayPeaks"] == PeakLabelDisplayPeaks.ALL)
+                        propbag["DisplayPeaks"].ToString() == ((int)PeakLabelDisplayPeaks.ALL).ToString())
                     {
                         axGsgraph321.ShowAllPeaks = true;
                     }
@@ -342,7 +340,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                     }
 
                     if (propbag["Algorithm"].ToString() == PeakLabelAlgorithm.WEIGHTED.ToString() ||
-                        (PeakLabelAlgorithm)propbag["Algorithm"] == PeakLabelAlgorithm.WEIGHTED)
+                        propbag["Algorithm"].ToString() == ((int)PeakLabelAlgorithm.WEIGHTED).ToString())
                     {
                         // WEIGHTED maps to algorithm 0 and every other value maps to 1.
                         axGsgraph321.PeakFindAlgorithm = 0;

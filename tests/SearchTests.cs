@@ -201,6 +201,52 @@ public class SearchTests
     }
 
     [Fact]
+    public void R3_SendToWithNoResultOrHitChosenSendsNothing()
+    {
+        using var t = Start();
+        Library(t);
+        Assert.True(Run(t));
+        Ui.Run(() =>
+        {
+            var other = new HostGraph(t.Host, Guid.NewGuid().ToString(), "Graph 2", new NamedIDSet2C1I[0]);
+            t.Host.AddGraph(other);
+            UltraGrid results = Results(t), details = Details(t);
+            Click(results, 0);
+            foreach (UltraGrid grid in new[] { details, results }) // no hit chosen, then no result either
+            {
+                grid.Selected.Rows.Clear();
+                grid.ActiveRow = null;
+                Menu(details, other.ID);
+            }
+            Assert.Empty(other.Spectra);
+        });
+    }
+
+    [Fact]
+    public void R3_MixtureSearchHandsTheSourceOfAResultWhoseFileMoved()
+    {
+        string[] files = new[] { Temp(), Temp() }.Select(d => Path.Combine(Directory.CreateDirectory(d).FullName, "Sample.txt")).ToArray();
+        File.Copy(TestHost.Data("Sample.txt"), files[0]);
+        string data;
+        using (var t = Start(files[0]))
+        {
+            Library(t);
+            Assert.True(Run(t));
+            data = t.UserData;
+        }
+        File.Move(files[0], files[1]); // its spectrum gets a new ID; the kept result has the old one
+        using var moved = new TestHost(data, files[1]);
+        Ui.Run(() => moved.Host.MainWindow.Show());
+        Assert.True(Ui.WaitFor(() => moved.Graph.ProcessTabs.Count > 0));
+        Ui.Run(() =>
+        {
+            Click(Results(moved), 0);
+            ((Button)F(Display(moved), "ultraButton2")).PerformClick();
+            Assert.Equal(new[] { "Sample", "Polyester" }, moved.Graph.StartedWithData.Single().Value.Select(s => s.DisplayName));
+        });
+    }
+
+    [Fact]
     public void R4_LayoutIsKeptPerGraphAcrossClosingTheTab()
     {
         using var t = Start();
