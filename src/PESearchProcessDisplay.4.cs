@@ -206,7 +206,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
         /// <summary>
         /// Returns true only when a new curve was added. error is set only when the reference fails
         /// to load or fails to display, so a false result with an empty error means the library was
-        /// not found, the reference was already shown, or an outer exception was swallowed.
+        /// not found or the reference was already shown.
         /// </summary>
         private bool AddLibraryGraph(string libraryID, string referenceID, string referenceName, ref string error)
         {
@@ -259,6 +259,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             }
             catch (Exception)
             {
+                error = localString.LString(ResIds.IDS_ERROR_LOAD_GRAPH_PREFIX, "Cannot load: ") + referenceName;
             }
             return bSuccess;
         }
@@ -965,6 +966,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             Point toolStripLoc = new Point(toolStripBounds.Left, toolStripBounds.Top);
             Point scrStripLoc = resultsGrid.PointToScreen(toolStripLoc);
             dialog.Location = scrStripLoc;
+            dialog.FormClosing += new FormClosingEventHandler(ResultsGridChooserFormClosing_EventHandler);
             resultsGridColumnChooserDialog = dialog;
         }
 

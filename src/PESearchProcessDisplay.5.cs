@@ -68,9 +68,8 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                         short index = axGsgraph321.get_IndexFromDispatch(ds);
                         axGsgraph321.set_CurveColors(index, color);
 
-                        // A duplicate display name throws here; the catch then stops any remaining
-                        // spectra from loading.
-                        displayedSpectra.Add(displayName, ds);
+                        // A duplicate display name keeps the last spectrum of that name.
+                        displayedSpectra[displayName] = ds;
                     }
                 }
             }

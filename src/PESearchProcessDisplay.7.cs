@@ -216,6 +216,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                                                            brush,
                                                            rectF,
                                                            sf);
+                            sf.Dispose();
                             // Returning true tells the grid this cell is fully drawn, so its own
                             // drawing is skipped. Every other path returns false and the default
                             // drawing runs.
