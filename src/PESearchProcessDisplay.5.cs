@@ -41,7 +41,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             if (parentIsSingleGraph)
             {
                 string filter = "SourceSpectrumName = '{0}'";
-                filteredErrorView.RowFilter = String.Format(filter, graphPlugin.DisplayName);
+                filteredErrorView.RowFilter = String.Format(filter, graphPlugin.DisplayName.Replace("'", "''"));
             }
             errorReport.DataView = filteredErrorView;
             errorReport.ShowDialog();
@@ -68,9 +68,8 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                         short index = axGsgraph321.get_IndexFromDispatch(ds);
                         axGsgraph321.set_CurveColors(index, color);
 
-                        // A duplicate display name throws here; the catch then stops any remaining
-                        // spectra from loading.
-                        displayedSpectra.Add(displayName, ds);
+                        // A duplicate display name keeps the last spectrum of that name.
+                        displayedSpectra[displayName] = ds;
                     }
                 }
             }
@@ -102,7 +101,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                                 // user of that table's default view, including the host display.
                                 DataView filteredErrorView = errorTable.DefaultView;
                                 string filter = "SourceSpectrumName = '{0}'";
-                                filteredErrorView.RowFilter = String.Format(filter, graphPlugin.DisplayName);
+                                filteredErrorView.RowFilter = String.Format(filter, graphPlugin.DisplayName.Replace("'", "''"));
                                 ShowErrorLinkControl(filteredErrorView.Count > 0);
                             }
                             else //no error table this graph
