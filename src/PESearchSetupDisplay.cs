@@ -1959,7 +1959,8 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                 // Switch the boolean value on press of space bar
                 if (ultraGrid1.ActiveCell.Column.Key == "ReadOnly" || ultraGrid1.ActiveCell.Column.Key == "Include") {
                     // Space toggles Include for any library, but ReadOnly only for Local libraries
-                    // outside chain setup. The new value is written to the data table directly.
+                    // outside chain setup and with the AddModifyDeleteCompounds permission. The new
+                    // value is written to the data table directly.
                     if (e.KeyChar == ' ') {
                         UltraGridCell cell = ultraGrid1.ActiveCell;
                         if (cell != null) {
@@ -1970,7 +1971,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                                 dataRow["Include"] = !((bool)dataRow["Include"]);
                             }
                             else {
-                                if ((LibraryType)row.Cells["LibraryType"].Value == LibraryType.Local && !IsChainSetup) {
+                                if ((LibraryType)row.Cells["LibraryType"].Value == LibraryType.Local && !IsChainSetup && PECommandEnabler.CanRunWithPermission(Permissions.AddModifyDeleteCompounds)) {
                                     dataRow["ReadOnly"] = !((bool)dataRow["ReadOnly"]);
                                 }
                             }
