@@ -2238,7 +2238,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             {
                 UltraGridCell cell = e.Cell;
                 DataTable table = ((DataView)ultraGrid1.DataSource).Table;
-                DataRow row = table.Rows[cell.Row.Index];
+                DataRow row = GetRowFromIndex(cell.Row.Index);
                 SynchEventArgs parameters = new SynchEventArgs();
                 parameters.Data = row;
 

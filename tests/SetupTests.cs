@@ -179,6 +179,10 @@ public class SetupTests
             Click(grid, "Name", 1);
             Press(p, "ultraButtonRemove");
             Assert.Equal(new[] { "Library 1", "Library 3" }, grid.Rows.Select(r => r.Cells["Name"].Text));
+            object renamed = null;
+            t.Host.Synchronize += (s, e) => { if (e.EventID == "ChangeLibraryName") renamed = e.Data; };
+            Edit(grid, 1, "Name", "Extra");
+            Assert.Same(file, renamed);
             Click(grid, "Icon", 1);
             Answer(p, () => Press(p, "FloatingButton"), IconFile());
             grid.ActiveCell = grid.Rows[1].Cells["Include"];
