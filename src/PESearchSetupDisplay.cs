@@ -181,6 +181,13 @@ namespace Dralaren.GarmeNex.MSSearchProcess
 				{
 					components.Dispose();
 				}
+				// Detach what Load and SetupGrid attached, so a closed display is not kept alive.
+				PECommandEnabler.PermissionsChanged -= new EventHandler(PermissionsChanged_EventHandler);
+				PECommandEnabler.EnableControlsByActionChanged -= new EventHandler(PermissionsChanged_EventHandler);
+				IMSSynch synchParent = searchProcessPlugin.HostApplication as IMSSynch;
+				if (synchParent != null)
+					synchParent.Synchronize -= new SynchDelegate(SynchEventHandler);
+				tableLibraries.RowChanged -= new DataRowChangeEventHandler(TableRowChangedEventHandler);
 			}
 			base.Dispose( disposing );
 		}

@@ -163,6 +163,14 @@ public class SetupTests
         Assert.Equal(new object[] { "Library 2", LibraryType.UserDefined, false, true }, Values(Row(t, Data), Keys));
         Assert.Equal(new object[] { "Library 3", LibraryType.Proprietary, true, true }, Values(Row(t, Extra), Keys));
         Assert.Equal(new[] { Exists, NotSupported, Exists, Exists }, Dialogs(n));
+        // A closed chain step's setup no longer answers the host: one folder dialog, the panel's.
+        var chain = new HostChainWindow(t.Host, t.Graph, Plugin(t));
+        chain.Show();
+        chain.Close();
+        int browsed = 0;
+        HostStorage.ShowDialog = d => { browsed++; ((FolderBrowserDialog)d).SelectedPath = Extra + "x"; return DialogResult.OK; };
+        try { t.Host.FireSynch(null, new SynchEventArgs("AddLibraryFolder", null)); } finally { HostStorage.ShowDialog = d => d.ShowDialog(); }
+        Assert.Equal(new object[] { 1, 5 }, new object[] { browsed, Libraries(t).Rows.Count });
     });
 
     [Fact]
