@@ -1164,14 +1164,15 @@ namespace Dralaren.GarmeNex.MSSearchProcess
 
         private void SetupBlankRegionsParameter()
         {
-            // Refills the existing BlankRegions list from the table rows in order and stores it
-            // back. If the parameter holds no list, nothing is written.
+            // Fills a new BlankRegions list from the table rows in order and stores it, so the
+            // cached copy keeps the old list for the audit. If the parameter holds no list,
+            // nothing is written.
             try
             {
                 ArrayList blankRegions = (ArrayList)transformParameters["BlankRegions"];
                 if (blankRegions != null)
                 {
-                    blankRegions.Clear();
+                    blankRegions = new ArrayList();
                     for (int i = 0; i < tbBlankRegions.Rows.Count; i++)
                     {
                         double start = (double)tbBlankRegions.Rows[i]["Start"];
