@@ -2459,8 +2459,10 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                 if (res == DialogResult.OK) 
                 {
                     defaultSearchSetupDirectory = folderPath;
+                    int count = tableLibraries.Rows.Count;
                     AddFolderLibrary(folderPath);
-                    PEAudit.AuditAddLibrary(folderPath);
+                    if (tableLibraries.Rows.Count > count)
+                        PEAudit.AuditAddLibrary(folderPath);
                 }
                 EnableButtons();
             } catch (Exception) { }
@@ -2479,14 +2481,16 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                 openFileDialog1.FileName = "";
                 openFileDialog1.Title = localString.LString(ResIds.IDS_ADD_LIBRARY_FILE_DIALOG_CAPTION);
                 openFileDialog1.Filter = localString.LString(ResIds.IDS_SETUP_OPEN_FILE_FILTER); 
-                // Each chosen file is added and audited on its own.
+                // Each chosen file is added and audited on its own; a refused file is not audited.
                 openFileDialog1.Multiselect = true;
                 DialogResult result = openFileDialog1.ShowDialog();
                 if (result == DialogResult.OK) 
                 {
                     foreach (string file in openFileDialog1.FileNames) {
+                        int count = tableLibraries.Rows.Count;
                         AddFileLibrary(file);
-                        PEAudit.AuditAddLibrary(file);
+                        if (tableLibraries.Rows.Count > count)
+                            PEAudit.AuditAddLibrary(file);
                     }
                     if (filePaths.Count > 0) {
                         defaultSearchSetupDirectory = Path.GetDirectoryName(filePaths[0]);
