@@ -1330,6 +1330,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                     Icon icon = new Icon(iconPath, 16, 16);
                     if (icon != null) {
                         image = icon.ToBitmap();
+                        icon.Dispose();
                     }
                 }
             } catch (Exception) {} // Ignore it.
