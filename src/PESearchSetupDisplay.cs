@@ -181,6 +181,13 @@ namespace Dralaren.GarmeNex.MSSearchProcess
 				{
 					components.Dispose();
 				}
+				// Detach what Load and SetupGrid attached, so a closed display is not kept alive.
+				PECommandEnabler.PermissionsChanged -= new EventHandler(PermissionsChanged_EventHandler);
+				PECommandEnabler.EnableControlsByActionChanged -= new EventHandler(PermissionsChanged_EventHandler);
+				IMSSynch synchParent = searchProcessPlugin.HostApplication as IMSSynch;
+				if (synchParent != null)
+					synchParent.Synchronize -= new SynchDelegate(SynchEventHandler);
+				tableLibraries.RowChanged -= new DataRowChangeEventHandler(TableRowChangedEventHandler);
 			}
 			base.Dispose( disposing );
 		}
@@ -1157,14 +1164,15 @@ namespace Dralaren.GarmeNex.MSSearchProcess
 
         private void SetupBlankRegionsParameter()
         {
-            // Refills the existing BlankRegions list from the table rows in order and stores it
-            // back. If the parameter holds no list, nothing is written.
+            // Fills a new BlankRegions list from the table rows in order and stores it, so the
+            // cached copy keeps the old list for the audit. If the parameter holds no list,
+            // nothing is written.
             try
             {
                 ArrayList blankRegions = (ArrayList)transformParameters["BlankRegions"];
                 if (blankRegions != null)
                 {
-                    blankRegions.Clear();
+                    blankRegions = new ArrayList();
                     for (int i = 0; i < tbBlankRegions.Rows.Count; i++)
                     {
                         double start = (double)tbBlankRegions.Rows[i]["Start"];
@@ -1322,6 +1330,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                     Icon icon = new Icon(iconPath, 16, 16);
                     if (icon != null) {
                         image = icon.ToBitmap();
+                        icon.Dispose();
                     }
                 }
             } catch (Exception) {} // Ignore it.
@@ -1959,7 +1968,8 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                 // Switch the boolean value on press of space bar
                 if (ultraGrid1.ActiveCell.Column.Key == "ReadOnly" || ultraGrid1.ActiveCell.Column.Key == "Include") {
                     // Space toggles Include for any library, but ReadOnly only for Local libraries
-                    // outside chain setup. The new value is written to the data table directly.
+                    // outside chain setup and with the AddModifyDeleteCompounds permission. The new
+                    // value is written to the data table directly.
                     if (e.KeyChar == ' ') {
                         UltraGridCell cell = ultraGrid1.ActiveCell;
                         if (cell != null) {
@@ -1970,7 +1980,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                                 dataRow["Include"] = !((bool)dataRow["Include"]);
                             }
                             else {
-                                if ((LibraryType)row.Cells["LibraryType"].Value == LibraryType.Local && !IsChainSetup) {
+                                if ((LibraryType)row.Cells["LibraryType"].Value == LibraryType.Local && !IsChainSetup && PECommandEnabler.CanRunWithPermission(Permissions.AddModifyDeleteCompounds)) {
                                     dataRow["ReadOnly"] = !((bool)dataRow["ReadOnly"]);
                                 }
                             }
@@ -2237,7 +2247,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             {
                 UltraGridCell cell = e.Cell;
                 DataTable table = ((DataView)ultraGrid1.DataSource).Table;
-                DataRow row = table.Rows[cell.Row.Index];
+                DataRow row = GetRowFromIndex(cell.Row.Index);
                 SynchEventArgs parameters = new SynchEventArgs();
                 parameters.Data = row;
 
@@ -2450,8 +2460,10 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                 if (res == DialogResult.OK) 
                 {
                     defaultSearchSetupDirectory = folderPath;
+                    int count = tableLibraries.Rows.Count;
                     AddFolderLibrary(folderPath);
-                    PEAudit.AuditAddLibrary(folderPath);
+                    if (tableLibraries.Rows.Count > count)
+                        PEAudit.AuditAddLibrary(folderPath);
                 }
                 EnableButtons();
             } catch (Exception) { }
@@ -2470,14 +2482,16 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                 openFileDialog1.FileName = "";
                 openFileDialog1.Title = localString.LString(ResIds.IDS_ADD_LIBRARY_FILE_DIALOG_CAPTION);
                 openFileDialog1.Filter = localString.LString(ResIds.IDS_SETUP_OPEN_FILE_FILTER); 
-                // Each chosen file is added and audited on its own.
+                // Each chosen file is added and audited on its own; a refused file is not audited.
                 openFileDialog1.Multiselect = true;
                 DialogResult result = openFileDialog1.ShowDialog();
                 if (result == DialogResult.OK) 
                 {
                     foreach (string file in openFileDialog1.FileNames) {
+                        int count = tableLibraries.Rows.Count;
                         AddFileLibrary(file);
-                        PEAudit.AuditAddLibrary(file);
+                        if (tableLibraries.Rows.Count > count)
+                            PEAudit.AuditAddLibrary(file);
                     }
                     if (filePaths.Count > 0) {
                         defaultSearchSetupDirectory = Path.GetDirectoryName(filePaths[0]);

@@ -163,6 +163,14 @@ public class SetupTests
         Assert.Equal(new object[] { "Library 2", LibraryType.UserDefined, false, true }, Values(Row(t, Data), Keys));
         Assert.Equal(new object[] { "Library 3", LibraryType.Proprietary, true, true }, Values(Row(t, Extra), Keys));
         Assert.Equal(new[] { Exists, NotSupported, Exists, Exists }, Dialogs(n));
+        // A closed chain step's setup no longer answers the host: one folder dialog, the panel's.
+        var chain = new HostChainWindow(t.Host, t.Graph, Plugin(t));
+        chain.Show();
+        chain.Close();
+        int browsed = 0;
+        HostStorage.ShowDialog = d => { browsed++; ((FolderBrowserDialog)d).SelectedPath = Extra + "x"; return DialogResult.OK; };
+        try { t.Host.FireSynch(null, new SynchEventArgs("AddLibraryFolder", null)); } finally { HostStorage.ShowDialog = d => d.ShowDialog(); }
+        Assert.Equal(new object[] { 1, 5 }, new object[] { browsed, Libraries(t).Rows.Count });
     });
 
     [Fact]
@@ -179,6 +187,10 @@ public class SetupTests
             Click(grid, "Name", 1);
             Press(p, "ultraButtonRemove");
             Assert.Equal(new[] { "Library 1", "Library 3" }, grid.Rows.Select(r => r.Cells["Name"].Text));
+            object renamed = null;
+            t.Host.Synchronize += (s, e) => { if (e.EventID == "ChangeLibraryName") renamed = e.Data; };
+            Edit(grid, 1, "Name", "Extra");
+            Assert.Same(file, renamed);
             Click(grid, "Icon", 1);
             Answer(p, () => Press(p, "FloatingButton"), IconFile());
             grid.ActiveCell = grid.Rows[1].Cells["Include"];
