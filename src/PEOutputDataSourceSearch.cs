@@ -152,7 +152,8 @@ namespace Dralaren.GarmeNex.MSSearchProcess {
               int postfix = chainTableRowCount - rowAfterDisplayedStepCount1 - 1;
               searchResults.ExtendedProperties.Add(TableExtendedProperties.ColumnPostfix, postfix);
               // In touch execution, a row with no hit spectrum but with an error text keeps
-              // SearchError and loses the hit columns. Any other row drops SearchError instead.
+              // SearchError and takes the hit columns out of the table, once. Without such a row
+              // SearchError is dropped once the last row is checked.
               if (PEExecutionEnvironment.TouchExecution) {
                 // Keep only SearchError if there is no successful search result, otherwise remove it
                 if (searchResults.Columns.Contains(SearchBestHitIDs.SearchError)) {
@@ -164,8 +165,9 @@ namespace Dralaren.GarmeNex.MSSearchProcess {
                       searchResults.Columns.Remove("LibraryName");
                       searchResults.Columns.Remove("LibraryDescription");
                       searchResults.Columns.Remove("HitCorrelation");
+                      break;
                     }
-                    else
+                    else if (rowIndex == searchResults.Rows.Count - 1)
                       searchResults.Columns.Remove(SearchBestHitIDs.SearchError);
                   }
                 }
@@ -200,7 +202,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess {
                 // The looked-up value only decides whether this spectrum is processed. The filter
                 // is then rebuilt below from the run, the step and the spectrum (its Operand).
                 spectrumRunIDs.TryGetValue(spectra[sampleIndex].dataSetId, out filter);
-                if (filter != string.Empty) {
+                if (!string.IsNullOrEmpty(filter)) {
                   DataTable searchBestHitsTable = processResult.Result.Tables["SearchBestHits"];
                   filter = string.Format("{0} = '{1}' AND {2} = {3} AND {4} = '{5}'",
                     SearchBestHitIDs.ProcessChainRunID, RunID, SearchBestHitIDs.ExecutionOrder, StepIndex, "Operand", spectra[sampleIndex].dataSetId);

@@ -986,9 +986,9 @@ namespace Dralaren.GarmeNex.MSSearchProcess
 
         static internal Boolean ExistsInTable(DataTable table, LibraryType libraryType, String keyName, String value)
         {
-            // The library type goes in unquoted through its ToString, which yields the enum member
-            // name.
-            string selectFilter = String.Format("{0}='{1}' AND {2}={3}", keyName, value.Replace("'", "''"), "LibraryType", libraryType);
+            // The library type goes in as its number, as the enum-typed column holds it; its member
+            // name would be read as a column name.
+            string selectFilter = String.Format("{0}='{1}' AND {2}={3}", keyName, value.Replace("'", "''"), "LibraryType", (int)libraryType);
             DataRow[] results = table.Select(selectFilter);
 
             return 0 < results.Length;
@@ -1289,10 +1289,9 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                     String newGroup = "Results";
                     System.Drawing.Image[] images = Support.Load.ImagesFromIconFile(searchIconName);
 
-                    // Comparing lastGroup with itself always gives 0, so the separator flag passed
-                    // here is always false.
+                    // A separator goes before the popup when the items before it are of another group.
                     HostApplication.AddPopupMenuItem(parentMenu, "SearchPopup",
-                                                     toolsMenu, (0 != String.Compare(lastGroup, lastGroup, true)) && (lastGroup != ""),
+                                                     toolsMenu, (0 != String.Compare(lastGroup, newGroup, true)) && (lastGroup != ""),
                                                      Shortcut.None, images[0], images[1]);
                     lastGroup = newGroup;
                 }

@@ -233,6 +233,8 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             }
             catch (Exception)
             {
+                // The caller learns that this graph's results were not saved, or only in part.
+                throw;
             }
         }
 
@@ -968,7 +970,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                 // get the search flags
                 flags = (SearchFlags)bestHitTab.Rows[i][PEProcessSearchResultDataNames.Flags];
 
-                if (flags == SearchFlags.NORMAL)
+                if (flags != SearchFlags.FOM)
                 {
                     // column names include component boundary rows and operand rows
                     MakeColumns(summaryTab, normalSearchCount, flags);
@@ -991,7 +993,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             for (int i = 0; i < operandCount; i++)
             {
                 DataRow searchRow = bestHitTab.Rows[i];
-                PopulateRow(searchRow, (SearchFlags)searchRow[PEProcessSearchResultDataNames.Flags] == SearchFlags.NORMAL ? normalSearchCount++ : fomSearchCount++, dstrow);
+                PopulateRow(searchRow, (SearchFlags)searchRow[PEProcessSearchResultDataNames.Flags] != SearchFlags.FOM ? normalSearchCount++ : fomSearchCount++, dstrow);
             }
             summaryTab.Rows.Add(dstrow);
             return summaryTab;
@@ -1027,7 +1029,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                 // get the search flags
                 flags = (SearchFlags)operandSearchRows[i][PEProcessSearchResultDataNames.Flags];
 
-                if (flags == SearchFlags.NORMAL)
+                if (flags != SearchFlags.FOM)
                 {
                     // column names include component boundary rows and operand rows
                     MakeColumns(summaryTab, normalSearchCount, flags);
@@ -1054,7 +1056,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                 for (int i = 0; i < operandCount; i++)
                 {
                     DataRow searchRow = operandSearchRows[i];
-                    PopulateRow(searchRow, (SearchFlags)searchRow[PEProcessSearchResultDataNames.Flags] == SearchFlags.NORMAL ? normalSearchCount++ : fomSearchCount++, dstrow);
+                    PopulateRow(searchRow, (SearchFlags)searchRow[PEProcessSearchResultDataNames.Flags] != SearchFlags.FOM ? normalSearchCount++ : fomSearchCount++, dstrow);
                 }
                 summaryTab.Rows.Add(dstrow);
             }
@@ -1393,9 +1395,9 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                         operandRows[j][SearchBestHitIDs.ExecutionOrder].ToString() ==
                         operandRowsInChain[i][SearchBestHitIDs.ExecutionOrder].ToString())
                     {
-                        // Always NORMAL, so chain summary columns never carry the Components
-                        // Search suffix, whatever the row's flags.
-                        this.MakeColumns(tempResult, j, SearchFlags.NORMAL);
+                        // The row's own flags, as PopulateRow reads them, so an FOM row's columns
+                        // carry the Components Search suffix.
+                        this.MakeColumns(tempResult, j, (SearchFlags)operandRows[j][PEProcessSearchResultDataNames.Flags]);
                         index = j;
                     }
                 }

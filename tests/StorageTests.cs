@@ -7,6 +7,7 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using Dralaren.GarmeNex.MSInterfaces;
 using Dralaren.GarmeNex.MSSearchProcess;
+using Dralaren.GarmeNex.Support;
 using HostStandIn;
 using Infragistics.Win.UltraWinGrid;
 using Xunit;
@@ -142,7 +143,11 @@ namespace Tests
                         Assert.Contains("Name(ID): Name", text);
                         Assert.Contains("Variable names: Best Hit Correlation", text);
                     }
+                    // A search over the set range gets columns of its own beside the overlap search.
+                    Plugin(t).CentralTransformParameters["UseOverlap"] = new Parameter("UseOverlap", false);
                 });
+                var result = Search(t, t.Graph, 4);
+                Ui.Run(() => Assert.Equal(new[] { "Overlap", "4000 - 1000" }, new[] { "Range", "Range_1" }.Select(c => result.SummaryResult.Rows[0][c].ToString())));
             }, "Sample.txt", "Component.txt");
         }
 
@@ -228,6 +233,19 @@ namespace Tests
                     Assert.Equal(new[] { "Component", "Overlap", "Acetone", "1800 - 1000", "Polyester" }, columns.Select(c => summary.Rows[0][c].ToString()));
                 });
             }, "Sample.txt", "Component.txt");
+        }
+
+        [Fact]
+        public void LibraryExistenceCheckComparesTheType()
+        {
+            using (var t = new TestHost())
+                Ui.Run(() =>
+                {
+                    DataTable libraries = t.Host.Storage.GetDataTable("Libraries");
+                    string path = (string)libraries.Rows[0]["Path"];
+                    Assert.True(PESearchProcessPlugin.ExistsInTable(libraries, (LibraryType)libraries.Rows[0]["LibraryType"], "Path", path));
+                    Assert.False(PESearchProcessPlugin.ExistsInTable(libraries, LibraryType.LibraryGC, "Path", path));
+                });
         }
 
         [Fact]
