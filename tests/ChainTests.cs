@@ -235,14 +235,7 @@ namespace Tests
                     Assert.Equal(second.ProcessChainRunID, summary.Rows.Cast<DataRow>().Single()["ProcessChainRunID_1"]);
                     Assert.Equal(0, result.ChainSummaryResult("shown run").Columns.Count);
                     // A step run on the graph's search regions is a components search, named so in the summary.
-                    var regions = new DataTable();
-                    regions.Columns.Add("Start", typeof(double));
-                    regions.Columns.Add("End", typeof(double));
-                    regions.Columns.Add("Include", typeof(bool));
-                    regions.Rows.Add(1800.0, 1000.0, true);
-                    var parameters = new RegionSearchParameters();
-                    parameters.Initialize(regions);
-                    t.Graph.Tag = parameters;
+                    t.SearchRegions(1800, 1000);
                     IMSTransformUI third = w.Run();
                     summary = result.ChainSummaryResult(third.ProcessChainRunID);
                     Assert.Equal("Polyester", summary.Rows.Cast<DataRow>().Single()["Best Hit_2 (Components Search)"]);

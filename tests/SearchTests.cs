@@ -62,15 +62,8 @@ public class SearchTests
     });
 
     // Search regions 3100-2800 and 1850-1600 on the graph, as the component panel sets them.
-    static void Regions(TestHost t)
-    {
-        var table = new DataTable();
-        foreach (var c in new[] { "Start", "End", "Include" }) table.Columns.Add(c, c == "Include" ? typeof(bool) : typeof(double));
-        table.Rows.Add(3100.0, 2800.0, true); table.Rows.Add(1850.0, 1600.0, true);
-        var regions = new RegionSearchParameters();
-        regions.Initialize(table);
-        Ui.Run(() => t.Graph.Tag = regions);
-    }
+    static void Regions(TestHost t) =>
+        Ui.Run(() => t.SearchRegions(3100, 2800, 1850, 1600));
 
     // A spectrum file in dir on the sample's x (shifted), y = f(x, sample's y).
     static void Write(string dir, string file, string name, Func<double, double, double> f, double shift = 0)

@@ -208,17 +208,7 @@ namespace Tests
             {
                 Search(t, t.Graph, 2);
                 // A region search of both spectra, as the component panel starts it.
-                Ui.Run(() =>
-                {
-                    var regions = new DataTable();
-                    regions.Columns.Add("Start", typeof(double));
-                    regions.Columns.Add("End", typeof(double));
-                    regions.Columns.Add("Include", typeof(bool));
-                    regions.Rows.Add(1800.0, 1000.0, true);
-                    var parameters = new RegionSearchParameters();
-                    parameters.Initialize(regions);
-                    t.Graph.Tag = parameters;
-                });
+                Ui.Run(() => t.SearchRegions(1800, 1000));
                 var result = Search(t, t.Graph, 4);
                 string[] columns = { "Name", "Range", "Best Hit", "Range (Components Search)", "Best Hit (Components Search)" };
                 Ui.Run(() =>

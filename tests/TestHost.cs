@@ -35,6 +35,17 @@ namespace Tests
 
         public HostGraph Graph { get { return Host.Graphs[0]; } }
 
+        /// <summary>Included search regions (start, end pairs) on the graph, as the component panel sets them; on the UI thread.</summary>
+        public void SearchRegions(params double[] startEnd)
+        {
+            var table = new System.Data.DataTable();
+            foreach (var c in new[] { "Start", "End", "Include" }) table.Columns.Add(c, c == "Include" ? typeof(bool) : typeof(double));
+            for (int i = 0; i < startEnd.Length; i += 2) table.Rows.Add(startEnd[i], startEnd[i + 1], true);
+            var regions = new Dralaren.GarmeNex.MSSearchProcess.RegionSearchParameters();
+            regions.Initialize(table);
+            Graph.Tag = regions;
+        }
+
         public void Exit()
         {
             if (exited) return;
