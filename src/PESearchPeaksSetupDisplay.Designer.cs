@@ -56,23 +56,23 @@ namespace Dralaren.GarmeNex.MSSearchProcess
       this.panel1 = new System.Windows.Forms.Panel();
       this.tableLayoutPanel2 = new System.Windows.Forms.TableLayoutPanel();
       this.panel3 = new System.Windows.Forms.Panel();
-      this.ultraButton2 = new Infragistics.Win.Misc.UltraButton();
-      this.ultraButton1 = new Infragistics.Win.Misc.UltraButton();
+      this.cancelButton = new Infragistics.Win.Misc.UltraButton();
+      this.searchButton = new Infragistics.Win.Misc.UltraButton();
       this.ultraGroupBox1 = new Infragistics.Win.Misc.UltraGroupBox();
       this.tableLayoutPanel3 = new System.Windows.Forms.TableLayoutPanel();
       this.panel2 = new System.Windows.Forms.Panel();
       this.ultraGrid1 = new Infragistics.Win.UltraWinGrid.UltraGrid();
       this.panel5 = new System.Windows.Forms.Panel();
-      this.ultraButton7 = new Infragistics.Win.Misc.UltraButton();
-      this.ultraButton3 = new Infragistics.Win.Misc.UltraButton();
-      this.ultraButton4 = new Infragistics.Win.Misc.UltraButton();
+      this.unmatchedRegionsButton = new Infragistics.Win.Misc.UltraButton();
+      this.addRegionButton = new Infragistics.Win.Misc.UltraButton();
+      this.removeRegionButton = new Infragistics.Win.Misc.UltraButton();
       this.ultraGroupBox2 = new Infragistics.Win.Misc.UltraGroupBox();
       this.tableLayoutPanel4 = new System.Windows.Forms.TableLayoutPanel();
       this.panel4 = new System.Windows.Forms.Panel();
       this.ultraGrid2 = new Infragistics.Win.UltraWinGrid.UltraGrid();
       this.panel6 = new System.Windows.Forms.Panel();
-      this.ultraButton6 = new Infragistics.Win.Misc.UltraButton();
-      this.ultraButton5 = new Infragistics.Win.Misc.UltraButton();
+      this.removeComponentButton = new Infragistics.Win.Misc.UltraButton();
+      this.addComponentButton = new Infragistics.Win.Misc.UltraButton();
       this._panel1_Toolbars_Dock_Area_Left = new Infragistics.Win.UltraWinToolbars.UltraToolbarsDockArea();
       this.ultraToolbarsManager1 = new Infragistics.Win.UltraWinToolbars.UltraToolbarsManager(this.components);
       this._panel1_Toolbars_Dock_Area_Right = new Infragistics.Win.UltraWinToolbars.UltraToolbarsDockArea();
@@ -196,8 +196,8 @@ namespace Dralaren.GarmeNex.MSSearchProcess
       // 
       // panel3
       // 
-      this.panel3.Controls.Add(this.ultraButton2);
-      this.panel3.Controls.Add(this.ultraButton1);
+      this.panel3.Controls.Add(this.cancelButton);
+      this.panel3.Controls.Add(this.searchButton);
       this.panel3.Cursor = System.Windows.Forms.Cursors.Default;
       this.panel3.Dock = System.Windows.Forms.DockStyle.Fill;
       this.panel3.Location = new System.Drawing.Point(707, 3);
@@ -205,25 +205,25 @@ namespace Dralaren.GarmeNex.MSSearchProcess
       this.panel3.Size = new System.Drawing.Size(96, 188);
       this.panel3.TabIndex = 1;
       // 
-      // ultraButton2
+      // cancelButton
       // 
-      this.ultraButton2.Cursor = System.Windows.Forms.Cursors.Default;
-      this.ultraButton2.Location = new System.Drawing.Point(3, 67);
-      this.ultraButton2.Name = "ultraButton2";
-      this.ultraButton2.Size = new System.Drawing.Size(92, 23);
-      this.ultraButton2.TabIndex = 1;
-      this.ultraButton2.Text = "Cancel";
-      this.ultraButton2.Click += new System.EventHandler(this.ultraButton2_Click);
+      this.cancelButton.Cursor = System.Windows.Forms.Cursors.Default;
+      this.cancelButton.Location = new System.Drawing.Point(3, 67);
+      this.cancelButton.Name = "cancelButton";
+      this.cancelButton.Size = new System.Drawing.Size(92, 23);
+      this.cancelButton.TabIndex = 1;
+      this.cancelButton.Text = "Cancel";
+      this.cancelButton.Click += new System.EventHandler(this.cancelButton_Click);
       // 
-      // ultraButton1
+      // searchButton
       // 
-      this.ultraButton1.Cursor = System.Windows.Forms.Cursors.Default;
-      this.ultraButton1.Location = new System.Drawing.Point(4, 16);
-      this.ultraButton1.Name = "ultraButton1";
-      this.ultraButton1.Size = new System.Drawing.Size(92, 40);
-      this.ultraButton1.TabIndex = 0;
-      this.ultraButton1.Text = "Search Regions";
-      this.ultraButton1.Click += new System.EventHandler(this.ultraButton1_Click);
+      this.searchButton.Cursor = System.Windows.Forms.Cursors.Default;
+      this.searchButton.Location = new System.Drawing.Point(4, 16);
+      this.searchButton.Name = "searchButton";
+      this.searchButton.Size = new System.Drawing.Size(92, 40);
+      this.searchButton.TabIndex = 0;
+      this.searchButton.Text = "Search Regions";
+      this.searchButton.Click += new System.EventHandler(this.searchButton_Click);
       // 
       // ultraGroupBox1
       // 
@@ -342,43 +342,43 @@ namespace Dralaren.GarmeNex.MSSearchProcess
       // 
       // panel5
       // 
-      this.panel5.Controls.Add(this.ultraButton7);
-      this.panel5.Controls.Add(this.ultraButton3);
-      this.panel5.Controls.Add(this.ultraButton4);
+      this.panel5.Controls.Add(this.unmatchedRegionsButton);
+      this.panel5.Controls.Add(this.addRegionButton);
+      this.panel5.Controls.Add(this.removeRegionButton);
       this.panel5.Dock = System.Windows.Forms.DockStyle.Fill;
       this.panel5.Location = new System.Drawing.Point(255, 3);
       this.panel5.Name = "panel5";
       this.panel5.Size = new System.Drawing.Size(82, 163);
       this.panel5.TabIndex = 3;
       // 
-      // ultraButton7
+      // unmatchedRegionsButton
       // 
-      this.ultraButton7.Location = new System.Drawing.Point(3, 61);
-      this.ultraButton7.Name = "ultraButton7";
-      this.ultraButton7.Size = new System.Drawing.Size(75, 53);
-      this.ultraButton7.TabIndex = 2;
-      this.ultraButton7.Text = "Unmatched Peak Regions";
-      this.ultraButton7.Click += new System.EventHandler(this.ultraButton7_Click);
+      this.unmatchedRegionsButton.Location = new System.Drawing.Point(3, 61);
+      this.unmatchedRegionsButton.Name = "unmatchedRegionsButton";
+      this.unmatchedRegionsButton.Size = new System.Drawing.Size(75, 53);
+      this.unmatchedRegionsButton.TabIndex = 2;
+      this.unmatchedRegionsButton.Text = "Unmatched Peak Regions";
+      this.unmatchedRegionsButton.Click += new System.EventHandler(this.unmatchedRegionsButton_Click);
       // 
-      // ultraButton3
+      // addRegionButton
       // 
-      this.ultraButton3.Cursor = System.Windows.Forms.Cursors.Default;
-      this.ultraButton3.Location = new System.Drawing.Point(4, 32);
-      this.ultraButton3.Name = "ultraButton3";
-      this.ultraButton3.Size = new System.Drawing.Size(75, 23);
-      this.ultraButton3.TabIndex = 0;
-      this.ultraButton3.Text = "Add Region";
-      this.ultraButton3.Click += new System.EventHandler(this.ultraButton3_Click);
+      this.addRegionButton.Cursor = System.Windows.Forms.Cursors.Default;
+      this.addRegionButton.Location = new System.Drawing.Point(4, 32);
+      this.addRegionButton.Name = "addRegionButton";
+      this.addRegionButton.Size = new System.Drawing.Size(75, 23);
+      this.addRegionButton.TabIndex = 0;
+      this.addRegionButton.Text = "Add Region";
+      this.addRegionButton.Click += new System.EventHandler(this.addRegionButton_Click);
       // 
-      // ultraButton4
+      // removeRegionButton
       // 
-      this.ultraButton4.Cursor = System.Windows.Forms.Cursors.Default;
-      this.ultraButton4.Location = new System.Drawing.Point(3, 3);
-      this.ultraButton4.Name = "ultraButton4";
-      this.ultraButton4.Size = new System.Drawing.Size(75, 23);
-      this.ultraButton4.TabIndex = 1;
-      this.ultraButton4.Text = "Remove";
-      this.ultraButton4.Click += new System.EventHandler(this.ultraButton4_Click);
+      this.removeRegionButton.Cursor = System.Windows.Forms.Cursors.Default;
+      this.removeRegionButton.Location = new System.Drawing.Point(3, 3);
+      this.removeRegionButton.Name = "removeRegionButton";
+      this.removeRegionButton.Size = new System.Drawing.Size(75, 23);
+      this.removeRegionButton.TabIndex = 1;
+      this.removeRegionButton.Text = "Remove";
+      this.removeRegionButton.Click += new System.EventHandler(this.removeRegionButton_Click);
       // 
       // ultraGroupBox2
       // 
@@ -489,32 +489,32 @@ namespace Dralaren.GarmeNex.MSSearchProcess
       // 
       // panel6
       // 
-      this.panel6.Controls.Add(this.ultraButton6);
-      this.panel6.Controls.Add(this.ultraButton5);
+      this.panel6.Controls.Add(this.removeComponentButton);
+      this.panel6.Controls.Add(this.addComponentButton);
       this.panel6.Dock = System.Windows.Forms.DockStyle.Fill;
       this.panel6.Location = new System.Drawing.Point(243, 3);
       this.panel6.Name = "panel6";
       this.panel6.Size = new System.Drawing.Size(94, 163);
       this.panel6.TabIndex = 4;
       // 
-      // ultraButton6
+      // removeComponentButton
       // 
-      this.ultraButton6.Location = new System.Drawing.Point(0, 48);
-      this.ultraButton6.Name = "ultraButton6";
-      this.ultraButton6.Size = new System.Drawing.Size(90, 40);
-      this.ultraButton6.TabIndex = 1;
-      this.ultraButton6.Text = "Remove Component";
-      this.ultraButton6.Click += new System.EventHandler(this.ultraButton6_Click);
+      this.removeComponentButton.Location = new System.Drawing.Point(0, 48);
+      this.removeComponentButton.Name = "removeComponentButton";
+      this.removeComponentButton.Size = new System.Drawing.Size(90, 40);
+      this.removeComponentButton.TabIndex = 1;
+      this.removeComponentButton.Text = "Remove Component";
+      this.removeComponentButton.Click += new System.EventHandler(this.removeComponentButton_Click);
       // 
-      // ultraButton5
+      // addComponentButton
       // 
-      this.ultraButton5.Cursor = System.Windows.Forms.Cursors.Default;
-      this.ultraButton5.Location = new System.Drawing.Point(0, 2);
-      this.ultraButton5.Name = "ultraButton5";
-      this.ultraButton5.Size = new System.Drawing.Size(90, 40);
-      this.ultraButton5.TabIndex = 0;
-      this.ultraButton5.Text = "Add Component";
-      this.ultraButton5.Click += new System.EventHandler(this.ultraButton5_Click);
+      this.addComponentButton.Cursor = System.Windows.Forms.Cursors.Default;
+      this.addComponentButton.Location = new System.Drawing.Point(0, 2);
+      this.addComponentButton.Name = "addComponentButton";
+      this.addComponentButton.Size = new System.Drawing.Size(90, 40);
+      this.addComponentButton.TabIndex = 0;
+      this.addComponentButton.Text = "Add Component";
+      this.addComponentButton.Click += new System.EventHandler(this.addComponentButton_Click);
       // 
       // _panel1_Toolbars_Dock_Area_Left
       // 
@@ -679,17 +679,17 @@ namespace Dralaren.GarmeNex.MSSearchProcess
     private Infragistics.Win.UltraWinToolbars.UltraToolbarsDockArea _panel1_Toolbars_Dock_Area_Bottom;
     private System.Windows.Forms.TableLayoutPanel tableLayoutPanel2;
     private System.Windows.Forms.Panel panel3;
-    private Infragistics.Win.Misc.UltraButton ultraButton1;
+    private Infragistics.Win.Misc.UltraButton searchButton;
     private System.Windows.Forms.Panel panel2;
     private System.Windows.Forms.Panel panel4;
     private Infragistics.Win.UltraWinGrid.UltraGrid ultraGrid2;
-    private Infragistics.Win.Misc.UltraButton ultraButton3;
-    private Infragistics.Win.Misc.UltraButton ultraButton4;
-    private Infragistics.Win.Misc.UltraButton ultraButton5;
+    private Infragistics.Win.Misc.UltraButton addRegionButton;
+    private Infragistics.Win.Misc.UltraButton removeRegionButton;
+    private Infragistics.Win.Misc.UltraButton addComponentButton;
     public System.Windows.Forms.TableLayoutPanel tableLayoutPanel1;
-    private Infragistics.Win.Misc.UltraButton ultraButton2;
+    private Infragistics.Win.Misc.UltraButton cancelButton;
     private Infragistics.Win.UltraWinToolTip.UltraToolTipManager ultraToolTipManager1;
-    private Infragistics.Win.Misc.UltraButton ultraButton6;
+    private Infragistics.Win.Misc.UltraButton removeComponentButton;
     private AxGSGRAPH32Lib.AxGsgraph32 axGsgraph321;
     private AxGSGRAPH32Lib.AxGsgraph32 axGsgraph322;
     private Infragistics.Win.Misc.UltraExpandableGroupBox ultraExpandableGroupBox1;
@@ -701,6 +701,6 @@ namespace Dralaren.GarmeNex.MSSearchProcess
     private Infragistics.Win.Misc.UltraGroupBox ultraGroupBox2;
     private System.Windows.Forms.TableLayoutPanel tableLayoutPanel4;
     private System.Windows.Forms.Panel panel6;
-    private Infragistics.Win.Misc.UltraButton ultraButton7;
+    private Infragistics.Win.Misc.UltraButton unmatchedRegionsButton;
   }
 }

@@ -237,7 +237,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
     /// search tool click is then raised through the host, and only when the search process reports
     /// it can run.
     /// </summary>
-    private void ultraButton1_Click(object sender, EventArgs e)
+    private void searchButton_Click(object sender, EventArgs e)
     {
       try
       {
@@ -268,7 +268,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
       {}
     }
 
-    private void ultraButton2_Click(object sender, EventArgs e)
+    private void cancelButton_Click(object sender, EventArgs e)
     {
       if (transformUI != null)
         transformUI.CloseTransformUI(DisplayButton.dbCancel, false);
@@ -300,26 +300,26 @@ namespace Dralaren.GarmeNex.MSSearchProcess
       InitializeStateButton("Split", ResIds.IDS_SPLIT_BUTTON, ResIds.IDS_SPLIT_BUTTON_TOOLTIP, @"overlay_split.ico");
       InitializeStateButton("Overlaid", ResIds.IDS_OVERLAID_BUTTON, ResIds.IDS_OVERLAID_BUTTON_TOOLTIP, @"overlay.ico");
 
-      ultraButton1.Text = LString(ResIds.IDS_SEARCH_BUTTON);
+      searchButton.Text = LString(ResIds.IDS_SEARCH_BUTTON);
       string tooltip = LString(ResIds.IDS_SEARCH_BUTTON_TOOLTIP);
       if (tooltip != string.Empty)
-        ultraToolTipManager1.GetUltraToolTip(ultraButton1).ToolTipText = tooltip;
-      ultraButton2.Text = LString(ResIds.IDS_CANCEL_BUTTON);
+        ultraToolTipManager1.GetUltraToolTip(searchButton).ToolTipText = tooltip;
+      cancelButton.Text = LString(ResIds.IDS_CANCEL_BUTTON);
       tooltip = LString(ResIds.IDS_CANCEL_BUTTON_TOOLTIP);
       if (tooltip != string.Empty)
-        ultraToolTipManager1.GetUltraToolTip(ultraButton2).ToolTipText = tooltip;
-      ultraButton3.Text = LString(ResIds.IDS_ADD_REGION_BUTTON);
+        ultraToolTipManager1.GetUltraToolTip(cancelButton).ToolTipText = tooltip;
+      addRegionButton.Text = LString(ResIds.IDS_ADD_REGION_BUTTON);
       tooltip = LString(ResIds.IDS_ADD_REGION_BUTTON_TOOLTIP);
       if (tooltip != string.Empty)
-        ultraToolTipManager1.GetUltraToolTip(ultraButton3).ToolTipText = tooltip;
-      ultraButton4.Text = LString(ResIds.IDS_REMOVE_REGION_BUTTON);
+        ultraToolTipManager1.GetUltraToolTip(addRegionButton).ToolTipText = tooltip;
+      removeRegionButton.Text = LString(ResIds.IDS_REMOVE_REGION_BUTTON);
       tooltip = LString(ResIds.IDS_REMOVE_BUTTON_TOOLTIP);
       if (tooltip != string.Empty)
-        ultraToolTipManager1.GetUltraToolTip(ultraButton4).ToolTipText = tooltip;
-      ultraButton5.Text = LString(ResIds.IDS_ADD_COMPONENT_BUTTON);
+        ultraToolTipManager1.GetUltraToolTip(removeRegionButton).ToolTipText = tooltip;
+      addComponentButton.Text = LString(ResIds.IDS_ADD_COMPONENT_BUTTON);
       tooltip = LString(ResIds.IDS_ADD_COMPONENT_BUTTON_TOOLTIP);
       if (tooltip != string.Empty)
-        ultraToolTipManager1.GetUltraToolTip(ultraButton5).ToolTipText = tooltip;
+        ultraToolTipManager1.GetUltraToolTip(addComponentButton).ToolTipText = tooltip;
       ultraGroupBox1.Text = LString(ResIds.IDS_SEARCH_REGIONS_GROUP);
       ultraGroupBox2.Text = LString(ResIds.IDS_SEARCH_COMPONENTS_GROUP);
 
@@ -350,7 +350,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
       EnableSearchButton();
     }
 
-    private void ultraButton5_Click(object sender, EventArgs e)
+    private void addComponentButton_Click(object sender, EventArgs e)
     {
       try
       {
@@ -411,7 +411,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
     /// <summary>
     /// Selected components are matched to componentGraphSpectra by display name.
     /// </summary>
-    private void ultraButton6_Click(object sender, EventArgs e)
+    private void removeComponentButton_Click(object sender, EventArgs e)
     {
       try
       {
@@ -498,7 +498,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
       EnableComponentsButtons();
     }
 
-    private void ultraButton3_Click(object sender, EventArgs e)
+    private void addRegionButton_Click(object sender, EventArgs e)
     {
       try
       {
@@ -508,7 +508,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
       {}
     }
 
-    private void ultraButton4_Click(object sender, EventArgs e)
+    private void removeRegionButton_Click(object sender, EventArgs e)
     {
       try
       {
@@ -1180,7 +1180,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
         int nCells = ultraGrid1.Selected.Cells.Count;
         int nCols = ultraGrid1.Selected.Columns.Count;
 
-        ultraButton4.Enabled = (nRows > 0);
+        removeRegionButton.Enabled = (nRows > 0);
       }
       catch (System.Exception)
       { }
@@ -1191,7 +1191,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
       try
       {
         int nRows = ultraGrid2.Selected.Rows.Count;
-        ultraButton6.Enabled = (nRows > 0);
+        removeComponentButton.Enabled = (nRows > 0);
       }
       catch (System.Exception)
       { }
@@ -1211,7 +1211,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
           // first true value.
           for (int i = 0; i < regionsTable.Rows.Count && !bInclude; bInclude = (Boolean)(regionsTable.Rows[i]["Include"]), i++);
         }
-        ultraButton1.Enabled = bEnable ? bInclude : false;
+        searchButton.Enabled = bEnable ? bInclude : false;
       }
       catch (System.Exception)
       { }
@@ -2181,7 +2181,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
       { }
     }
 
-    private void ultraButton7_Click(object sender, EventArgs e)
+    private void unmatchedRegionsButton_Click(object sender, EventArgs e)
     {
       try
       {

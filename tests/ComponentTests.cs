@@ -46,7 +46,7 @@ namespace Tests
         static void AddComponent(PESearchPeaksSetupDisplay p, string file)
         {
             HostStorage.ShowDialog = d => { ((OpenFileDialog)d).FileName = file; return DialogResult.OK; };
-            try { Ui.Run(() => Press(p, "ultraButton5")); }
+            try { Ui.Run(() => Press(p, "addComponentButton")); }
             finally { HostStorage.ShowDialog = d => d.ShowDialog(); }
         }
 
@@ -89,7 +89,7 @@ namespace Tests
         public void C1_PanelOpensForTheSelectedSpectrumAndFindsItsPeaks() => With(t =>
         {
             // the search takes one spectrum
-            Assert.False(F<Button>(Open(t), "ultraButton1").Enabled);
+            Assert.False(F<Button>(Open(t), "searchButton").Enabled);
             t.Graph.CloseTab(ComponentID(t));
             t.Graph.Spectra[1].Selected = CurveSelected.CS_UNSELECTED;
             var p = Open(t);
@@ -99,16 +99,16 @@ namespace Tests
             DataRow region = Rows(Regions(p)).Single();
             Assert.Equal(new object[] { 1, true }, new[] { region["ID"], region["Include"] });
             Assert.InRange(2200.0, (double)region["End"], (double)region["Start"]);
-            Assert.True(F<Button>(p, "ultraButton1").Enabled);
+            Assert.True(F<Button>(p, "searchButton").Enabled);
             // chosen again while the panel shows: still the one spectrum
-            Assert.True(F<Button>(Open(t), "ultraButton1").Enabled);
+            Assert.True(F<Button>(Open(t), "searchButton").Enabled);
         }, TestHost.Data("Sample.txt"), TestHost.Data("Component.txt"));
 
         [Fact]
         public void C2_AKnownComponentLeavesOutTheRegionOfItsPeakUntilRemoved() => With(t =>
         {
             var p = Open(t);
-            Press(p, "ultraButton7");
+            Press(p, "unmatchedRegionsButton");
             Assert.Equal(new[] { true, true, true, true }, Included(p));
             Click(F<UltraGrid>(p, "ultraGrid1"), 2, "Include");
             AddComponent(p, TestHost.Data("Component.txt"));
@@ -121,7 +121,7 @@ namespace Tests
             Assert.Equal(new object[] { "Component", 1, 1 }, new object[] { components.Rows[0].Cells["Name"].Text, Graph(p, 2).NumberOfCurves, Graph(p, 2).GetRangeMarkerCount() });
 
             components.Rows[0].Selected = true;
-            Press(p, "ultraButton6");
+            Press(p, "removeComponentButton");
             Assert.Equal(0, components.Rows.Count + Graph(p, 2).NumberOfCurves);
             Assert.Equal(new[] { true, true, false, true }, Included(p));
             Assert.Equal(new[] { "", "User defined" }, Rows(Regions(p)).Skip(1).Take(2).Select(r => r["Region"]));
@@ -134,9 +134,9 @@ namespace Tests
             var grid = F<UltraGrid>(p, "ultraGrid1");
             AxGsgraph32 g = Graph(p);
             AddComponent(p, TestHost.Data("Component.txt"));
-            Press(p, "ultraButton7");
+            Press(p, "unmatchedRegionsButton");
             Assert.Equal(new[] { true, false, true, true }, Included(p));
-            Press(p, "ultraButton3");
+            Press(p, "addRegionButton");
             // the first edit in the added row: a Start below its End is refused
             Edit(grid, 4, "Start", "3900");
             Assert.Equal(4000.0, Regions(p).Rows[4]["Start"]);
@@ -158,7 +158,7 @@ namespace Tests
 
             grid.ActiveRow = grid.Rows[0];
             grid.Rows[0].Selected = true;
-            Press(p, "ultraButton4");
+            Press(p, "removeRegionButton");
             Assert.Equal(new[] { 1, 2, 3, 4 }, Rows(Regions(p)).Select(r => (int)r["ID"]));
             Assert.Equal(4, g.GetRangeMarkerCount());
 
@@ -170,7 +170,7 @@ namespace Tests
             Call(views["Overlaid"], "Click");
             Assert.Equal(new object[] { 2, false }, new object[] { g.NumberOfCurves, Graph(p, 2).Visible });
             F<UltraGrid>(p, "ultraGrid2").Rows[0].Selected = true;
-            Press(p, "ultraButton6");
+            Press(p, "removeComponentButton");
             Assert.Equal(1, g.NumberOfCurves);
             Call(views["Split"], "Click");
             Assert.Equal(new[] { 1, 0 }, new[] { g.NumberOfCurves, Graph(p, 2).NumberOfCurves });
@@ -200,16 +200,16 @@ namespace Tests
                     t.Host.MainWindow.Show();
                     var p = Open(t);
                     AddComponent(p, TestHost.Data("Component.txt"));
-                    Press(p, "ultraButton7");
+                    Press(p, "unmatchedRegionsButton");
                     included = Rows(Regions(p)).Where(r => (bool)r["Include"]).SelectMany(r => new[] { (double)r["Start"], (double)r["End"] }).ToArray();
                     // refused while no library is included, leaving the graph's next search unrestricted
-                    Press(p, "ultraButton1");
+                    Press(p, "searchButton");
                     Assert.Equal("No Library|No library is included in the search.", Ui.Dialogs.Last());
                     Assert.Null(t.Graph.Tag);
                     DataRow library = t.Host.Storage.GetDataTable("Libraries").Rows[0];
                     library["Path"] = folder;
                     library["Include"] = true;
-                    Press(p, "ultraButton1");
+                    Press(p, "searchButton");
                 });
                 Assert.True(Ui.WaitFor(() => done));
                 Ui.Run(() =>
