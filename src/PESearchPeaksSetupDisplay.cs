@@ -211,8 +211,8 @@ namespace Dralaren.GarmeNex.MSSearchProcess
       try
       {
         // Each source spectrum contributes up to 100 peaks.
-        int nComponents = sourceGraphSpectra.Count;
-        for (int i = 0; i < nComponents; i++)
+        int nSpectra = sourceGraphSpectra.Count;
+        for (int i = 0; i < nSpectra; i++)
         {
           NamedIDSet2C1I namedIDset = sourceGraphSpectra[i];
 
@@ -221,8 +221,8 @@ namespace Dralaren.GarmeNex.MSSearchProcess
           double[] peakWidths = null;
           int nPeaksFound = 0;
           int nBasesFound = 0;
-          int nRange = 100;
-          if (FindPeaks(namedIDset.Dataset, nRange, ref nPeaksFound, out peaks, ref nBasesFound, out bases, out peakWidths) == 0)
+          int nMaxPeaks = 100;
+          if (FindPeaks(namedIDset.Dataset, nMaxPeaks, ref nPeaksFound, out peaks, ref nBasesFound, out bases, out peakWidths) == 0)
             SetupPeaks(namedIDset.DisplayName, namedIDset.Dataset, nPeaksFound, peaks, nBasesFound, bases, peakWidths, sourceRegionsTable);
         }
       }
@@ -382,8 +382,8 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                 double[] peakWidths = null;
                 int nPeaksFound = 0;
                 int nBasesFound = 0;
-                int nRange = 100;
-                if (FindPeaks(namedIDset.Dataset, nRange, ref nPeaksFound, out peaks, ref nBasesFound, out bases, out peakWidths) == 0)
+                int nMaxPeaks = 100;
+                if (FindPeaks(namedIDset.Dataset, nMaxPeaks, ref nPeaksFound, out peaks, ref nBasesFound, out bases, out peakWidths) == 0)
                   SetupPeaks(namedIDset.DisplayName, namedIDset.Dataset, nPeaksFound, peaks, nBasesFound, bases, peakWidths, componentsRegionsTable);
               }
             }
@@ -579,7 +579,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
           if (cell.Column.Key == "Start" || cell.Column.Key == "End")
           {
             string value = ultraGrid1.ActiveCell.Value.ToString();
-            double endValue = double.Parse(value);
+            double newValue = double.Parse(value);
 
             double xStart = 0.0;
             double xEnd = 0.0;
@@ -589,9 +589,9 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             axGsgraph321.GetRangeMarkerValues(index, ref xStart, ref xEnd, ref color);
 
             if (cell.Column.Key == "Start")
-              xStart = endValue;
+              xStart = newValue;
             else if (cell.Column.Key == "End")
-              xEnd = endValue;
+              xEnd = newValue;
 
             // Update range marker.
             axGsgraph321.SetRangeMarkerValues(index, xStart, xEnd, (uint)color);
@@ -635,16 +635,16 @@ namespace Dralaren.GarmeNex.MSSearchProcess
               double value = double.Parse(cell.Text);
               if (cell.Column.Key == "Start")
               {
-                double startValue = double.Parse(row.Cells["End"].Text);
-                if (value <= startValue)
+                double endValue = double.Parse(row.Cells["End"].Text);
+                if (value <= endValue)
                 {
                   e.Cancel = true;
                 }
               }
               else if (cell.Column.Key == "End")
               {
-                double endValue = double.Parse(row.Cells["Start"].Text);
-                if (value >= endValue)
+                double startValue = double.Parse(row.Cells["Start"].Text);
+                if (value >= startValue)
                 {
                   e.Cancel = true;
                 }
@@ -1231,17 +1231,17 @@ namespace Dralaren.GarmeNex.MSSearchProcess
 
       try
       {
-        IMSPlugin searchPlugin = parentGraph as IMSPlugin;
-        if (searchPlugin != null)
+        IMSPlugin graphPlugin = parentGraph as IMSPlugin;
+        if (graphPlugin != null)
         {
-          IMSHost host = searchPlugin.HostApplication;
+          IMSHost host = graphPlugin.HostApplication;
           IMSDataStorage storage = host.FindPlugin("59e77e29-f9e9-11da-99d7-00142250015e") as IMSDataStorage;
           if (storage != null)
           {
-            DataTable peakLableTable = storage.GetDataTable("PeakLableSetup");
-            if (peakLableTable != null && peakLableTable.Rows.Count > 0)
+            DataTable peakLabelTable = storage.GetDataTable("PeakLableSetup");
+            if (peakLabelTable != null && peakLabelTable.Rows.Count > 0)
             {
-              DataRow peakLableRow = peakLableTable.Rows[0];
+              DataRow peakLabelRow = peakLabelTable.Rows[0];
 
               double delta = dataset.Delta;
               double xStart = dataset.X0;
@@ -1251,16 +1251,16 @@ namespace Dralaren.GarmeNex.MSSearchProcess
               // The threshold comes from the first row of PeakLableSetup. ThresholdPercentT is
               // used for absorption and transmission units, ThresholdAbs for the other two listed
               // units, and OtherUnits for everything else.
-              double dThreshold = (double)peakLableRow["OtherUnits"];
+              double dThreshold = (double)peakLabelRow["OtherUnits"];
               UnitType unit = dataset.YAxisUnitType;
               if (unit == UnitType.uAbsorption || unit == UnitType.uTransmission)
-                dThreshold = (double)peakLableRow["ThresholdPercentT"];
+                dThreshold = (double)peakLabelRow["ThresholdPercentT"];
               else if (unit == UnitType.uAbsorptionUnknown || unit == UnitType.uTransmissionDouble)
-                dThreshold = (double)peakLableRow["ThresholdAbs"];
+                dThreshold = (double)peakLabelRow["ThresholdAbs"];
 
               int nOptions = 15;
               string lpszTableName = dataset.Alias;
-              int nAlgorithm = (int)peakLableRow["Algorithm"];
+              int nAlgorithm = (int)peakLabelRow["Algorithm"];
               object peakObject = null;
               object baseObject = null;
               object widths = null;
@@ -1525,7 +1525,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
           if (OLECOLOR.FromColor(color) != OLECOLOR.FromColor(regionColor))
           {
             // Save flag state.
-            bool bSaveRSI = handleRangeMarkerChangedEvent;
+            bool bSaveMarkerState = handleRangeMarkerChangedEvent;
 
             // Set the flag state for the ranage marker changed event handler.
             handleRangeMarkerChangedEvent = false;
@@ -1539,7 +1539,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             axGsgraph321.SetRangeMarkerValues(nIndex, xStart, xEnd, OLECOLOR.FromColor(regionColor));
 
             // Restore flag state.
-            handleRangeMarkerChangedEvent = bSaveRSI;
+            handleRangeMarkerChangedEvent = bSaveMarkerState;
           }
         }
         EnableSearchButton();
@@ -1661,12 +1661,12 @@ namespace Dralaren.GarmeNex.MSSearchProcess
         double start = (double)searchRegion["Start"];
         double end = (double)searchRegion["End"];
         double tolX = peakToleranceX;
-        double start_minus_tolX = start + tolX;
-        double end_plus_tolX = end - tolX;
+        double startPlusTolX = start + tolX;
+        double endMinusTolX = end - tolX;
 
         // Peaks are sorted by PeakX in descending order, so source and component peaks are walked
         // in the same direction.
-        string search = string.Format("{0} < '{1}' AND {2} > '{3}'", "PeakX", start_minus_tolX, "PeakX", end_plus_tolX);
+        string search = string.Format("{0} < '{1}' AND {2} > '{3}'", "PeakX", startPlusTolX, "PeakX", endMinusTolX);
         string sort = string.Format("{0} {1}", "PeakX", "DESC");
         DataRow[] sourceRows = sourceRegionsTable.Select(search, sort);
 
@@ -1687,15 +1687,15 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             matchCount.TryGetValue(i, out componentPeakMatchIndex);
             string id = componentGraphSpectra[i].DisplayName;
             // Component peak rows are keyed by display name, the same ID SetupPeaks writes.
-            search = string.Format("{0} = '{1}' AND {2} < '{3}' AND {4} > '{5}'", "ID", EscapeFilterValue(id),  "PeakX", start_minus_tolX, "PeakX", end_plus_tolX);
+            search = string.Format("{0} = '{1}' AND {2} < '{3}' AND {4} > '{5}'", "ID", EscapeFilterValue(id),  "PeakX", startPlusTolX, "PeakX", endMinusTolX);
             DataRow[] componentRows = componentsRegionsTable.Select(search, sort);
 
-            bool bContinue = false;
-            for (int j = 0; j < componentRows.Length && !bContinue; j++)
+            bool bMatched = false;
+            for (int j = 0; j < componentRows.Length && !bMatched; j++)
             {
               // Check if source peak falls into the component peak pass band.
-              bContinue = SourcePeakMatchesComponentPeak(sourceRow, componentRows, ref componentPeakMatchIndex);
-              if (bContinue)
+              bMatched = SourcePeakMatchesComponentPeak(sourceRow, componentRows, ref componentPeakMatchIndex);
+              if (bMatched)
               {
                 // componentPeakMatchIndex now points at the matched row, because
                 // SourcePeakMatchesComponentPeak moves it only on success.
@@ -1955,12 +1955,12 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             endInRange = i;
         }
 
-        double oldStart = start;
-        double oldEnd = end;
+        double mergedStart = start;
+        double mergedEnd = end;
         if (startInRange >= 0)
-          oldStart = regions[startInRange].Start;
+          mergedStart = regions[startInRange].Start;
         if (endInRange >= 0)
-          oldEnd = regions[endInRange].End;
+          mergedEnd = regions[endInRange].End;
 
         // When two different regions are absorbed, the higher index is removed first, so the lower
         // index still points at the right element.
@@ -1977,7 +1977,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
           if (endInRange >= 0) regions.RemoveAt(endInRange);
         }
 
-        RegionDefinition region = new RegionDefinition(oldStart, oldEnd);
+        RegionDefinition region = new RegionDefinition(mergedStart, mergedEnd);
         regions.Add(region);
       }
       catch (System.Exception)
