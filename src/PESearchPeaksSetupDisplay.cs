@@ -1177,8 +1177,6 @@ namespace Dralaren.GarmeNex.MSSearchProcess
       try
       {
         int nRows = ultraGrid1.Selected.Rows.Count;
-        int nCells = ultraGrid1.Selected.Cells.Count;
-        int nCols = ultraGrid1.Selected.Columns.Count;
 
         removeRegionButton.Enabled = (nRows > 0);
       }
@@ -1381,7 +1379,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
         if (nCurves > 0)
         {
           int scanWidth  = axGsgraph321.Size.Width;
-          IDSet2C1I dataset = axGsgraph321.get_DSHandles((short)1) as IDSet2C1I;
+          IDSet2C1I dataset = axGsgraph321.get_DSHandles(1) as IDSet2C1I;
           double delta = dataset.Delta;
           double xStart = dataset.X0;
           double xEnd = xStart + (dataset.UsedPts - 1) * delta;
@@ -1412,7 +1410,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
         if (nCurves > 0)
         {
           int scanWidth  = axGsgraph321.Size.Width;
-          IDSet2C1I dataset = axGsgraph321.get_DSHandles((short)1) as IDSet2C1I;
+          IDSet2C1I dataset = axGsgraph321.get_DSHandles(1) as IDSet2C1I;
           double delta = dataset.Delta;
           double xStart = dataset.X0;
           double xEnd = xStart + (dataset.UsedPts - 1) * delta;

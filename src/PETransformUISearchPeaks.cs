@@ -61,15 +61,10 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                 // Only curves marked CS_SELECTED are kept; every other selection state is skipped.
                 if (idSet.Selected == CurveSelected.CS_SELECTED)
                 {
-                    string dataSetId = idSet.dataSetId;
-                    string displayName = idSet.DisplayName;
-                    IDSet2C1I dataset = idSet.Dataset;
-                    System.Drawing.Color color = idSet.Color;
-                    CurveSelected selected = idSet.Selected;
                     // Builds a new wrapper from the same field values rather than adding the
                     // source entry itself, so later edits to the wrapper list in the caller do not
                     // touch operandData.
-                    operandData.Add(new NamedIDSet2C1I(dataSetId, displayName, dataset, color, selected));
+                    operandData.Add(new NamedIDSet2C1I(idSet.dataSetId, idSet.DisplayName, idSet.Dataset, idSet.Color, idSet.Selected));
                 }
             }
         }
@@ -303,8 +298,8 @@ namespace Dralaren.GarmeNex.MSSearchProcess
         /// </summary>
         public event Dralaren.GarmeNex.MSInterfaces.ProcessSettingsChangedHandler ProcessSettingsChanged
         {
-            add { processSettingsChanged = (ProcessSettingsChangedHandler)System.Delegate.Combine(processSettingsChanged, value); }
-            remove { processSettingsChanged = (ProcessSettingsChangedHandler)System.Delegate.Remove(processSettingsChanged, value); }
+            add { processSettingsChanged += value; }
+            remove { processSettingsChanged -= value; }
         }
 
         /// <summary>
@@ -378,9 +373,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
         /// </summary>
         public virtual Dictionary<string, double[]> GetChainValuesForEquationVariables()
         {
-            Dictionary<string, double[]> valuesForEquationVariables = new Dictionary<string, double[]>();
-
-            return valuesForEquationVariables;
+            return new Dictionary<string, double[]>();
         }
         #endregion
 
