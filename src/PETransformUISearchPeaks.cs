@@ -424,7 +424,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             }
         }
         #endregion
-    }
 
-    #endregion
+        #endregion
+    }
 }

@@ -5,10 +5,6 @@ using Dralaren.GarmeNex.Support ;
 
 namespace Dralaren.GarmeNex.MSSearchProcess
 {
-/// <summary>
-/// This contains region search information and the code to populate it from
-/// a data table
-/// </summary>
   [Serializable()]
   internal class BlankRegion
   {
@@ -35,6 +31,10 @@ namespace Dralaren.GarmeNex.MSSearchProcess
     }
 
   }
+  /// <summary>
+  /// This contains region search information and the code to populate it from
+  /// a data table
+  /// </summary>
   public class RegionSearchParameters
   {
     private double[] blankRegions ;
