@@ -211,8 +211,8 @@ namespace Dralaren.GarmeNex.MSSearchProcess
       try
       {
         // Each source spectrum contributes up to 100 peaks.
-        int nComponents = sourceGraphSpectra.Count;
-        for (int i = 0; i < nComponents; i++)
+        int nSpectra = sourceGraphSpectra.Count;
+        for (int i = 0; i < nSpectra; i++)
         {
           NamedIDSet2C1I namedIDset = sourceGraphSpectra[i];
 
@@ -221,8 +221,8 @@ namespace Dralaren.GarmeNex.MSSearchProcess
           double[] peakWidths = null;
           int nPeaksFound = 0;
           int nBasesFound = 0;
-          int nRange = 100;
-          if (FindPeaks(namedIDset.Dataset, nRange, ref nPeaksFound, out peaks, ref nBasesFound, out bases, out peakWidths) == 0)
+          int nMaxPeaks = 100;
+          if (FindPeaks(namedIDset.Dataset, nMaxPeaks, ref nPeaksFound, out peaks, ref nBasesFound, out bases, out peakWidths) == 0)
             SetupPeaks(namedIDset.DisplayName, namedIDset.Dataset, nPeaksFound, peaks, nBasesFound, bases, peakWidths, sourceRegionsTable);
         }
       }
@@ -237,7 +237,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
     /// search tool click is then raised through the host, and only when the search process reports
     /// it can run.
     /// </summary>
-    private void ultraButton1_Click(object sender, EventArgs e)
+    private void searchButton_Click(object sender, EventArgs e)
     {
       try
       {
@@ -268,7 +268,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
       {}
     }
 
-    private void ultraButton2_Click(object sender, EventArgs e)
+    private void cancelButton_Click(object sender, EventArgs e)
     {
       if (transformUI != null)
         transformUI.CloseTransformUI(DisplayButton.dbCancel, false);
@@ -300,26 +300,26 @@ namespace Dralaren.GarmeNex.MSSearchProcess
       InitializeStateButton("Split", ResIds.IDS_SPLIT_BUTTON, ResIds.IDS_SPLIT_BUTTON_TOOLTIP, @"overlay_split.ico");
       InitializeStateButton("Overlaid", ResIds.IDS_OVERLAID_BUTTON, ResIds.IDS_OVERLAID_BUTTON_TOOLTIP, @"overlay.ico");
 
-      ultraButton1.Text = LString(ResIds.IDS_SEARCH_BUTTON);
+      searchButton.Text = LString(ResIds.IDS_SEARCH_BUTTON);
       string tooltip = LString(ResIds.IDS_SEARCH_BUTTON_TOOLTIP);
       if (tooltip != string.Empty)
-        ultraToolTipManager1.GetUltraToolTip(ultraButton1).ToolTipText = tooltip;
-      ultraButton2.Text = LString(ResIds.IDS_CANCEL_BUTTON);
+        ultraToolTipManager1.GetUltraToolTip(searchButton).ToolTipText = tooltip;
+      cancelButton.Text = LString(ResIds.IDS_CANCEL_BUTTON);
       tooltip = LString(ResIds.IDS_CANCEL_BUTTON_TOOLTIP);
       if (tooltip != string.Empty)
-        ultraToolTipManager1.GetUltraToolTip(ultraButton2).ToolTipText = tooltip;
-      ultraButton3.Text = LString(ResIds.IDS_ADD_REGION_BUTTON);
+        ultraToolTipManager1.GetUltraToolTip(cancelButton).ToolTipText = tooltip;
+      addRegionButton.Text = LString(ResIds.IDS_ADD_REGION_BUTTON);
       tooltip = LString(ResIds.IDS_ADD_REGION_BUTTON_TOOLTIP);
       if (tooltip != string.Empty)
-        ultraToolTipManager1.GetUltraToolTip(ultraButton3).ToolTipText = tooltip;
-      ultraButton4.Text = LString(ResIds.IDS_REMOVE_REGION_BUTTON);
+        ultraToolTipManager1.GetUltraToolTip(addRegionButton).ToolTipText = tooltip;
+      removeRegionButton.Text = LString(ResIds.IDS_REMOVE_REGION_BUTTON);
       tooltip = LString(ResIds.IDS_REMOVE_BUTTON_TOOLTIP);
       if (tooltip != string.Empty)
-        ultraToolTipManager1.GetUltraToolTip(ultraButton4).ToolTipText = tooltip;
-      ultraButton5.Text = LString(ResIds.IDS_ADD_COMPONENT_BUTTON);
+        ultraToolTipManager1.GetUltraToolTip(removeRegionButton).ToolTipText = tooltip;
+      addComponentButton.Text = LString(ResIds.IDS_ADD_COMPONENT_BUTTON);
       tooltip = LString(ResIds.IDS_ADD_COMPONENT_BUTTON_TOOLTIP);
       if (tooltip != string.Empty)
-        ultraToolTipManager1.GetUltraToolTip(ultraButton5).ToolTipText = tooltip;
+        ultraToolTipManager1.GetUltraToolTip(addComponentButton).ToolTipText = tooltip;
       ultraGroupBox1.Text = LString(ResIds.IDS_SEARCH_REGIONS_GROUP);
       ultraGroupBox2.Text = LString(ResIds.IDS_SEARCH_COMPONENTS_GROUP);
 
@@ -350,7 +350,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
       EnableSearchButton();
     }
 
-    private void ultraButton5_Click(object sender, EventArgs e)
+    private void addComponentButton_Click(object sender, EventArgs e)
     {
       try
       {
@@ -382,8 +382,8 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                 double[] peakWidths = null;
                 int nPeaksFound = 0;
                 int nBasesFound = 0;
-                int nRange = 100;
-                if (FindPeaks(namedIDset.Dataset, nRange, ref nPeaksFound, out peaks, ref nBasesFound, out bases, out peakWidths) == 0)
+                int nMaxPeaks = 100;
+                if (FindPeaks(namedIDset.Dataset, nMaxPeaks, ref nPeaksFound, out peaks, ref nBasesFound, out bases, out peakWidths) == 0)
                   SetupPeaks(namedIDset.DisplayName, namedIDset.Dataset, nPeaksFound, peaks, nBasesFound, bases, peakWidths, componentsRegionsTable);
               }
             }
@@ -411,7 +411,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
     /// <summary>
     /// Selected components are matched to componentGraphSpectra by display name.
     /// </summary>
-    private void ultraButton6_Click(object sender, EventArgs e)
+    private void removeComponentButton_Click(object sender, EventArgs e)
     {
       try
       {
@@ -498,7 +498,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
       EnableComponentsButtons();
     }
 
-    private void ultraButton3_Click(object sender, EventArgs e)
+    private void addRegionButton_Click(object sender, EventArgs e)
     {
       try
       {
@@ -508,7 +508,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
       {}
     }
 
-    private void ultraButton4_Click(object sender, EventArgs e)
+    private void removeRegionButton_Click(object sender, EventArgs e)
     {
       try
       {
@@ -579,7 +579,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
           if (cell.Column.Key == "Start" || cell.Column.Key == "End")
           {
             string value = ultraGrid1.ActiveCell.Value.ToString();
-            double endValue = double.Parse(value);
+            double newValue = double.Parse(value);
 
             double xStart = 0.0;
             double xEnd = 0.0;
@@ -589,9 +589,9 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             axGsgraph321.GetRangeMarkerValues(index, ref xStart, ref xEnd, ref color);
 
             if (cell.Column.Key == "Start")
-              xStart = endValue;
+              xStart = newValue;
             else if (cell.Column.Key == "End")
-              xEnd = endValue;
+              xEnd = newValue;
 
             // Update range marker.
             axGsgraph321.SetRangeMarkerValues(index, xStart, xEnd, (uint)color);
@@ -635,16 +635,16 @@ namespace Dralaren.GarmeNex.MSSearchProcess
               double value = double.Parse(cell.Text);
               if (cell.Column.Key == "Start")
               {
-                double startValue = double.Parse(row.Cells["End"].Text);
-                if (value <= startValue)
+                double endValue = double.Parse(row.Cells["End"].Text);
+                if (value <= endValue)
                 {
                   e.Cancel = true;
                 }
               }
               else if (cell.Column.Key == "End")
               {
-                double endValue = double.Parse(row.Cells["Start"].Text);
-                if (value >= endValue)
+                double startValue = double.Parse(row.Cells["Start"].Text);
+                if (value >= startValue)
                 {
                   e.Cancel = true;
                 }
@@ -1177,10 +1177,8 @@ namespace Dralaren.GarmeNex.MSSearchProcess
       try
       {
         int nRows = ultraGrid1.Selected.Rows.Count;
-        int nCells = ultraGrid1.Selected.Cells.Count;
-        int nCols = ultraGrid1.Selected.Columns.Count;
 
-        ultraButton4.Enabled = (nRows > 0);
+        removeRegionButton.Enabled = (nRows > 0);
       }
       catch (System.Exception)
       { }
@@ -1191,7 +1189,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
       try
       {
         int nRows = ultraGrid2.Selected.Rows.Count;
-        ultraButton6.Enabled = (nRows > 0);
+        removeComponentButton.Enabled = (nRows > 0);
       }
       catch (System.Exception)
       { }
@@ -1211,7 +1209,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
           // first true value.
           for (int i = 0; i < regionsTable.Rows.Count && !bInclude; bInclude = (Boolean)(regionsTable.Rows[i]["Include"]), i++);
         }
-        ultraButton1.Enabled = bEnable ? bInclude : false;
+        searchButton.Enabled = bEnable ? bInclude : false;
       }
       catch (System.Exception)
       { }
@@ -1231,17 +1229,17 @@ namespace Dralaren.GarmeNex.MSSearchProcess
 
       try
       {
-        IMSPlugin searchPlugin = parentGraph as IMSPlugin;
-        if (searchPlugin != null)
+        IMSPlugin graphPlugin = parentGraph as IMSPlugin;
+        if (graphPlugin != null)
         {
-          IMSHost host = searchPlugin.HostApplication;
+          IMSHost host = graphPlugin.HostApplication;
           IMSDataStorage storage = host.FindPlugin("59e77e29-f9e9-11da-99d7-00142250015e") as IMSDataStorage;
           if (storage != null)
           {
-            DataTable peakLableTable = storage.GetDataTable("PeakLableSetup");
-            if (peakLableTable != null && peakLableTable.Rows.Count > 0)
+            DataTable peakLabelTable = storage.GetDataTable("PeakLableSetup");
+            if (peakLabelTable != null && peakLabelTable.Rows.Count > 0)
             {
-              DataRow peakLableRow = peakLableTable.Rows[0];
+              DataRow peakLabelRow = peakLabelTable.Rows[0];
 
               double delta = dataset.Delta;
               double xStart = dataset.X0;
@@ -1251,16 +1249,16 @@ namespace Dralaren.GarmeNex.MSSearchProcess
               // The threshold comes from the first row of PeakLableSetup. ThresholdPercentT is
               // used for absorption and transmission units, ThresholdAbs for the other two listed
               // units, and OtherUnits for everything else.
-              double dThreshold = (double)peakLableRow["OtherUnits"];
+              double dThreshold = (double)peakLabelRow["OtherUnits"];
               UnitType unit = dataset.YAxisUnitType;
               if (unit == UnitType.uAbsorption || unit == UnitType.uTransmission)
-                dThreshold = (double)peakLableRow["ThresholdPercentT"];
+                dThreshold = (double)peakLabelRow["ThresholdPercentT"];
               else if (unit == UnitType.uAbsorptionUnknown || unit == UnitType.uTransmissionDouble)
-                dThreshold = (double)peakLableRow["ThresholdAbs"];
+                dThreshold = (double)peakLabelRow["ThresholdAbs"];
 
               int nOptions = 15;
               string lpszTableName = dataset.Alias;
-              int nAlgorithm = (int)peakLableRow["Algorithm"];
+              int nAlgorithm = (int)peakLabelRow["Algorithm"];
               object peakObject = null;
               object baseObject = null;
               object widths = null;
@@ -1381,7 +1379,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
         if (nCurves > 0)
         {
           int scanWidth  = axGsgraph321.Size.Width;
-          IDSet2C1I dataset = axGsgraph321.get_DSHandles((short)1) as IDSet2C1I;
+          IDSet2C1I dataset = axGsgraph321.get_DSHandles(1) as IDSet2C1I;
           double delta = dataset.Delta;
           double xStart = dataset.X0;
           double xEnd = xStart + (dataset.UsedPts - 1) * delta;
@@ -1412,7 +1410,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
         if (nCurves > 0)
         {
           int scanWidth  = axGsgraph321.Size.Width;
-          IDSet2C1I dataset = axGsgraph321.get_DSHandles((short)1) as IDSet2C1I;
+          IDSet2C1I dataset = axGsgraph321.get_DSHandles(1) as IDSet2C1I;
           double delta = dataset.Delta;
           double xStart = dataset.X0;
           double xEnd = xStart + (dataset.UsedPts - 1) * delta;
@@ -1525,7 +1523,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
           if (OLECOLOR.FromColor(color) != OLECOLOR.FromColor(regionColor))
           {
             // Save flag state.
-            bool bSaveRSI = handleRangeMarkerChangedEvent;
+            bool bSaveMarkerState = handleRangeMarkerChangedEvent;
 
             // Set the flag state for the ranage marker changed event handler.
             handleRangeMarkerChangedEvent = false;
@@ -1539,7 +1537,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             axGsgraph321.SetRangeMarkerValues(nIndex, xStart, xEnd, OLECOLOR.FromColor(regionColor));
 
             // Restore flag state.
-            handleRangeMarkerChangedEvent = bSaveRSI;
+            handleRangeMarkerChangedEvent = bSaveMarkerState;
           }
         }
         EnableSearchButton();
@@ -1661,12 +1659,12 @@ namespace Dralaren.GarmeNex.MSSearchProcess
         double start = (double)searchRegion["Start"];
         double end = (double)searchRegion["End"];
         double tolX = peakToleranceX;
-        double start_minus_tolX = start + tolX;
-        double end_plus_tolX = end - tolX;
+        double startPlusTolX = start + tolX;
+        double endMinusTolX = end - tolX;
 
         // Peaks are sorted by PeakX in descending order, so source and component peaks are walked
         // in the same direction.
-        string search = string.Format("{0} < '{1}' AND {2} > '{3}'", "PeakX", start_minus_tolX, "PeakX", end_plus_tolX);
+        string search = string.Format("{0} < '{1}' AND {2} > '{3}'", "PeakX", startPlusTolX, "PeakX", endMinusTolX);
         string sort = string.Format("{0} {1}", "PeakX", "DESC");
         DataRow[] sourceRows = sourceRegionsTable.Select(search, sort);
 
@@ -1687,15 +1685,15 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             matchCount.TryGetValue(i, out componentPeakMatchIndex);
             string id = componentGraphSpectra[i].DisplayName;
             // Component peak rows are keyed by display name, the same ID SetupPeaks writes.
-            search = string.Format("{0} = '{1}' AND {2} < '{3}' AND {4} > '{5}'", "ID", EscapeFilterValue(id),  "PeakX", start_minus_tolX, "PeakX", end_plus_tolX);
+            search = string.Format("{0} = '{1}' AND {2} < '{3}' AND {4} > '{5}'", "ID", EscapeFilterValue(id),  "PeakX", startPlusTolX, "PeakX", endMinusTolX);
             DataRow[] componentRows = componentsRegionsTable.Select(search, sort);
 
-            bool bContinue = false;
-            for (int j = 0; j < componentRows.Length && !bContinue; j++)
+            bool bMatched = false;
+            for (int j = 0; j < componentRows.Length && !bMatched; j++)
             {
               // Check if source peak falls into the component peak pass band.
-              bContinue = SourcePeakMatchesComponentPeak(sourceRow, componentRows, ref componentPeakMatchIndex);
-              if (bContinue)
+              bMatched = SourcePeakMatchesComponentPeak(sourceRow, componentRows, ref componentPeakMatchIndex);
+              if (bMatched)
               {
                 // componentPeakMatchIndex now points at the matched row, because
                 // SourcePeakMatchesComponentPeak moves it only on success.
@@ -1955,12 +1953,12 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             endInRange = i;
         }
 
-        double oldStart = start;
-        double oldEnd = end;
+        double mergedStart = start;
+        double mergedEnd = end;
         if (startInRange >= 0)
-          oldStart = regions[startInRange].Start;
+          mergedStart = regions[startInRange].Start;
         if (endInRange >= 0)
-          oldEnd = regions[endInRange].End;
+          mergedEnd = regions[endInRange].End;
 
         // When two different regions are absorbed, the higher index is removed first, so the lower
         // index still points at the right element.
@@ -1977,7 +1975,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
           if (endInRange >= 0) regions.RemoveAt(endInRange);
         }
 
-        RegionDefinition region = new RegionDefinition(oldStart, oldEnd);
+        RegionDefinition region = new RegionDefinition(mergedStart, mergedEnd);
         regions.Add(region);
       }
       catch (System.Exception)
@@ -2181,7 +2179,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
       { }
     }
 
-    private void ultraButton7_Click(object sender, EventArgs e)
+    private void unmatchedRegionsButton_Click(object sender, EventArgs e)
     {
       try
       {
