@@ -630,7 +630,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             this.RemoveBlankRegionBut.Size = new System.Drawing.Size(75, 23);
             this.RemoveBlankRegionBut.TabIndex = 2;
             this.RemoveBlankRegionBut.Text = "Remove";
-            this.RemoveBlankRegionBut.Click += new System.EventHandler(this.ultraButton2_Click);
+            this.RemoveBlankRegionBut.Click += new System.EventHandler(this.RemoveBlankRegionBut_Click);
             // 
             // AddBlankRegionBut
             // 
@@ -639,7 +639,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             this.AddBlankRegionBut.Size = new System.Drawing.Size(75, 38);
             this.AddBlankRegionBut.TabIndex = 1;
             this.AddBlankRegionBut.Text = "Add Region";
-            this.AddBlankRegionBut.Click += new System.EventHandler(this.ultraButton1_Click);
+            this.AddBlankRegionBut.Click += new System.EventHandler(this.AddBlankRegionBut_Click);
             // 
             // ultraGrid2
             // 
@@ -2905,14 +2905,14 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                 case Keys.Delete:
                     if (!isInEditMode)
                     {
-                        this.ultraButton2_Click(null, null);
+                        this.RemoveBlankRegionBut_Click(null, null);
                         e.Handled = true;
                     }        
                     break;
             }
         }
 
-        private void ultraButton1_Click(object sender, EventArgs e)
+        private void AddBlankRegionBut_Click(object sender, EventArgs e)
         {
             // New regions get the centred default computed in the constructor, and the new last
             // row is made active so Remove is enabled.
@@ -2931,7 +2931,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             }
         }
 
-        private void ultraButton2_Click(object sender, EventArgs e)
+        private void RemoveBlankRegionBut_Click(object sender, EventArgs e)
         {
             // Removes every selected row, every row with a selected cell and the active row,
             // without a prompt. Afterwards the row at the first collected position becomes active,
