@@ -1026,8 +1026,8 @@ namespace Dralaren.GarmeNex.MSSearchProcess
         private void SetupGrid() {
             // The grid shows a DataView over tableLibraries, so edits in the grid go straight to
             // that table.
-            DataView deductiveView = new DataView(tableLibraries);
-            ultraGrid1.DataSource = deductiveView;
+            DataView libraryView = new DataView(tableLibraries);
+            ultraGrid1.DataSource = libraryView;
             ultraGrid1.UpdateMode = UpdateMode.OnCellChangeOrLostFocus;
             // Overrides the designer's EditAndSelectText: a click only selects, and editing starts
             // on a double click or by typing (see ultraGrid1_KeyPress).
@@ -1036,7 +1036,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             ultraGrid1.DisplayLayout.Override.AllowColMoving = AllowColMoving.NotAllowed;
 
             // Any change of a library row is reported as a change of the process settings.
-            deductiveView.Table.RowChanged += new DataRowChangeEventHandler(TableRowChangedEventHandler);
+            libraryView.Table.RowChanged += new DataRowChangeEventHandler(TableRowChangedEventHandler);
         }
         private void SetupGridDefaults() 
         {
@@ -1571,7 +1571,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                     string descriptionValue = "";
                     bool readOnlyValue = true;
                     bool includeValue = true;
-                    bool isNotSupportType = false;
+                    bool isUnsupportedType = false;
 
                     FileInfo fileInfo = new FileInfo(filePath);
                     LibraryType libraryType = LibraryType.Commercial;
@@ -1602,13 +1602,13 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                             break;
 
                         default:
-                            isNotSupportType = true;
+                            isUnsupportedType = true;
                             readOnlyValue = false;
                             break;
                     }
 
                     // At current, the Search Libraries display only identifies and manipulates the following extension libraries
-                    if (isNotSupportType)
+                    if (isUnsupportedType)
                     {
                         string caption = localString.LString(ResIds.IDS_SPECTRAL_LIBRARIES_NOSUPPORT_WARNING_CAPTION);
                         string message = localString.LString(ResIds.IDS_SPECTRAL_LIBRARIES_NOSUPPORT_WARNING_MESSAGE);
@@ -1731,10 +1731,10 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                         FloatingButton.Hide();
 
                         // Inform any other plugins
-                        DataRow refTemplate = GetRowFromIndex(cellpos.X);
+                        DataRow libraryRow = GetRowFromIndex(cellpos.X);
                         IMSSynch synchParent = searchProcessPlugin.HostApplication as IMSSynch;
                         if (synchParent != null && (!IsChainSetup)) {
-                            SynchEventArgs parameters = new SynchEventArgs("ChangeLibraryIcon", refTemplate);
+                            SynchEventArgs parameters = new SynchEventArgs("ChangeLibraryIcon", libraryRow);
                             synchParent.FireSynch(this, parameters);
                         }
                     } catch (Exception) {
@@ -2200,8 +2200,8 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                 result = !string.IsNullOrEmpty(path) ;
                 if (result)
                 {
-                    LibraryType lt = GetReferenceTypeFromGridCell(cell);
-                    switch(lt)
+                    LibraryType libraryType = GetReferenceTypeFromGridCell(cell);
+                    switch(libraryType)
                     { 
                         case LibraryType.Local :
                             result = FileMgr.IsFolderNameValid(path);
@@ -2317,14 +2317,14 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             string qualifier = "\\";
             // Remove the selected libraries
             for (int i = length - 1; i >= 0; i--) {
-                int row = rows[i];
-                DataRow table = GetRowFromIndex(row);
-                delLibraryName += qualifier + table["Name"];
+                int rowIndex = rows[i];
+                DataRow row = GetRowFromIndex(rowIndex);
+                delLibraryName += qualifier + row["Name"];
 
                 // Inform the library manager
                 IMSSynch synchParent = searchProcessPlugin.HostApplication as IMSSynch;
                 if (synchParent != null && (!IsChainSetup)) {
-                    SynchEventArgs parameters = new SynchEventArgs("SearchSetupBeforeRemoveLibrary", table);
+                    SynchEventArgs parameters = new SynchEventArgs("SearchSetupBeforeRemoveLibrary", row);
                     synchParent.FireSynch(this, parameters);
                 }
             }
@@ -2998,9 +2998,9 @@ namespace Dralaren.GarmeNex.MSSearchProcess
         {
             // Both defaults are rounded to two decimals before comparing, because edited cells are
             // stored rounded that way.
-            bool flag = false;
+            bool found = false;
             ugRow = null;
-            for(int i = 0; i < this.ultraGrid2.Rows.Count && flag == false; i++)
+            for(int i = 0; i < this.ultraGrid2.Rows.Count && found == false; i++)
             {
                 UltraGridRow r = this.ultraGrid2.Rows[i];
                 double start = double.Parse(r.Cells["Start"].Text);
@@ -3009,11 +3009,11 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                 double def_end = double.Parse(string.Format("{0:F2}", this.defaultRegionEnd));
                 if((start == def_start) && (end == def_end)) 
                 {
-                    flag = true;
+                    found = true;
                     ugRow = r;
                 }
             }
-            return flag;
+            return found;
         }
 
         private void ultraGrid2_MouseEnterElement(object sender, UIElementEventArgs e)
