@@ -1886,7 +1886,6 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             if (e != null && e.Element != null && e.Element.GetType() == typeof(CellUIElement)) { // make sure we are leaving the cell in which the mouse is hovering
                 UltraGridColumn column = e.Element.GetContext(typeof(UltraGridColumn)) as UltraGridColumn;
                 UltraGridRow row = e.Element.GetContext(typeof(UltraGridRow)) as UltraGridRow;
-                UltraGridCell cell = e.Element.GetContext(typeof(UltraGridCell)) as UltraGridCell;
                 if (column != null && row != null) {
                     if (column.Key == "Icon") {
                         FloatingButton.Hide();
@@ -1974,7 +1973,6 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                         UltraGridCell cell = ultraGrid1.ActiveCell;
                         if (cell != null) {
                             UltraGridRow row = cell.Row;
-                            DataTable table = ((DataView)ultraGrid1.DataSource).Table;
                             DataRow dataRow = GetRowFromIndex(cell.Row.Index);
                             if (cell.Column.Key == "Include") {
                                 dataRow["Include"] = !((bool)dataRow["Include"]);
@@ -2246,7 +2244,6 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             if (!IsChainSetup)
             {
                 UltraGridCell cell = e.Cell;
-                DataTable table = ((DataView)ultraGrid1.DataSource).Table;
                 DataRow row = GetRowFromIndex(cell.Row.Index);
                 SynchEventArgs parameters = new SynchEventArgs();
                 parameters.Data = row;
@@ -2572,8 +2569,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                         for (int i = 0; i < blankRegions.Count; i++)
                         {
                             BlankRegion br = (BlankRegion)blankRegions[i];
-                            NONE = br.ParameterSummary; 
-                            builder.Append(NONE);
+                            builder.Append(br.ParameterSummary);
                             if (i < blankRegions.Count - 1)
                             {
                                 builder.Append(listSeparator);
@@ -2879,8 +2875,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                     if (isInEditMode)
                     {
                         this.ultraGrid2.PerformAction(UltraGridAction.ExitEditMode);
-                        UltraGridRow curRow1 = cell.Row;
-                        this.ultraGrid2.ActiveRow = curRow1;
+                        this.ultraGrid2.ActiveRow = cell.Row;
                         this.ultraGrid2.PerformAction(UltraGridAction.BelowCell);
                     } else
                     {
