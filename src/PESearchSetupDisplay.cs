@@ -2289,7 +2289,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             // announced. The audit text lists names as "\B\A" for rows A, B.
             string delLibraryName = "";
             string qualifier = "\\";
-            // Clear the selected libraries
+            // Clear all libraries
             for (int i = tableLibraries.Rows.Count - 1; i >= 0; i--) {
                 DataRow row = tableLibraries.Rows[i];
                 if (row.RowState == DataRowState.Deleted) continue;
