@@ -630,7 +630,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             this.RemoveBlankRegionBut.Size = new System.Drawing.Size(75, 23);
             this.RemoveBlankRegionBut.TabIndex = 2;
             this.RemoveBlankRegionBut.Text = "Remove";
-            this.RemoveBlankRegionBut.Click += new System.EventHandler(this.ultraButton2_Click);
+            this.RemoveBlankRegionBut.Click += new System.EventHandler(this.RemoveBlankRegionBut_Click);
             // 
             // AddBlankRegionBut
             // 
@@ -639,7 +639,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             this.AddBlankRegionBut.Size = new System.Drawing.Size(75, 38);
             this.AddBlankRegionBut.TabIndex = 1;
             this.AddBlankRegionBut.Text = "Add Region";
-            this.AddBlankRegionBut.Click += new System.EventHandler(this.ultraButton1_Click);
+            this.AddBlankRegionBut.Click += new System.EventHandler(this.AddBlankRegionBut_Click);
             // 
             // ultraGrid2
             // 
@@ -1026,8 +1026,8 @@ namespace Dralaren.GarmeNex.MSSearchProcess
         private void SetupGrid() {
             // The grid shows a DataView over tableLibraries, so edits in the grid go straight to
             // that table.
-            DataView deductiveView = new DataView(tableLibraries);
-            ultraGrid1.DataSource = deductiveView;
+            DataView libraryView = new DataView(tableLibraries);
+            ultraGrid1.DataSource = libraryView;
             ultraGrid1.UpdateMode = UpdateMode.OnCellChangeOrLostFocus;
             // Overrides the designer's EditAndSelectText: a click only selects, and editing starts
             // on a double click or by typing (see ultraGrid1_KeyPress).
@@ -1036,7 +1036,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             ultraGrid1.DisplayLayout.Override.AllowColMoving = AllowColMoving.NotAllowed;
 
             // Any change of a library row is reported as a change of the process settings.
-            deductiveView.Table.RowChanged += new DataRowChangeEventHandler(TableRowChangedEventHandler);
+            libraryView.Table.RowChanged += new DataRowChangeEventHandler(TableRowChangedEventHandler);
         }
         private void SetupGridDefaults() 
         {
@@ -1571,7 +1571,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                     string descriptionValue = "";
                     bool readOnlyValue = true;
                     bool includeValue = true;
-                    bool isNotSupportType = false;
+                    bool isUnsupportedType = false;
 
                     FileInfo fileInfo = new FileInfo(filePath);
                     LibraryType libraryType = LibraryType.Commercial;
@@ -1602,13 +1602,13 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                             break;
 
                         default:
-                            isNotSupportType = true;
+                            isUnsupportedType = true;
                             readOnlyValue = false;
                             break;
                     }
 
                     // At current, the Search Libraries display only identifies and manipulates the following extension libraries
-                    if (isNotSupportType)
+                    if (isUnsupportedType)
                     {
                         string caption = localString.LString(ResIds.IDS_SPECTRAL_LIBRARIES_NOSUPPORT_WARNING_CAPTION);
                         string message = localString.LString(ResIds.IDS_SPECTRAL_LIBRARIES_NOSUPPORT_WARNING_MESSAGE);
@@ -1731,10 +1731,10 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                         FloatingButton.Hide();
 
                         // Inform any other plugins
-                        DataRow refTemplate = GetRowFromIndex(cellpos.X);
+                        DataRow libraryRow = GetRowFromIndex(cellpos.X);
                         IMSSynch synchParent = searchProcessPlugin.HostApplication as IMSSynch;
                         if (synchParent != null && (!IsChainSetup)) {
-                            SynchEventArgs parameters = new SynchEventArgs("ChangeLibraryIcon", refTemplate);
+                            SynchEventArgs parameters = new SynchEventArgs("ChangeLibraryIcon", libraryRow);
                             synchParent.FireSynch(this, parameters);
                         }
                     } catch (Exception) {
@@ -1886,7 +1886,6 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             if (e != null && e.Element != null && e.Element.GetType() == typeof(CellUIElement)) { // make sure we are leaving the cell in which the mouse is hovering
                 UltraGridColumn column = e.Element.GetContext(typeof(UltraGridColumn)) as UltraGridColumn;
                 UltraGridRow row = e.Element.GetContext(typeof(UltraGridRow)) as UltraGridRow;
-                UltraGridCell cell = e.Element.GetContext(typeof(UltraGridCell)) as UltraGridCell;
                 if (column != null && row != null) {
                     if (column.Key == "Icon") {
                         FloatingButton.Hide();
@@ -1974,7 +1973,6 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                         UltraGridCell cell = ultraGrid1.ActiveCell;
                         if (cell != null) {
                             UltraGridRow row = cell.Row;
-                            DataTable table = ((DataView)ultraGrid1.DataSource).Table;
                             DataRow dataRow = GetRowFromIndex(cell.Row.Index);
                             if (cell.Column.Key == "Include") {
                                 dataRow["Include"] = !((bool)dataRow["Include"]);
@@ -2200,8 +2198,8 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                 result = !string.IsNullOrEmpty(path) ;
                 if (result)
                 {
-                    LibraryType lt = GetReferenceTypeFromGridCell(cell);
-                    switch(lt)
+                    LibraryType libraryType = GetReferenceTypeFromGridCell(cell);
+                    switch(libraryType)
                     { 
                         case LibraryType.Local :
                             result = FileMgr.IsFolderNameValid(path);
@@ -2246,7 +2244,6 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             if (!IsChainSetup)
             {
                 UltraGridCell cell = e.Cell;
-                DataTable table = ((DataView)ultraGrid1.DataSource).Table;
                 DataRow row = GetRowFromIndex(cell.Row.Index);
                 SynchEventArgs parameters = new SynchEventArgs();
                 parameters.Data = row;
@@ -2292,7 +2289,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             // announced. The audit text lists names as "\B\A" for rows A, B.
             string delLibraryName = "";
             string qualifier = "\\";
-            // Clear the selected libraries
+            // Clear all libraries
             for (int i = tableLibraries.Rows.Count - 1; i >= 0; i--) {
                 DataRow row = tableLibraries.Rows[i];
                 if (row.RowState == DataRowState.Deleted) continue;
@@ -2317,14 +2314,14 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             string qualifier = "\\";
             // Remove the selected libraries
             for (int i = length - 1; i >= 0; i--) {
-                int row = rows[i];
-                DataRow table = GetRowFromIndex(row);
-                delLibraryName += qualifier + table["Name"];
+                int rowIndex = rows[i];
+                DataRow row = GetRowFromIndex(rowIndex);
+                delLibraryName += qualifier + row["Name"];
 
                 // Inform the library manager
                 IMSSynch synchParent = searchProcessPlugin.HostApplication as IMSSynch;
                 if (synchParent != null && (!IsChainSetup)) {
-                    SynchEventArgs parameters = new SynchEventArgs("SearchSetupBeforeRemoveLibrary", table);
+                    SynchEventArgs parameters = new SynchEventArgs("SearchSetupBeforeRemoveLibrary", row);
                     synchParent.FireSynch(this, parameters);
                 }
             }
@@ -2572,8 +2569,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                         for (int i = 0; i < blankRegions.Count; i++)
                         {
                             BlankRegion br = (BlankRegion)blankRegions[i];
-                            NONE = br.ParameterSummary; 
-                            builder.Append(NONE);
+                            builder.Append(br.ParameterSummary);
                             if (i < blankRegions.Count - 1)
                             {
                                 builder.Append(listSeparator);
@@ -2879,8 +2875,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                     if (isInEditMode)
                     {
                         this.ultraGrid2.PerformAction(UltraGridAction.ExitEditMode);
-                        UltraGridRow curRow1 = cell.Row;
-                        this.ultraGrid2.ActiveRow = curRow1;
+                        this.ultraGrid2.ActiveRow = cell.Row;
                         this.ultraGrid2.PerformAction(UltraGridAction.BelowCell);
                     } else
                     {
@@ -2905,14 +2900,14 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                 case Keys.Delete:
                     if (!isInEditMode)
                     {
-                        this.ultraButton2_Click(null, null);
+                        this.RemoveBlankRegionBut_Click(null, null);
                         e.Handled = true;
                     }        
                     break;
             }
         }
 
-        private void ultraButton1_Click(object sender, EventArgs e)
+        private void AddBlankRegionBut_Click(object sender, EventArgs e)
         {
             // New regions get the centred default computed in the constructor, and the new last
             // row is made active so Remove is enabled.
@@ -2931,7 +2926,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             }
         }
 
-        private void ultraButton2_Click(object sender, EventArgs e)
+        private void RemoveBlankRegionBut_Click(object sender, EventArgs e)
         {
             // Removes every selected row, every row with a selected cell and the active row,
             // without a prompt. Afterwards the row at the first collected position becomes active,
@@ -2998,9 +2993,9 @@ namespace Dralaren.GarmeNex.MSSearchProcess
         {
             // Both defaults are rounded to two decimals before comparing, because edited cells are
             // stored rounded that way.
-            bool flag = false;
+            bool found = false;
             ugRow = null;
-            for(int i = 0; i < this.ultraGrid2.Rows.Count && flag == false; i++)
+            for(int i = 0; i < this.ultraGrid2.Rows.Count && found == false; i++)
             {
                 UltraGridRow r = this.ultraGrid2.Rows[i];
                 double start = double.Parse(r.Cells["Start"].Text);
@@ -3009,11 +3004,11 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                 double def_end = double.Parse(string.Format("{0:F2}", this.defaultRegionEnd));
                 if((start == def_start) && (end == def_end)) 
                 {
-                    flag = true;
+                    found = true;
                     ugRow = r;
                 }
             }
-            return flag;
+            return found;
         }
 
         private void ultraGrid2_MouseEnterElement(object sender, UIElementEventArgs e)
