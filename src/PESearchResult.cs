@@ -1127,63 +1127,63 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                 string hdr = summaryReportColumnCaptions[PEProcessSearchResultDataNames.Operand];
                 // The Operand column is the primary key in MakeSummaryResultTable(operandID), and
                 // it is what Merge uses to match rows across operands.
-                MakeColumn(table, hdr, row, typeof(string), false, 100, summaryReportColumnTooltips[PEProcessSearchResultDataNames.Operand], true, false);
+                MakeColumn(table, hdr, row, typeof(string), false, SearchColumnWidths.OperandGuid, summaryReportColumnTooltips[PEProcessSearchResultDataNames.Operand], true, false);
 
                 // add the name(d) column
                 string nhdr = summaryReportColumnCaptions["Name(ID)"];
-                MakeColumn(table, nhdr, row, typeof(string), true, 120, summaryReportColumnTooltips["Name(ID)"], false, false);
+                MakeColumn(table, nhdr, row, typeof(string), true, SearchColumnWidths.NameID, summaryReportColumnTooltips["Name(ID)"], false, false);
             }
 
             // add a description column
             string dhdr = summaryReportColumnCaptions[PEProcessSearchResultDataNames.Description];
-            MakeColumn(table, dhdr, row, typeof(string), true, 170, summaryReportColumnTooltips[PEProcessSearchResultDataNames.Description], false, false);
+            MakeColumn(table, dhdr, row, typeof(string), true, SearchColumnWidths.Description, summaryReportColumnTooltips[PEProcessSearchResultDataNames.Description], false, false);
 
             idcolumn = GetIndexedColumnID(PEProcessSearchResultDataNames.SearchRange, row, flags);
-            MakeColumn(table, idcolumn, row, typeof(string), false, 120, summaryReportColumnTooltips[PEProcessSearchResultDataNames.SearchRange], false, false);
+            MakeColumn(table, idcolumn, row, typeof(string), false, SearchColumnWidths.SearchRange, summaryReportColumnTooltips[PEProcessSearchResultDataNames.SearchRange], false, false);
 
             idcolumn = GetIndexedColumnID(PEProcessSearchResultDataNames.HitCorrelation, row, flags);
-            MakeColumn(table, idcolumn, row, typeof(string), true, 150, summaryReportColumnTooltips[PEProcessSearchResultDataNames.HitCorrelation], false, true);
+            MakeColumn(table, idcolumn, row, typeof(string), true, SearchColumnWidths.HitCorrelation, summaryReportColumnTooltips[PEProcessSearchResultDataNames.HitCorrelation], false, true);
 
             idcolumn = GetIndexedColumnID(PEProcessSearchResultDataNames.HitSpectrumID, row, flags);
-            MakeColumn(table, idcolumn, row, typeof(string), true, 120, summaryReportColumnTooltips[PEProcessSearchResultDataNames.HitSpectrumID], false, false);
+            MakeColumn(table, idcolumn, row, typeof(string), true, SearchColumnWidths.HitSpectrumID, summaryReportColumnTooltips[PEProcessSearchResultDataNames.HitSpectrumID], false, false);
 
             idcolumn = GetIndexedColumnID(PEProcessSearchResultDataNames.HitDescription, row, flags);
-            MakeColumn(table, idcolumn, row, typeof(string), true, 120, summaryReportColumnTooltips[PEProcessSearchResultDataNames.HitDescription], false, false);
+            MakeColumn(table, idcolumn, row, typeof(string), true, SearchColumnWidths.HitDescription, summaryReportColumnTooltips[PEProcessSearchResultDataNames.HitDescription], false, false);
 
             idcolumn = GetIndexedColumnID(PEProcessSearchResultDataNames.LibraryName, row, flags);
-            MakeColumn(table, idcolumn, row, typeof(string), false, 120, summaryReportColumnTooltips[PEProcessSearchResultDataNames.LibraryName], false, false);
+            MakeColumn(table, idcolumn, row, typeof(string), false, SearchColumnWidths.LibraryName, summaryReportColumnTooltips[PEProcessSearchResultDataNames.LibraryName], false, false);
 
             idcolumn = GetIndexedColumnID(PEProcessSearchResultDataNames.LibraryPath, row, flags);
-            MakeColumn(table, idcolumn, row, typeof(string), false, 170, summaryReportColumnTooltips[PEProcessSearchResultDataNames.LibraryPath], false, false);
+            MakeColumn(table, idcolumn, row, typeof(string), false, SearchColumnWidths.LibraryPath, summaryReportColumnTooltips[PEProcessSearchResultDataNames.LibraryPath], false, false);
 
             idcolumn = GetIndexedColumnID(PEProcessSearchResultDataNames.LibraryDescription, row, flags);
-            MakeColumn(table, idcolumn, row, typeof(string), false, 170, summaryReportColumnTooltips[PEProcessSearchResultDataNames.LibraryDescription], false, false);
+            MakeColumn(table, idcolumn, row, typeof(string), false, SearchColumnWidths.LibraryDescription, summaryReportColumnTooltips[PEProcessSearchResultDataNames.LibraryDescription], false, false);
 
             idcolumn = GetIndexedColumnID(PEProcessSearchResultDataNames.LibrariesSearched, row, flags);
-            MakeColumn(table, idcolumn, row, typeof(string), false, 170, summaryReportColumnTooltips[PEProcessSearchResultDataNames.LibrariesSearched], false, false);
+            MakeColumn(table, idcolumn, row, typeof(string), false, SearchColumnWidths.LibrariesSearched, summaryReportColumnTooltips[PEProcessSearchResultDataNames.LibrariesSearched], false, false);
 
             // The process chain columns have no entry in the tooltip dictionary, so an empty
             // tooltip is passed here. Reading summaryReportColumnTooltips with those keys would
             // throw KeyNotFoundException.
             idcolumn = GetIndexedColumnID(SearchBestHitIDs.ProcessChainID, row);
-            MakeColumn(table, idcolumn, row, typeof(string), false, 100, "", true, false);
+            MakeColumn(table, idcolumn, row, typeof(string), false, SearchColumnWidths.ProcessChainID, "", true, false);
 
             idcolumn = GetIndexedColumnID(SearchBestHitIDs.ProcessChainRunID, row);
-            MakeColumn(table, idcolumn, row, typeof(string), false, 100, "", true, false);
+            MakeColumn(table, idcolumn, row, typeof(string), false, SearchColumnWidths.ProcessChainRunID, "", true, false);
 
             idcolumn = GetIndexedColumnID(SearchBestHitIDs.ExecutionOrder, row);
-            MakeColumn(table, idcolumn, row, typeof(string), false, 100, "", true, false);
+            MakeColumn(table, idcolumn, row, typeof(string), false, SearchColumnWidths.ExecutionOrder, "", true, false);
 
             idcolumn = GetIndexedColumnID(SearchBestHitIDs.ExecutionSummary, row);
             // The tooltip is looked up with SearchSourceIDs.ExecutionSummary, while the
             // constructor stored it under SearchBestHitIDs.ExecutionSummary. Both keys have to
             // name the same string for this lookup to succeed.
-            MakeColumn(table, idcolumn, row, typeof(string), false, 150, summaryReportColumnTooltips[SearchSourceIDs.ExecutionSummary], false, false);
+            MakeColumn(table, idcolumn, row, typeof(string), false, SearchColumnWidths.ExecutionSummary, summaryReportColumnTooltips[SearchSourceIDs.ExecutionSummary], false, false);
 
             // StepVisibilityFlag is the only column typed Int16, so the value copied into it in
             // PopulateRow must convert to a short.
             idcolumn = GetIndexedColumnID(SearchBestHitIDs.StepVisibilityFlag, row);
-            MakeColumn(table, idcolumn, row, typeof(Int16), false, 100, "", true, false);
+            MakeColumn(table, idcolumn, row, typeof(Int16), false, SearchColumnWidths.StepVisibilityFlag, "", true, false);
 
             // The SearchError column exists only under touch execution. The caption for it is
             // added in the constructor under the same condition, so the two checks must stay in
@@ -1191,7 +1191,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             if (PEExecutionEnvironment.TouchExecution)
             {
                 idcolumn = GetIndexedColumnID(SearchBestHitIDs.SearchError, row);
-                MakeColumn(table, idcolumn, typeof(string), true, 150, "", false, false, true);
+                MakeColumn(table, idcolumn, typeof(string), true, SearchColumnWidths.SearchError, "", false, false, true);
             }
         }
 
