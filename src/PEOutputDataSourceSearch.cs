@@ -57,8 +57,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess {
           }
         }
       }
-      catch (Exception ex) {
-        string msg = ex.Message;
+      catch (Exception) {
       }
     }
 
@@ -112,8 +111,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess {
           rcs.SetSpectrum(ids);
         }
       }
-      catch (Exception ex) {
-        string msg = ex.Message;
+      catch (Exception) {
       }
     }
 
@@ -178,8 +176,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess {
             }
           }
         }
-        catch (Exception ex) {
-          string msg = ex.Message;
+        catch (Exception) {
         }
         // Null when the parent holds no process results, the result is missing, or any step
         // throws.
@@ -240,8 +237,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess {
             }
           }
         }
-        catch (Exception ex) {
-          string msg = ex.Message;
+        catch (Exception) {
         }
         // Each matching spectrum overwrites filteredTable, so the table from the last match is
         // returned, or null if none matched.

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Configuration;
 using System.Data;
 using System.Diagnostics;
 using System.IO;
@@ -772,8 +771,6 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             IMSAppInfo appInfo = HostApplication.ApplicationInfo;
             if (null != appInfo)
             {
-                System.Configuration.AppSettingsReader appSettings = new AppSettingsReader();
-
                 String globalLibraryPath = SearchLibraryUtils.GlobalLibrariesFolder;
                 if (Directory.Exists(globalLibraryPath))
                 {
@@ -1305,10 +1302,9 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                 if (null != popupTool)
                 {
                     String toolsMenu = LString(ResIds.IDS_PROCESS_SEARCH_SPECTRA);
-                    String calculateID = processID;
                     System.Drawing.Image[] images = Support.Load.ImagesFromIconFile(searchSpectraIconName);
-                    HostApplication.AddMenuItem(popupTool, calculateID, toolsMenu, false, Shortcut.None, images[0], images[1]);
-                    Infragistics.Win.UltraWinToolbars.ToolBase toolBase = HostApplication.GetMenuTool("SearchPopup", calculateID) as Infragistics.Win.UltraWinToolbars.ToolBase;
+                    HostApplication.AddMenuItem(popupTool, processID, toolsMenu, false, Shortcut.None, images[0], images[1]);
+                    Infragistics.Win.UltraWinToolbars.ToolBase toolBase = HostApplication.GetMenuTool("SearchPopup", processID) as Infragistics.Win.UltraWinToolbars.ToolBase;
                     // The sub-item is kept out of the toolbar customizer dialog.
                     toolBase.SharedProps.ShowInCustomizer = false;
 
@@ -1378,8 +1374,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             {
                 AxGSGRAPH32Lib.AxGsgraph32 graph = (AxGSGRAPH32Lib.AxGsgraph32)gsGraph;
                 String id = LString(ResIds.IDS_PROCESS_SEARCH_SPECTRA);
-                int menuId = MenuID;
-                graph.AddCurveMenuItem(processMenu, id, menuId);
+                graph.AddCurveMenuItem(processMenu, id, MenuID);
             }
             catch (Exception) { }
         }

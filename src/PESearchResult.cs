@@ -519,7 +519,6 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             object[] key = new object[2] { keyID, graphID };
 
             DataTable bestHitTab = base.Result.Tables["SearchBestHits"];
-            DataTable hitListTab = base.Result.Tables["SearchDetails"];
             DataRow bestHitRow = bestHitTab.Rows.Find(key);
             if (bestHitRow != null)
             {
@@ -566,7 +565,6 @@ namespace Dralaren.GarmeNex.MSSearchProcess
         public override void DeleteResults(string operandID)
         {
             DataTable bestHitTab = base.Result.Tables["SearchBestHits"];
-            DataTable hitListTab = base.Result.Tables["SearchDetails"];
 
             StringBuilder selectstring = new StringBuilder();
             selectstring.Append(PEProcessSearchResultDataNames.Operand);
@@ -898,7 +896,6 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             // this question is asked during formula construction, but performed
             // in an other contexts.
             List<string> variableNames = new List<string>();
-            DataTable srcSearchResult = result.Tables[resultTableName];
             for (int i = 0, last = operandIDs.Count; i < last; i++)
             {
                 List<string> operandVariableNames = GetOperandVariableNames(resultTableName, operandGuidColumnID, operandIDs[i]);
@@ -1070,9 +1067,6 @@ namespace Dralaren.GarmeNex.MSSearchProcess
         /// <returns>A DataTable with columns corresponding to each operand ID for which an analysis was performed</returns>
         private DataTable MakeSummaryResultsTable(List<string> operandIDs)
         {
-            // get the source results
-            DataTable srcBestHitResult = this.result.Tables["SearchBestHits"];
-
             // get the number of operand IDs for which an analysis was performed
             int operandCount = operandIDs.Count;
 
@@ -1314,11 +1308,8 @@ namespace Dralaren.GarmeNex.MSSearchProcess
         #region Chain Summary methods
         public override DataTable ChainSummaryResult(string runID)
         {
-            DataTable retTable = null;
-
             // make a summary table of the group results
-            retTable = MakeChainSummaryResultsTable(runID);
-            return retTable;
+            return MakeChainSummaryResultsTable(runID);
         }
 
 
