@@ -47,11 +47,11 @@ namespace Dralaren.GarmeNex.MSSearchProcess {
             // Send runs PrepareReference synchronously on the GUI thread, so callbackData holds
             // the loaded spectrum, or nothing, by the time the next line reads it.
             this.Host.GuiContext.Send(referenceDelegate, callbackData);
-            NamedIDSet2C1I nidset2 = callbackData.GetNamedIDSet();
+            NamedIDSet2C1I referenceSpectrum = callbackData.GetNamedIDSet();
             // Dataset stays null when the library plugin was not found or loading failed, and then
             // the measured spectra are left unchanged.
-            if (nidset2.Dataset != null) {
-              this.Spectra.Add(nidset2);
+            if (referenceSpectrum.Dataset != null) {
+              this.Spectra.Add(referenceSpectrum);
               referenceAdded = true;
             }
           }
@@ -68,18 +68,18 @@ namespace Dralaren.GarmeNex.MSSearchProcess {
     /// </summary>
     public override GraphOutput UserGraphOutput {
       get {
-        NamedIDSet2C1I nids = new NamedIDSet2C1I();
+        NamedIDSet2C1I reference = new NamedIDSet2C1I();
         // When the constructor added the reference, the last spectrum (that reference) is taken
         // out so the user graph is built from the measured spectra only.
         if (referenceAdded) {
-          nids = Spectra[Spectra.Count - 1];
+          reference = Spectra[Spectra.Count - 1];
           Spectra.RemoveAt(Spectra.Count - 1);
         }
         GraphOutput go = GraphOutput;
         // The removed spectrum is put back so Spectra keeps the same count and order after the
         // getter returns.
-        if (nids.Dataset != null)
-          Spectra.Add(nids);
+        if (reference.Dataset != null)
+          Spectra.Add(reference);
         return go;
       }
     }
@@ -100,15 +100,15 @@ namespace Dralaren.GarmeNex.MSSearchProcess {
     /// </summary>
     private void PrepareReference (object state) {
       try {
-        ReferenceComSynch rcs = (ReferenceComSynch)state;
-        string referenceId = rcs.row["ReferenceID"].ToString();
-        string libraryId = rcs.row["LibraryID"].ToString();
+        ReferenceComSynch callbackData = (ReferenceComSynch)state;
+        string referenceId = callbackData.row["ReferenceID"].ToString();
+        string libraryId = callbackData.row["LibraryID"].ToString();
         IMSLibrary library = this.Host.FindPlugin(libraryId) as IMSLibrary;
         // A plugin that is missing or is not an IMSLibrary leaves the callback data without a
         // spectrum.
         if (library != null) {
           IDSet2C1I ids = library.ReferenceIDSet2C1I(referenceId, false);
-          rcs.SetSpectrum(ids);
+          callbackData.SetSpectrum(ids);
         }
       }
       catch (Exception) {
@@ -119,12 +119,12 @@ namespace Dralaren.GarmeNex.MSSearchProcess {
       get {
         DataTable searchResults = null;
         try {
-          IMSGraphProcessResults osgpr = parent as IMSGraphProcessResults;
-          if (osgpr != null) {
-            string locatorProcessResultId = processTransformUI.ProcessResultID;
-            IMSProcessResult locatorProcessResult = osgpr.ProcessResult(locatorProcessResultId);
-            if (locatorProcessResult != null) {
-              DataTable searchBestHitsTable = locatorProcessResult.Result.Tables["SearchBestHits"];
+          IMSGraphProcessResults graphProcessResults = parent as IMSGraphProcessResults;
+          if (graphProcessResults != null) {
+            string processResultId = processTransformUI.ProcessResultID;
+            IMSProcessResult processResult = graphProcessResults.ProcessResult(processResultId);
+            if (processResult != null) {
+              DataTable searchBestHitsTable = processResult.Result.Tables["SearchBestHits"];
               // The run ID is quoted as a string literal, while the execution order is compared as
               // a number.
               string filter = string.Format("{0} = '{1}' AND {2} = {3}",
@@ -133,8 +133,8 @@ namespace Dralaren.GarmeNex.MSSearchProcess {
               Dictionary<string, string> captionBases = new Dictionary<string, string>();
               for (int columnIndex = 0; columnIndex < searchResults.Columns.Count; columnIndex++) {
                 string columnName = searchResults.Columns[columnIndex].ToString();
-                if (locatorProcessResult.SummaryReportColumnCaptionBases.ContainsKey(columnName)) {
-                  captionBases[columnName] = locatorProcessResult.SummaryReportColumnCaptionBases[columnName];
+                if (processResult.SummaryReportColumnCaptionBases.ContainsKey(columnName)) {
+                  captionBases[columnName] = processResult.SummaryReportColumnCaptionBases[columnName];
                 }
               }
               searchResults.ExtendedProperties.Add(TableExtendedProperties.ColumnBaseCaptions, captionBases);
@@ -142,12 +142,12 @@ namespace Dralaren.GarmeNex.MSSearchProcess {
               int chainTableRowCount = searchBestHitsTable.Rows.Count;
               filter = string.Format("{0} = '{1}' AND {2} > {3}",
                 SearchSourceIDs.ProcessChainRunID, RunID, SearchSourceIDs.ExecutionOrder, StepIndex);
-              DataRow[] rowsAfterDisplayedStep1 = searchBestHitsTable.Select(filter);
-              int rowAfterDisplayedStepCount1 = rowsAfterDisplayedStep1.Length;
+              DataRow[] rowsAfterDisplayedStep = searchBestHitsTable.Select(filter);
+              int rowAfterDisplayedStepCount = rowsAfterDisplayedStep.Length;
               // The postfix counts the best-hit rows up to and including this step, minus one. For
               // example, 10 rows in the table with 3 rows from later steps of this run gives 10 -
               // 3 - 1 = 6. The total counts rows from every run in the table, not only this one.
-              int postfix = chainTableRowCount - rowAfterDisplayedStepCount1 - 1;
+              int postfix = chainTableRowCount - rowAfterDisplayedStepCount - 1;
               searchResults.ExtendedProperties.Add(TableExtendedProperties.ColumnPostfix, postfix);
               // In touch execution, a row with no hit spectrum but with an error text keeps
               // SearchError and takes the hit columns out of the table, once. Without such a row
@@ -188,10 +188,10 @@ namespace Dralaren.GarmeNex.MSSearchProcess {
       get {
         DataTable filteredTable = null;
         try {
-          IMSGraphProcessResults osgpr = parent as IMSGraphProcessResults;
-          if (osgpr != null) {
+          IMSGraphProcessResults graphProcessResults = parent as IMSGraphProcessResults;
+          if (graphProcessResults != null) {
             string processResultId = processTransformUI.ProcessResultID;
-            IMSProcessResult processResult = osgpr.ProcessResult(processResultId);
+            IMSProcessResult processResult = graphProcessResults.ProcessResult(processResultId);
             if (processResult != null) {
               Dictionary<string, string> spectrumRunIDs = SpectrumIDs;
               for (int sampleIndex = 0; sampleIndex < spectra.Count; sampleIndex++) {
@@ -207,10 +207,10 @@ namespace Dralaren.GarmeNex.MSSearchProcess {
                   // Details are built only when exactly one best-hit row matches this run, step
                   // and spectrum.
                   if (rows.Length == 1) {
-                    string locatorSearchId = rows[0]["SearchID"].ToString();
+                    string searchId = rows[0]["SearchID"].ToString();
                     // Filter the search details table
                     DataTable searchDetailsTable = processResult.Result.Tables["SearchDetails"];
-                    filter = string.Format("{0} = '{1}'", "SearchID", locatorSearchId);
+                    filter = string.Format("{0} = '{1}'", "SearchID", searchId);
                     // Candidates are sorted by HitCorrelation, best match first.
                     filteredTable = FilteredTable(searchDetailsTable, filter, "HitCorrelation DESC");
                     Dictionary<string, string> captionBases = new Dictionary<string, string>();
