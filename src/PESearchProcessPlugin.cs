@@ -1282,13 +1282,13 @@ namespace Dralaren.GarmeNex.MSSearchProcess
 
                 if (null == popupTool)
                 {
-                    String toolsMenu = LString(ResIds.IDS_PROCESS_SEARCH_CAPTION);
+                    String caption = LString(ResIds.IDS_PROCESS_SEARCH_CAPTION);
                     String newGroup = "Results";
                     System.Drawing.Image[] images = Support.Load.ImagesFromIconFile(searchIconName);
 
                     // A separator goes before the popup when the items before it are of another group.
                     HostApplication.AddPopupMenuItem(parentMenu, "SearchPopup",
-                                                     toolsMenu, (0 != String.Compare(lastGroup, newGroup, true)) && (lastGroup != ""),
+                                                     caption, (0 != String.Compare(lastGroup, newGroup, true)) && (lastGroup != ""),
                                                      Shortcut.None, images[0], images[1]);
                     lastGroup = newGroup;
                 }
@@ -1301,9 +1301,9 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                 }
                 if (null != popupTool)
                 {
-                    String toolsMenu = LString(ResIds.IDS_PROCESS_SEARCH_SPECTRA);
+                    String caption = LString(ResIds.IDS_PROCESS_SEARCH_SPECTRA);
                     System.Drawing.Image[] images = Support.Load.ImagesFromIconFile(searchSpectraIconName);
-                    HostApplication.AddMenuItem(popupTool, processID, toolsMenu, false, Shortcut.None, images[0], images[1]);
+                    HostApplication.AddMenuItem(popupTool, processID, caption, false, Shortcut.None, images[0], images[1]);
                     Infragistics.Win.UltraWinToolbars.ToolBase toolBase = HostApplication.GetMenuTool("SearchPopup", processID) as Infragistics.Win.UltraWinToolbars.ToolBase;
                     // The sub-item is kept out of the toolbar customizer dialog.
                     toolBase.SharedProps.ShowInCustomizer = false;
@@ -1333,17 +1333,17 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                     String tooltip = "";
                     System.Drawing.Image[] images = Dralaren.GarmeNex.Support.Load.ImagesFromIconFile(searchIconName);
 
-                    PopupMenuTool calculateTool = (PopupMenuTool)AddTool(ultraToolbarsManager, typeof(PopupMenuTool),
+                    PopupMenuTool popupTool = (PopupMenuTool)AddTool(ultraToolbarsManager, typeof(PopupMenuTool),
                                                                          name, caption, tooltip, Shortcut.None, images[0], images[1]);
 
-                    UltraToolbar findToolbar = ultraToolbarsManager.Toolbars["Process"];
+                    UltraToolbar processToolbar = ultraToolbarsManager.Toolbars["Process"];
                     // The popup and its sub-button are placed only when missing, so calling this
                     // again for the same graph adds no duplicate tools.
-                    if (!findToolbar.Tools.Exists(name))
+                    if (!processToolbar.Tools.Exists(name))
                     {
-                        findToolbar.Tools.Add(calculateTool);
-                        calculateTool.InstanceProps.IsFirstInGroup = false;
-                        calculateTool.SharedProps.Category = findToolbar.Text;
+                        processToolbar.Tools.Add(popupTool);
+                        popupTool.InstanceProps.IsFirstInGroup = false;
+                        popupTool.SharedProps.Category = processToolbar.Text;
                     }
 
                     String subName = ProcessID;
@@ -1354,9 +1354,9 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                     ToolBase subTool = AddTool(ultraToolbarsManager, typeof(ButtonTool),
                                                     subName, caption, tooltip, Shortcut.None, images[0], images[1]);
 
-                    if (!calculateTool.Tools.Exists(subName))
+                    if (!popupTool.Tools.Exists(subName))
                     {
-                        calculateTool.Tools.AddTool(subName);
+                        popupTool.Tools.AddTool(subName);
                         subTool.SharedProps.Category = LString(ResIds.IDS_SEARCH_BUTTON);
                     }
                 }
@@ -1373,8 +1373,8 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             try
             {
                 AxGSGRAPH32Lib.AxGsgraph32 graph = (AxGSGRAPH32Lib.AxGsgraph32)gsGraph;
-                String id = LString(ResIds.IDS_PROCESS_SEARCH_SPECTRA);
-                graph.AddCurveMenuItem(processMenu, id, MenuID);
+                String caption = LString(ResIds.IDS_PROCESS_SEARCH_SPECTRA);
+                graph.AddCurveMenuItem(processMenu, caption, MenuID);
             }
             catch (Exception) { }
         }
