@@ -159,13 +159,13 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                     }
 
                     // choose search result details table rows that match this result's graph ID
-                    StringBuilder expression2 = new StringBuilder();
-                    expression2.Append(PEProcessSearchResultDataNames.GraphID);
-                    expression2.Append("= '");
-                    expression2.Append(graphID);
-                    expression2.Append("'");
+                    StringBuilder hitListExpression = new StringBuilder();
+                    hitListExpression.Append(PEProcessSearchResultDataNames.GraphID);
+                    hitListExpression.Append("= '");
+                    hitListExpression.Append(graphID);
+                    hitListExpression.Append("'");
 
-                    DataRow[] hitListRows = srcHitListResult.Select(expression2.ToString());
+                    DataRow[] hitListRows = srcHitListResult.Select(hitListExpression.ToString());
                     foreach (DataRow srcRow in hitListRows)
                     {
                         DataRow dstRow = dstHitListResult.NewRow();
@@ -385,10 +385,10 @@ namespace Dralaren.GarmeNex.MSSearchProcess
 
                     if (!bFound)
                     {
-                        DataRow[] childRows2 = dstBestHitView.Rows[y].GetChildRows("SearchHits");
-                        int childRowCount2 = childRows2.Length;
-                        for (int let = childRowCount2 - 1; let >= 0; let--)
-                            childRows2[let].Delete();
+                        DataRow[] childRows = dstBestHitView.Rows[y].GetChildRows("SearchHits");
+                        int childRowCount = childRows.Length;
+                        for (int t = childRowCount - 1; t >= 0; t--)
+                            childRows[t].Delete();
                         dstBestHitView.Rows[y].Delete();
                     }
                 }
@@ -440,14 +440,14 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                     int graphIDColumnIndex = dstBestHitView.Columns.IndexOf(dstBestHitView.Columns[PEProcessSearchResultDataNames.GraphID]);
 
                     // See if this row is already in the target result table
-                    StringBuilder selectstring3 = new StringBuilder();
-                    selectstring3.Append(PEProcessSearchResultDataNames.SearchID);
-                    selectstring3.Append(" = '");
-                    selectstring3.Append(searchRow[PEProcessSearchResultDataNames.SearchID].ToString());
-                    selectstring3.Append("'");
+                    StringBuilder searchIDSelect = new StringBuilder();
+                    searchIDSelect.Append(PEProcessSearchResultDataNames.SearchID);
+                    searchIDSelect.Append(" = '");
+                    searchIDSelect.Append(searchRow[PEProcessSearchResultDataNames.SearchID].ToString());
+                    searchIDSelect.Append("'");
                     // Existence is checked across all graphs in the target, not per newGraphID,
                     // unlike GetFilteredResult.
-                    bool bDstResultRowExists = dstBestHitView.Select(selectstring3.ToString()).Length > 0;
+                    bool bDstResultRowExists = dstBestHitView.Select(searchIDSelect.ToString()).Length > 0;
 
                     // add new blank row to the best hit table
                     // copy row contents to new row for of each destination table
@@ -476,12 +476,12 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                         int dstrowIDColumnIndex = dstHitListView.Columns.IndexOf(dstHitListView.Columns[PEProcessSearchResultDataNames.RowID]);
 
                         // See if this details row is already in the target table
-                        StringBuilder selectstring2 = new StringBuilder();
-                        selectstring2.Append(PEProcessSearchResultDataNames.RowID);
-                        selectstring2.Append(" = '");
-                        selectstring2.Append(hitListRow[PEProcessSearchResultDataNames.RowID].ToString());
-                        selectstring2.Append("'");
-                        bool bDstHitListRowExists = dstHitListView.Select(selectstring2.ToString()).Length > 0;
+                        StringBuilder rowIDSelect = new StringBuilder();
+                        rowIDSelect.Append(PEProcessSearchResultDataNames.RowID);
+                        rowIDSelect.Append(" = '");
+                        rowIDSelect.Append(hitListRow[PEProcessSearchResultDataNames.RowID].ToString());
+                        rowIDSelect.Append("'");
+                        bool bDstHitListRowExists = dstHitListView.Select(rowIDSelect.ToString()).Length > 0;
 
                         // add new blank row to the hit list table
                         // copy row contents to new row for of each destination table
@@ -550,9 +550,9 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                 if (bestHitTab.Rows.Count > 0)
                 {
                     // return the last search ID
-                    DataRow dstrow = bestHitTab.Rows[bestHitTab.Rows.Count - 1];
+                    DataRow lastRow = bestHitTab.Rows[bestHitTab.Rows.Count - 1];
 
-                    newkey = dstrow[PEProcessSearchResultDataNames.SearchID2].ToString();
+                    newkey = lastRow[PEProcessSearchResultDataNames.SearchID2].ToString();
                 }
                 return newkey;
             }
@@ -581,8 +581,8 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                     if (hitListRows != null)
                     {
                         int hitListRowCount = hitListRows.Length;
-                        for (int let = hitListRowCount - 1; let >= 0; let--)
-                            hitListRows[let].Delete();
+                        for (int t = hitListRowCount - 1; t >= 0; t--)
+                            hitListRows[t].Delete();
                     }
                     bestHitRows[k].Delete();
                 }
@@ -938,8 +938,8 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                 SearchFlags flags = (SearchFlags)operandRows[i][PEProcessSearchResultDataNames.Flags];
 
                 // best hit is relative correlation between 0 and 1
-                string varDelta = GetIndexedColumnID(PEProcessSearchResultDataNames.HitCorrelation, i);
-                variableNames.Add(varDelta);
+                string variableName = GetIndexedColumnID(PEProcessSearchResultDataNames.HitCorrelation, i);
+                variableNames.Add(variableName);
             }
             return variableNames;
         }
