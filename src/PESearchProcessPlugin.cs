@@ -593,7 +593,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
 
         #endregion
 
-        #region IPESetupPlugin Members
+        #region IMSSetupPlugin Members
 
         public override bool Initialize(IMSHost host)
         {
@@ -1104,7 +1104,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
         }
 
 
-        #region IMSProcessPlugin Members
+        #region IMSProcess Members
 
         public override string ProcessDisplayName
         {
@@ -1381,7 +1381,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
 
         #endregion
 
-        #region IPEProcessChainEquationSupport Members
+        #region IMSProcessChainEquationSupport Members
 
         public List<String> ChainVariableNames(IMSProcessChain chain, int stepIndex)
         {

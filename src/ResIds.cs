@@ -1,7 +1,5 @@
 /// <summary>
-/// Values count up from 0 in declaration order and serve as string resource IDs. Insert, remove or
-/// reorder entries only together with the resource table, or every later name maps to the wrong
-/// string.
+/// The member names are the keys of the string table, Strings.resx.
 /// </summary>
 enum ResIds
 {
@@ -87,9 +85,6 @@ enum ResIds
     // Results
     IDS_PROCESS_SOURCE_SEARCH_RESULTS,
     IDS_PROCESS_DETAILS_SEARCH_RESULTS,
-	/// <summary>
-	/// A tab indents this entry; it does not change its value.
-	/// </summary>
 	IDS_COLUMN_SEARCH_ID,                      // description of spectrum searched
     IDS_COLUMN_GRAPH_ID,                       // descrption of destination graph
     IDS_COLUMN_OPERAND_GUID,                   // Column hide in result (detail) grid only
@@ -287,8 +282,5 @@ enum ResIds
     IDS_ERR_TOUCH_OPEN_LIB,
     IDS_SEARCH_SET_AS_RESULT_TOUCH,
 
-    /// <summary>
-    /// Last entry; add new IDs after it so the existing values keep their positions.
-    /// </summary>
     IDS_SPECTRAL_LIBRARIES_SETUP_DETAILS
 };

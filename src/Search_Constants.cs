@@ -4,8 +4,7 @@ using Dralaren.GarmeNex.MSInterfaces ;
 namespace Dralaren.GarmeNex.MSSearchProcess
 {
     /// <summary>
-    /// Grid column widths in pixels; the widths are the only thing tying a column to its constant,
-    /// so renaming a column needs no change here.
+    /// Grid column widths in pixels.
     /// </summary>
     public struct SearchColumnWidths
     {
