@@ -159,13 +159,13 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                     }
 
                     // choose search result details table rows that match this result's graph ID
-                    StringBuilder expression2 = new StringBuilder();
-                    expression2.Append(PEProcessSearchResultDataNames.GraphID);
-                    expression2.Append("= '");
-                    expression2.Append(graphID);
-                    expression2.Append("'");
+                    StringBuilder hitListExpression = new StringBuilder();
+                    hitListExpression.Append(PEProcessSearchResultDataNames.GraphID);
+                    hitListExpression.Append("= '");
+                    hitListExpression.Append(graphID);
+                    hitListExpression.Append("'");
 
-                    DataRow[] hitListRows = srcHitListResult.Select(expression2.ToString());
+                    DataRow[] hitListRows = srcHitListResult.Select(hitListExpression.ToString());
                     foreach (DataRow srcRow in hitListRows)
                     {
                         DataRow dstRow = dstHitListResult.NewRow();
@@ -385,10 +385,10 @@ namespace Dralaren.GarmeNex.MSSearchProcess
 
                     if (!bFound)
                     {
-                        DataRow[] childRows2 = dstBestHitView.Rows[y].GetChildRows("SearchHits");
-                        int childRowCount2 = childRows2.Length;
-                        for (int let = childRowCount2 - 1; let >= 0; let--)
-                            childRows2[let].Delete();
+                        DataRow[] childRows = dstBestHitView.Rows[y].GetChildRows("SearchHits");
+                        int childRowCount = childRows.Length;
+                        for (int t = childRowCount - 1; t >= 0; t--)
+                            childRows[t].Delete();
                         dstBestHitView.Rows[y].Delete();
                     }
                 }
@@ -440,14 +440,14 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                     int graphIDColumnIndex = dstBestHitView.Columns.IndexOf(dstBestHitView.Columns[PEProcessSearchResultDataNames.GraphID]);
 
                     // See if this row is already in the target result table
-                    StringBuilder selectstring3 = new StringBuilder();
-                    selectstring3.Append(PEProcessSearchResultDataNames.SearchID);
-                    selectstring3.Append(" = '");
-                    selectstring3.Append(searchRow[PEProcessSearchResultDataNames.SearchID].ToString());
-                    selectstring3.Append("'");
+                    StringBuilder searchIDSelect = new StringBuilder();
+                    searchIDSelect.Append(PEProcessSearchResultDataNames.SearchID);
+                    searchIDSelect.Append(" = '");
+                    searchIDSelect.Append(searchRow[PEProcessSearchResultDataNames.SearchID].ToString());
+                    searchIDSelect.Append("'");
                     // Existence is checked across all graphs in the target, not per newGraphID,
                     // unlike GetFilteredResult.
-                    bool bDstResultRowExists = dstBestHitView.Select(selectstring3.ToString()).Length > 0;
+                    bool bDstResultRowExists = dstBestHitView.Select(searchIDSelect.ToString()).Length > 0;
 
                     // add new blank row to the best hit table
                     // copy row contents to new row for of each destination table
@@ -476,12 +476,12 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                         int dstrowIDColumnIndex = dstHitListView.Columns.IndexOf(dstHitListView.Columns[PEProcessSearchResultDataNames.RowID]);
 
                         // See if this details row is already in the target table
-                        StringBuilder selectstring2 = new StringBuilder();
-                        selectstring2.Append(PEProcessSearchResultDataNames.RowID);
-                        selectstring2.Append(" = '");
-                        selectstring2.Append(hitListRow[PEProcessSearchResultDataNames.RowID].ToString());
-                        selectstring2.Append("'");
-                        bool bDstHitListRowExists = dstHitListView.Select(selectstring2.ToString()).Length > 0;
+                        StringBuilder rowIDSelect = new StringBuilder();
+                        rowIDSelect.Append(PEProcessSearchResultDataNames.RowID);
+                        rowIDSelect.Append(" = '");
+                        rowIDSelect.Append(hitListRow[PEProcessSearchResultDataNames.RowID].ToString());
+                        rowIDSelect.Append("'");
+                        bool bDstHitListRowExists = dstHitListView.Select(rowIDSelect.ToString()).Length > 0;
 
                         // add new blank row to the hit list table
                         // copy row contents to new row for of each destination table
@@ -519,7 +519,6 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             object[] key = new object[2] { keyID, graphID };
 
             DataTable bestHitTab = base.Result.Tables["SearchBestHits"];
-            DataTable hitListTab = base.Result.Tables["SearchDetails"];
             DataRow bestHitRow = bestHitTab.Rows.Find(key);
             if (bestHitRow != null)
             {
@@ -551,9 +550,9 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                 if (bestHitTab.Rows.Count > 0)
                 {
                     // return the last search ID
-                    DataRow dstrow = bestHitTab.Rows[bestHitTab.Rows.Count - 1];
+                    DataRow lastRow = bestHitTab.Rows[bestHitTab.Rows.Count - 1];
 
-                    newkey = dstrow[PEProcessSearchResultDataNames.SearchID2].ToString();
+                    newkey = lastRow[PEProcessSearchResultDataNames.SearchID2].ToString();
                 }
                 return newkey;
             }
@@ -566,7 +565,6 @@ namespace Dralaren.GarmeNex.MSSearchProcess
         public override void DeleteResults(string operandID)
         {
             DataTable bestHitTab = base.Result.Tables["SearchBestHits"];
-            DataTable hitListTab = base.Result.Tables["SearchDetails"];
 
             StringBuilder selectstring = new StringBuilder();
             selectstring.Append(PEProcessSearchResultDataNames.Operand);
@@ -583,8 +581,8 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                     if (hitListRows != null)
                     {
                         int hitListRowCount = hitListRows.Length;
-                        for (int let = hitListRowCount - 1; let >= 0; let--)
-                            hitListRows[let].Delete();
+                        for (int t = hitListRowCount - 1; t >= 0; t--)
+                            hitListRows[t].Delete();
                     }
                     bestHitRows[k].Delete();
                 }
@@ -898,7 +896,6 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             // this question is asked during formula construction, but performed
             // in an other contexts.
             List<string> variableNames = new List<string>();
-            DataTable srcSearchResult = result.Tables[resultTableName];
             for (int i = 0, last = operandIDs.Count; i < last; i++)
             {
                 List<string> operandVariableNames = GetOperandVariableNames(resultTableName, operandGuidColumnID, operandIDs[i]);
@@ -941,8 +938,8 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                 SearchFlags flags = (SearchFlags)operandRows[i][PEProcessSearchResultDataNames.Flags];
 
                 // best hit is relative correlation between 0 and 1
-                string varDelta = GetIndexedColumnID(PEProcessSearchResultDataNames.HitCorrelation, i);
-                variableNames.Add(varDelta);
+                string variableName = GetIndexedColumnID(PEProcessSearchResultDataNames.HitCorrelation, i);
+                variableNames.Add(variableName);
             }
             return variableNames;
         }
@@ -1070,9 +1067,6 @@ namespace Dralaren.GarmeNex.MSSearchProcess
         /// <returns>A DataTable with columns corresponding to each operand ID for which an analysis was performed</returns>
         private DataTable MakeSummaryResultsTable(List<string> operandIDs)
         {
-            // get the source results
-            DataTable srcBestHitResult = this.result.Tables["SearchBestHits"];
-
             // get the number of operand IDs for which an analysis was performed
             int operandCount = operandIDs.Count;
 
@@ -1127,63 +1121,63 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                 string hdr = summaryReportColumnCaptions[PEProcessSearchResultDataNames.Operand];
                 // The Operand column is the primary key in MakeSummaryResultTable(operandID), and
                 // it is what Merge uses to match rows across operands.
-                MakeColumn(table, hdr, row, typeof(string), false, 100, summaryReportColumnTooltips[PEProcessSearchResultDataNames.Operand], true, false);
+                MakeColumn(table, hdr, row, typeof(string), false, SearchColumnWidths.OperandGuid, summaryReportColumnTooltips[PEProcessSearchResultDataNames.Operand], true, false);
 
                 // add the name(d) column
                 string nhdr = summaryReportColumnCaptions["Name(ID)"];
-                MakeColumn(table, nhdr, row, typeof(string), true, 120, summaryReportColumnTooltips["Name(ID)"], false, false);
+                MakeColumn(table, nhdr, row, typeof(string), true, SearchColumnWidths.NameID, summaryReportColumnTooltips["Name(ID)"], false, false);
             }
 
             // add a description column
             string dhdr = summaryReportColumnCaptions[PEProcessSearchResultDataNames.Description];
-            MakeColumn(table, dhdr, row, typeof(string), true, 170, summaryReportColumnTooltips[PEProcessSearchResultDataNames.Description], false, false);
+            MakeColumn(table, dhdr, row, typeof(string), true, SearchColumnWidths.Description, summaryReportColumnTooltips[PEProcessSearchResultDataNames.Description], false, false);
 
             idcolumn = GetIndexedColumnID(PEProcessSearchResultDataNames.SearchRange, row, flags);
-            MakeColumn(table, idcolumn, row, typeof(string), false, 120, summaryReportColumnTooltips[PEProcessSearchResultDataNames.SearchRange], false, false);
+            MakeColumn(table, idcolumn, row, typeof(string), false, SearchColumnWidths.SearchRange, summaryReportColumnTooltips[PEProcessSearchResultDataNames.SearchRange], false, false);
 
             idcolumn = GetIndexedColumnID(PEProcessSearchResultDataNames.HitCorrelation, row, flags);
-            MakeColumn(table, idcolumn, row, typeof(string), true, 150, summaryReportColumnTooltips[PEProcessSearchResultDataNames.HitCorrelation], false, true);
+            MakeColumn(table, idcolumn, row, typeof(string), true, SearchColumnWidths.HitCorrelation, summaryReportColumnTooltips[PEProcessSearchResultDataNames.HitCorrelation], false, true);
 
             idcolumn = GetIndexedColumnID(PEProcessSearchResultDataNames.HitSpectrumID, row, flags);
-            MakeColumn(table, idcolumn, row, typeof(string), true, 120, summaryReportColumnTooltips[PEProcessSearchResultDataNames.HitSpectrumID], false, false);
+            MakeColumn(table, idcolumn, row, typeof(string), true, SearchColumnWidths.HitSpectrumID, summaryReportColumnTooltips[PEProcessSearchResultDataNames.HitSpectrumID], false, false);
 
             idcolumn = GetIndexedColumnID(PEProcessSearchResultDataNames.HitDescription, row, flags);
-            MakeColumn(table, idcolumn, row, typeof(string), true, 120, summaryReportColumnTooltips[PEProcessSearchResultDataNames.HitDescription], false, false);
+            MakeColumn(table, idcolumn, row, typeof(string), true, SearchColumnWidths.HitDescription, summaryReportColumnTooltips[PEProcessSearchResultDataNames.HitDescription], false, false);
 
             idcolumn = GetIndexedColumnID(PEProcessSearchResultDataNames.LibraryName, row, flags);
-            MakeColumn(table, idcolumn, row, typeof(string), false, 120, summaryReportColumnTooltips[PEProcessSearchResultDataNames.LibraryName], false, false);
+            MakeColumn(table, idcolumn, row, typeof(string), false, SearchColumnWidths.LibraryName, summaryReportColumnTooltips[PEProcessSearchResultDataNames.LibraryName], false, false);
 
             idcolumn = GetIndexedColumnID(PEProcessSearchResultDataNames.LibraryPath, row, flags);
-            MakeColumn(table, idcolumn, row, typeof(string), false, 170, summaryReportColumnTooltips[PEProcessSearchResultDataNames.LibraryPath], false, false);
+            MakeColumn(table, idcolumn, row, typeof(string), false, SearchColumnWidths.LibraryPath, summaryReportColumnTooltips[PEProcessSearchResultDataNames.LibraryPath], false, false);
 
             idcolumn = GetIndexedColumnID(PEProcessSearchResultDataNames.LibraryDescription, row, flags);
-            MakeColumn(table, idcolumn, row, typeof(string), false, 170, summaryReportColumnTooltips[PEProcessSearchResultDataNames.LibraryDescription], false, false);
+            MakeColumn(table, idcolumn, row, typeof(string), false, SearchColumnWidths.LibraryDescription, summaryReportColumnTooltips[PEProcessSearchResultDataNames.LibraryDescription], false, false);
 
             idcolumn = GetIndexedColumnID(PEProcessSearchResultDataNames.LibrariesSearched, row, flags);
-            MakeColumn(table, idcolumn, row, typeof(string), false, 170, summaryReportColumnTooltips[PEProcessSearchResultDataNames.LibrariesSearched], false, false);
+            MakeColumn(table, idcolumn, row, typeof(string), false, SearchColumnWidths.LibrariesSearched, summaryReportColumnTooltips[PEProcessSearchResultDataNames.LibrariesSearched], false, false);
 
             // The process chain columns have no entry in the tooltip dictionary, so an empty
             // tooltip is passed here. Reading summaryReportColumnTooltips with those keys would
             // throw KeyNotFoundException.
             idcolumn = GetIndexedColumnID(SearchBestHitIDs.ProcessChainID, row);
-            MakeColumn(table, idcolumn, row, typeof(string), false, 100, "", true, false);
+            MakeColumn(table, idcolumn, row, typeof(string), false, SearchColumnWidths.ProcessChainID, "", true, false);
 
             idcolumn = GetIndexedColumnID(SearchBestHitIDs.ProcessChainRunID, row);
-            MakeColumn(table, idcolumn, row, typeof(string), false, 100, "", true, false);
+            MakeColumn(table, idcolumn, row, typeof(string), false, SearchColumnWidths.ProcessChainRunID, "", true, false);
 
             idcolumn = GetIndexedColumnID(SearchBestHitIDs.ExecutionOrder, row);
-            MakeColumn(table, idcolumn, row, typeof(string), false, 100, "", true, false);
+            MakeColumn(table, idcolumn, row, typeof(string), false, SearchColumnWidths.ExecutionOrder, "", true, false);
 
             idcolumn = GetIndexedColumnID(SearchBestHitIDs.ExecutionSummary, row);
             // The tooltip is looked up with SearchSourceIDs.ExecutionSummary, while the
             // constructor stored it under SearchBestHitIDs.ExecutionSummary. Both keys have to
             // name the same string for this lookup to succeed.
-            MakeColumn(table, idcolumn, row, typeof(string), false, 150, summaryReportColumnTooltips[SearchSourceIDs.ExecutionSummary], false, false);
+            MakeColumn(table, idcolumn, row, typeof(string), false, SearchColumnWidths.ExecutionSummary, summaryReportColumnTooltips[SearchSourceIDs.ExecutionSummary], false, false);
 
             // StepVisibilityFlag is the only column typed Int16, so the value copied into it in
             // PopulateRow must convert to a short.
             idcolumn = GetIndexedColumnID(SearchBestHitIDs.StepVisibilityFlag, row);
-            MakeColumn(table, idcolumn, row, typeof(Int16), false, 100, "", true, false);
+            MakeColumn(table, idcolumn, row, typeof(Int16), false, SearchColumnWidths.StepVisibilityFlag, "", true, false);
 
             // The SearchError column exists only under touch execution. The caption for it is
             // added in the constructor under the same condition, so the two checks must stay in
@@ -1191,7 +1185,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             if (PEExecutionEnvironment.TouchExecution)
             {
                 idcolumn = GetIndexedColumnID(SearchBestHitIDs.SearchError, row);
-                MakeColumn(table, idcolumn, typeof(string), true, 150, "", false, false, true);
+                MakeColumn(table, idcolumn, typeof(string), true, SearchColumnWidths.SearchError, "", false, false, true);
             }
         }
 
@@ -1314,11 +1308,8 @@ namespace Dralaren.GarmeNex.MSSearchProcess
         #region Chain Summary methods
         public override DataTable ChainSummaryResult(string runID)
         {
-            DataTable retTable = null;
-
             // make a summary table of the group results
-            retTable = MakeChainSummaryResultsTable(runID);
-            return retTable;
+            return MakeChainSummaryResultsTable(runID);
         }
 
 
