@@ -110,8 +110,8 @@ namespace Dralaren.GarmeNex.MSSearchProcess
       hitsToKeep = (int)transformParameters["DisplayHits"] ;
 
       useOverlap = (bool)transformParameters["UseOverlap"];
-      rangeStart = (double)(double)transformParameters["RangeStart"];
-      rangeEnd = (double)(double)transformParameters["RangeEnd"];
+      rangeStart = (double)transformParameters["RangeStart"];
+      rangeEnd = (double)transformParameters["RangeEnd"];
       // A null list leaves blankRegions null rather than an empty array.
       ArrayList blankRegionList = (ArrayList)transformParameters[ "BlankRegions" ] ;
       if ( null != blankRegionList )

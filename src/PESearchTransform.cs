@@ -594,7 +594,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                               // indexes the current batch that starts at i.
                               string reference = library.ReferenceName(i + j);
                               string libName = library.LibraryDefinition["Name"].ToString();
-                              SearchErrorEntry entry = new SearchErrorEntry(source, reference, libName, (int)errors[corrIndex]);
+                              SearchErrorEntry entry = new SearchErrorEntry(source, reference, libName, errors[corrIndex]);
                               searchErrorEntries.Add(entry);
                            }
                            ++corrIndex;
@@ -756,7 +756,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                               string source = bestHitsTable.Rows.Find(keys)["Name(ID)"].ToString();
                               string reference = library.ReferenceName(i + j);
                               string libName = library.LibraryDefinition["Name"].ToString();
-                              SearchErrorEntry entry = new SearchErrorEntry(source, reference, libName, (int)errors[corrIndex]);
+                              SearchErrorEntry entry = new SearchErrorEntry(source, reference, libName, errors[corrIndex]);
                               searchErrorEntries.Add(entry);
                               // In touch execution the first error stops the source loop. The
                               // checks below then also leave the reference loop and the batch
