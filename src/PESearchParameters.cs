@@ -105,8 +105,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
         sourceDSets.Add( new PESearchThreadDataset( dset ) );
       }
       
-      // The indexer values are unboxed with direct casts, so each key must hold exactly the type
-      // it is cast to. A missing key or a different boxed type throws here.
+      // These casts are the Parameter's explicit conversions. A missing hit count, flag or range throws here.
       hitsToKeep = (int)transformParameters["DisplayHits"] ;
 
       useOverlap = (bool)transformParameters["UseOverlap"];

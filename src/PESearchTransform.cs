@@ -850,9 +850,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
          // correlationValues arrays rely on this order.
          ranks.Sort(new Comparison<CorrelationInfo>(SearchCorrelation));
          bool doTrim = (ranks.Count > parameters.hitsToKeep);
-         // Hits are trimmed only a whole tie-group at a time. If removing the lowest group would
-         // leave fewer than hitsToKeep entries, the loop stops, so ties at the cutoff can keep
-         // more than hitsToKeep hits.
+         // The lowest hit is removed, one at a time, until hitsToKeep hits are left.
          while (doTrim)
          {
             CorrelationInfo lowestCorrelation = ranks[0];
