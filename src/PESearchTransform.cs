@@ -256,7 +256,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
       private int GetSearchCorrelation(IntPtr source, IntPtr reference, ref double correlation)
       {
          // 1005 is returned when the native call throws before it produces an error code.
-         int error = 1005;
+         int error = SearchErrorCode.DsInvalid;
          try
          {
             bool useOverlap = parameters.useOverlap;
@@ -607,7 +607,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                         string libName = library.LibraryDefinition["Name"].ToString();
                         // The code -1 means the reference could not be loaded. It is recorded once
                         // against all spectra, not once for each source.
-                        searchError = -1;
+                        searchError = SearchErrorCode.InvalidReference;
                         SearchErrorEntry entry = new SearchErrorEntry(source, reference, libName, searchError);
                         searchErrorEntries.Add(entry);
                      }
@@ -627,7 +627,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                string source = GetLString(ResIds.IDS_ALL_SPECTRA);
                string reference = library.ReferenceName(0);
                string libName = library.LibraryDefinition["Name"].ToString();
-               searchError = -1;
+               searchError = SearchErrorCode.InvalidReference;
                SearchErrorEntry entry = new SearchErrorEntry(source, reference, libName, searchError);
                searchErrorEntries.Add(entry);
             }
@@ -775,7 +775,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                         string source = GetLString(ResIds.IDS_ALL_SPECTRA);
                         string reference = library.ReferenceName(i + j);
                         string libName = library.LibraryDefinition["Name"].ToString();
-                        searchError = -1;
+                        searchError = SearchErrorCode.InvalidReference;
                         SearchErrorEntry entry = new SearchErrorEntry(source, reference, libName, searchError);
                         searchErrorEntries.Add(entry);
                         if (PEExecutionEnvironment.TouchExecution)
@@ -808,7 +808,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                string source = GetLString(ResIds.IDS_ALL_SPECTRA);
                string reference = library.ReferenceName(0);
                string libName = library.LibraryDefinition["Name"].ToString();
-               searchError = -1;
+               searchError = SearchErrorCode.InvalidReference;
                SearchErrorEntry entry = new SearchErrorEntry(source, reference, libName, searchError);
                searchErrorEntries.Add(entry);
                if (PEExecutionEnvironment.TouchExecution)
@@ -1032,7 +1032,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
          {
             // If the native call or the result casts fail, every pair gets the error -2.
             searchError = new int[source.Length * reference.Length];
-            for (int j = 0; j < searchError.Length; j++) searchError[j] = -2;
+            for (int j = 0; j < searchError.Length; j++) searchError[j] = SearchErrorCode.Unspecified;
          }
       }
    }
