@@ -78,14 +78,14 @@ namespace Dralaren.GarmeNex.MSSearchProcess
 
             graphID = processDisplay.ProcessPlugin.HostApplication.ActivePlugin.ID;
             string searchID2 = Guid.NewGuid().ToString();
-            Dictionary<int, IntPtr> processedSourceData = new Dictionary<int, IntPtr>(parameters.sourceDSets.Count);
-            if (InitializeWithSource(graphID, ref processedSourceData, searchID2))
+            Dictionary<int, IntPtr> sourceData = new Dictionary<int, IntPtr>(parameters.sourceDSets.Count);
+            if (InitializeWithSource(graphID, ref sourceData, searchID2))
             {
-               var enumerate = processedSourceData.GetEnumerator();
+               var enumerate = sourceData.GetEnumerator();
                // The first key is read and then discarded. RunSearch uses this key to select the
                // first result.
                if (enumerate.MoveNext()) _ = enumerate.Current.Key;
-               SearchLibrariesFastIntermediateDatasetNoUI(processedSourceData);
+               SearchLibrariesFastIntermediateDatasetNoUI(sourceData);
             }
          }
          finally
@@ -128,19 +128,19 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             processDisplay.SynchContext.Send(setProgressMode, searchParams);
             graphID = processDisplay.ProcessPlugin.HostApplication.ActivePlugin.ID;
             string searchID2 = Guid.NewGuid().ToString();
-            Dictionary<int, IntPtr> processedSourceData = new Dictionary<int, IntPtr>(parameters.sourceDSets.Count);
+            Dictionary<int, IntPtr> sourceData = new Dictionary<int, IntPtr>(parameters.sourceDSets.Count);
 
             // If no source row could be added, the search is skipped, but the finally block still
             // ends the progress.
-            if (InitializeWithSource(graphID, ref processedSourceData, searchID2))
+            if (InitializeWithSource(graphID, ref sourceData, searchID2))
             {
-               var enumerate = processedSourceData.GetEnumerator();
+               var enumerate = sourceData.GetEnumerator();
                if (enumerate.MoveNext())
                {
                   int key = enumerate.Current.Key;
                   processDisplay.SynchContext.Post(setResultSelection, key);
                }
-               SearchLibrariesFast(processedSourceData);
+               SearchLibrariesFast(sourceData);
             }
             if (searchErrorEntries.Count > 0)
             {
