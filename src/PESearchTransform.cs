@@ -529,7 +529,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             int sourceCount = sourceData.Keys.Count;
             IntPtr[] sourceDataArray = new IntPtr[sourceCount];
             int j = 0;
-            int nextReferenceToGet = 0;
+            int referencesInBatch = 0;
             foreach (var kvp in sourceData)
             {
                sourceDataArray[j++] = kvp.Value;
@@ -546,9 +546,9 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                var synch = new LibraryComSynch(library, requestStartPosition, requestEndPosition, true);
                processDisplay.SynchContext.Send(getLatestReferenceCallback, synch);
                {
-                  nextReferenceToGet = synch.dsUnk.GetLength(0);
+                  referencesInBatch = synch.dsUnk.GetLength(0);
                   int cReferences = 0;
-                  for (j = 0; j < nextReferenceToGet; ++j)
+                  for (j = 0; j < referencesInBatch; ++j)
                   {
                      if (synch.dsUnk[j] != IntPtr.Zero) ++cReferences;
                   }
@@ -556,11 +556,11 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                   // The native call only gets references that loaded. Null slots are removed
                   // first, so the correlation and error arrays line up with the compacted list,
                   // not with synch.dsUnk.
-                  if (cReferences < nextReferenceToGet)
+                  if (cReferences < referencesInBatch)
                   {
                      references = new IntPtr[cReferences];
                      int k = 0;
-                     for (j = 0; j < nextReferenceToGet; ++j)
+                     for (j = 0; j < referencesInBatch; ++j)
                      {
                         if (synch.dsUnk[j] != IntPtr.Zero) references[k++] = synch.dsUnk[j];
                      }
@@ -574,7 +574,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                   // native results are read in that order: all sources for a reference, then the
                   // next reference.
                   int corrIndex = 0;
-                  for (j = 0; j < nextReferenceToGet; ++j)
+                  for (j = 0; j < referencesInBatch; ++j)
                   {
                      if (synch.dsUnk[j] != IntPtr.Zero)
                      {
@@ -612,8 +612,8 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                         searchErrorEntries.Add(entry);
                      }
                   }
-                  progressCount = progressCount + nextReferenceToGet;
-                  i += nextReferenceToGet;
+                  progressCount = progressCount + referencesInBatch;
+                  i += referencesInBatch;
                   // In the headless run the ranks are trimmed after every batch. This keeps each
                   // per-spectrum cache small between batches.
                   SetupCachedResults();
@@ -622,7 +622,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             }
             // A zero here means the last request returned no references, or the loop never ran
             // because the library is empty. It is recorded as a load error against reference 0.
-            if (nextReferenceToGet == 0)
+            if (referencesInBatch == 0)
             {
                string source = GetLString(ResIds.IDS_ALL_SPECTRA);
                string reference = library.ReferenceName(0);
@@ -704,7 +704,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             int sourceCount = sourceData.Keys.Count;
             IntPtr[] sourceDataArray = new IntPtr[sourceCount];
             int j = 0;
-            int nextReferenceToGet = 0;
+            int referencesInBatch = 0;
             foreach(var kvp in sourceData)
             {
                sourceDataArray[j++] = kvp.Value;
@@ -716,18 +716,18 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                var synch = new LibraryComSynch(library, requestStartPosition, requestEndPosition, true);
                processDisplay.SynchContext.Send(getLatestReferenceCallback, synch);
                {
-                  nextReferenceToGet = synch.dsUnk.GetLength(0);
+                  referencesInBatch = synch.dsUnk.GetLength(0);
                   int cReferences = 0;
-                  for (j = 0; j < nextReferenceToGet; ++j)
+                  for (j = 0; j < referencesInBatch; ++j)
                   {
                      if (synch.dsUnk[j] != IntPtr.Zero) ++cReferences;
                   }
                   IntPtr[] references;
-                  if (cReferences < nextReferenceToGet)
+                  if (cReferences < referencesInBatch)
                   {
                      references = new IntPtr[cReferences];
                      int k = 0;
-                     for (j = 0; j < nextReferenceToGet; ++j)
+                     for (j = 0; j < referencesInBatch; ++j)
                      {
                         if (synch.dsUnk[j] != IntPtr.Zero) references[k++] = synch.dsUnk[j];
                      }
@@ -738,7 +738,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                   int[] errors = null;
                   GetSearchCorrelationFast(sourceDataArray, references, ref correlation, ref errors);
                   int corrIndex = 0;
-                  for (j = 0; j < nextReferenceToGet; ++j)
+                  for (j = 0; j < referencesInBatch; ++j)
                   {
                      if (synch.dsUnk[j] != IntPtr.Zero)
                      {
@@ -793,17 +793,17 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                      synch.Dispose();
                      break;
                   }
-                  progressCount = progressCount + nextReferenceToGet;
-                  i += nextReferenceToGet;
+                  progressCount = progressCount + referencesInBatch;
+                  i += referencesInBatch;
                   // Send waits until the progress step has run on the UI thread before the next
                   // batch is requested.
-                  processDisplay.SynchContext.Send(doProgressCallback, nextReferenceToGet);
+                  processDisplay.SynchContext.Send(doProgressCallback, referencesInBatch);
                   synch.Dispose();
                }
             }
             // An empty library, or a request that returned nothing, is recorded as a load error
             // (-1) against reference 0.
-            if (nextReferenceToGet == 0)
+            if (referencesInBatch == 0)
             {
                string source = GetLString(ResIds.IDS_ALL_SPECTRA);
                string reference = library.ReferenceName(0);
