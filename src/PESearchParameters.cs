@@ -95,7 +95,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
       RegionSearchParameters regionSearchParameters, 
       System.Data.DataSet results, bool bSeparateThread, 
       string processChainID,  string processChainRunID, int processChainStepIndex, 
-      string executionSummary , short stepVisiblityFlags )
+      string executionSummary , short stepVisibilityFlags )
     {
       // Each source dataset becomes one PESearchThreadDataset, kept in the same order as the
       // source list.
@@ -140,7 +140,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
       this.results = results ;
       this.bSeparateThread = bSeparateThread;
 
-      this.stepVisibilityFlags = stepVisiblityFlags;
+      this.stepVisibilityFlags = stepVisibilityFlags;
     }
 
     //=================================================
