@@ -119,9 +119,9 @@ namespace Dralaren.GarmeNex.MSSearchProcess
         // (3000,2800) and (1800,1700) become {3000, 2800, 1800, 1700}.
         blankRegions = new double[blankRegionList.Count * 2];
         int idx = 0;
-        for ( int ivrList = 0; ivrList < blankRegionList.Count; ivrList++ )
+        for ( int i = 0; i < blankRegionList.Count; i++ )
         {
-          BlankRegion br = (BlankRegion)blankRegionList[ivrList];
+          BlankRegion br = (BlankRegion)blankRegionList[i];
           blankRegions[idx++] = br.Start;
           blankRegions[idx++] = br.End;
         }

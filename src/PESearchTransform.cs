@@ -479,11 +479,11 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                else progressUpdate = (int)(nSteps * 0.01 + 0.5); // 1% increments for large libraries
             }
 
-            for (int count = 0; count < parameters.libraries.Count; count++)
+            for (int libraryIndex = 0; libraryIndex < parameters.libraries.Count; libraryIndex++)
             {
                if (processDisplay.IsProcessing && !processDisplay.IsCancelled)
                {
-                  MSInterfaces.IMSLibrary library = parameters.libraries[count];
+                  MSInterfaces.IMSLibrary library = parameters.libraries[libraryIndex];
                   RegionSearchParameters regionSearchParameters = this.parameters.regionSearchParameters;
                   SearchLibraryFastIntermediateDatasetNoUI(library, sourceData, regionSearchParameters, progressUpdate, ref progressCount);
                }
@@ -654,11 +654,11 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                else progressUpdate = (int)(nSteps * 0.01 + 0.5); // 1% increments for large libraries
             }
 
-            for (int count = 0; count < parameters.libraries.Count; count++)
+            for (int libraryIndex = 0; libraryIndex < parameters.libraries.Count; libraryIndex++)
             {
                if (processDisplay.IsProcessing && !processDisplay.IsCancelled)
                {
-                  MSInterfaces.IMSLibrary library = parameters.libraries[count];
+                  MSInterfaces.IMSLibrary library = parameters.libraries[libraryIndex];
                   RegionSearchParameters regionSearchParameters = this.parameters.regionSearchParameters;
                   SearchLibraryFast(library, sourceData, regionSearchParameters, progressUpdate, ref progressCount);
                   // In touch execution the first search error ends the whole search, and the final
