@@ -90,7 +90,6 @@ namespace Dralaren.GarmeNex.MSSearchProcess
          }
          finally
          {
-            int num_added_searchErrorEntries = searchErrorEntries.Count;
             processDisplay.IsProcessing = false;
          }
       }
