@@ -3,8 +3,8 @@ using Dralaren.GarmeNex.MSInterfaces ;
 namespace Dralaren.GarmeNex.MSSearchProcess
 {
 	/// <summary>
-	/// This class holds references to the search criteria file name for the
-	/// reference library to be searched.
+	/// This class holds the library and the reference (alias, description and
+	/// ID) of one search hit.
 	/// </summary>
 	public class EuclidianSearchInfo
 	{
