@@ -95,7 +95,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
       RegionSearchParameters regionSearchParameters, 
       System.Data.DataSet results, bool bSeparateThread, 
       string processChainID,  string processChainRunID, int processChainStepIndex, 
-      string executionSummary , short stepVisiblityFlags )
+      string executionSummary , short stepVisibilityFlags )
     {
       // Each source dataset becomes one PESearchThreadDataset, kept in the same order as the
       // source list.
@@ -105,13 +105,12 @@ namespace Dralaren.GarmeNex.MSSearchProcess
         sourceDSets.Add( new PESearchThreadDataset( dset ) );
       }
       
-      // The indexer values are unboxed with direct casts, so each key must hold exactly the type
-      // it is cast to. A missing key or a different boxed type throws here.
+      // These casts are the Parameter's explicit conversions. A missing hit count, flag or range throws here.
       hitsToKeep = (int)transformParameters["DisplayHits"] ;
 
       useOverlap = (bool)transformParameters["UseOverlap"];
-      rangeStart = (double)(double)transformParameters["RangeStart"];
-      rangeEnd = (double)(double)transformParameters["RangeEnd"];
+      rangeStart = (double)transformParameters["RangeStart"];
+      rangeEnd = (double)transformParameters["RangeEnd"];
       // A null list leaves blankRegions null rather than an empty array.
       ArrayList blankRegionList = (ArrayList)transformParameters[ "BlankRegions" ] ;
       if ( null != blankRegionList )
@@ -120,9 +119,9 @@ namespace Dralaren.GarmeNex.MSSearchProcess
         // (3000,2800) and (1800,1700) become {3000, 2800, 1800, 1700}.
         blankRegions = new double[blankRegionList.Count * 2];
         int idx = 0;
-        for ( int ivrList = 0; ivrList < blankRegionList.Count; ivrList++ )
+        for ( int i = 0; i < blankRegionList.Count; i++ )
         {
-          BlankRegion br = (BlankRegion)blankRegionList[ivrList];
+          BlankRegion br = (BlankRegion)blankRegionList[i];
           blankRegions[idx++] = br.Start;
           blankRegions[idx++] = br.End;
         }
@@ -141,7 +140,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
       this.results = results ;
       this.bSeparateThread = bSeparateThread;
 
-      this.stepVisibilityFlags = stepVisiblityFlags;
+      this.stepVisibilityFlags = stepVisibilityFlags;
     }
 
     //=================================================

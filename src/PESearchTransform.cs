@@ -78,19 +78,18 @@ namespace Dralaren.GarmeNex.MSSearchProcess
 
             graphID = processDisplay.ProcessPlugin.HostApplication.ActivePlugin.ID;
             string searchID2 = Guid.NewGuid().ToString();
-            Dictionary<int, IntPtr> processedSourceData = new Dictionary<int, IntPtr>(parameters.sourceDSets.Count);
-            if (InitializeWithSource(graphID, ref processedSourceData, searchID2))
+            Dictionary<int, IntPtr> sourceData = new Dictionary<int, IntPtr>(parameters.sourceDSets.Count);
+            if (InitializeWithSource(graphID, ref sourceData, searchID2))
             {
-               var enumerate = processedSourceData.GetEnumerator();
+               var enumerate = sourceData.GetEnumerator();
                // The first key is read and then discarded. RunSearch uses this key to select the
                // first result.
                if (enumerate.MoveNext()) _ = enumerate.Current.Key;
-               SearchLibrariesFastIntermediateDatasetNoUI(processedSourceData);
+               SearchLibrariesFastIntermediateDatasetNoUI(sourceData);
             }
          }
          finally
          {
-            int num_added_searchErrorEntries = searchErrorEntries.Count;
             processDisplay.IsProcessing = false;
          }
       }
@@ -128,19 +127,19 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             processDisplay.SynchContext.Send(setProgressMode, searchParams);
             graphID = processDisplay.ProcessPlugin.HostApplication.ActivePlugin.ID;
             string searchID2 = Guid.NewGuid().ToString();
-            Dictionary<int, IntPtr> processedSourceData = new Dictionary<int, IntPtr>(parameters.sourceDSets.Count);
+            Dictionary<int, IntPtr> sourceData = new Dictionary<int, IntPtr>(parameters.sourceDSets.Count);
 
             // If no source row could be added, the search is skipped, but the finally block still
             // ends the progress.
-            if (InitializeWithSource(graphID, ref processedSourceData, searchID2))
+            if (InitializeWithSource(graphID, ref sourceData, searchID2))
             {
-               var enumerate = processedSourceData.GetEnumerator();
+               var enumerate = sourceData.GetEnumerator();
                if (enumerate.MoveNext())
                {
                   int key = enumerate.Current.Key;
                   processDisplay.SynchContext.Post(setResultSelection, key);
                }
-               SearchLibrariesFast(processedSourceData);
+               SearchLibrariesFast(sourceData);
             }
             if (searchErrorEntries.Count > 0)
             {
@@ -256,7 +255,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
       private int GetSearchCorrelation(IntPtr source, IntPtr reference, ref double correlation)
       {
          // 1005 is returned when the native call throws before it produces an error code.
-         int error = 1005;
+         int error = SearchErrorCode.DsInvalid;
          try
          {
             bool useOverlap = parameters.useOverlap;
@@ -479,11 +478,11 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                else progressUpdate = (int)(nSteps * 0.01 + 0.5); // 1% increments for large libraries
             }
 
-            for (int count = 0; count < parameters.libraries.Count; count++)
+            for (int libraryIndex = 0; libraryIndex < parameters.libraries.Count; libraryIndex++)
             {
                if (processDisplay.IsProcessing && !processDisplay.IsCancelled)
                {
-                  MSInterfaces.IMSLibrary library = parameters.libraries[count];
+                  MSInterfaces.IMSLibrary library = parameters.libraries[libraryIndex];
                   RegionSearchParameters regionSearchParameters = this.parameters.regionSearchParameters;
                   SearchLibraryFastIntermediateDatasetNoUI(library, sourceData, regionSearchParameters, progressUpdate, ref progressCount);
                }
@@ -529,7 +528,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             int sourceCount = sourceData.Keys.Count;
             IntPtr[] sourceDataArray = new IntPtr[sourceCount];
             int j = 0;
-            int nextReferenceToGet = 0;
+            int referencesInBatch = 0;
             foreach (var kvp in sourceData)
             {
                sourceDataArray[j++] = kvp.Value;
@@ -546,9 +545,9 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                var synch = new LibraryComSynch(library, requestStartPosition, requestEndPosition, true);
                processDisplay.SynchContext.Send(getLatestReferenceCallback, synch);
                {
-                  nextReferenceToGet = synch.dsUnk.GetLength(0);
+                  referencesInBatch = synch.dsUnk.GetLength(0);
                   int cReferences = 0;
-                  for (j = 0; j < nextReferenceToGet; ++j)
+                  for (j = 0; j < referencesInBatch; ++j)
                   {
                      if (synch.dsUnk[j] != IntPtr.Zero) ++cReferences;
                   }
@@ -556,11 +555,11 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                   // The native call only gets references that loaded. Null slots are removed
                   // first, so the correlation and error arrays line up with the compacted list,
                   // not with synch.dsUnk.
-                  if (cReferences < nextReferenceToGet)
+                  if (cReferences < referencesInBatch)
                   {
                      references = new IntPtr[cReferences];
                      int k = 0;
-                     for (j = 0; j < nextReferenceToGet; ++j)
+                     for (j = 0; j < referencesInBatch; ++j)
                      {
                         if (synch.dsUnk[j] != IntPtr.Zero) references[k++] = synch.dsUnk[j];
                      }
@@ -574,7 +573,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                   // native results are read in that order: all sources for a reference, then the
                   // next reference.
                   int corrIndex = 0;
-                  for (j = 0; j < nextReferenceToGet; ++j)
+                  for (j = 0; j < referencesInBatch; ++j)
                   {
                      if (synch.dsUnk[j] != IntPtr.Zero)
                      {
@@ -594,7 +593,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                               // indexes the current batch that starts at i.
                               string reference = library.ReferenceName(i + j);
                               string libName = library.LibraryDefinition["Name"].ToString();
-                              SearchErrorEntry entry = new SearchErrorEntry(source, reference, libName, (int)errors[corrIndex]);
+                              SearchErrorEntry entry = new SearchErrorEntry(source, reference, libName, errors[corrIndex]);
                               searchErrorEntries.Add(entry);
                            }
                            ++corrIndex;
@@ -607,13 +606,13 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                         string libName = library.LibraryDefinition["Name"].ToString();
                         // The code -1 means the reference could not be loaded. It is recorded once
                         // against all spectra, not once for each source.
-                        searchError = -1;
+                        searchError = SearchErrorCode.InvalidReference;
                         SearchErrorEntry entry = new SearchErrorEntry(source, reference, libName, searchError);
                         searchErrorEntries.Add(entry);
                      }
                   }
-                  progressCount = progressCount + nextReferenceToGet;
-                  i += nextReferenceToGet;
+                  progressCount = progressCount + referencesInBatch;
+                  i += referencesInBatch;
                   // In the headless run the ranks are trimmed after every batch. This keeps each
                   // per-spectrum cache small between batches.
                   SetupCachedResults();
@@ -622,12 +621,12 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             }
             // A zero here means the last request returned no references, or the loop never ran
             // because the library is empty. It is recorded as a load error against reference 0.
-            if (nextReferenceToGet == 0)
+            if (referencesInBatch == 0)
             {
                string source = GetLString(ResIds.IDS_ALL_SPECTRA);
                string reference = library.ReferenceName(0);
                string libName = library.LibraryDefinition["Name"].ToString();
-               searchError = -1;
+               searchError = SearchErrorCode.InvalidReference;
                SearchErrorEntry entry = new SearchErrorEntry(source, reference, libName, searchError);
                searchErrorEntries.Add(entry);
             }
@@ -654,11 +653,11 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                else progressUpdate = (int)(nSteps * 0.01 + 0.5); // 1% increments for large libraries
             }
 
-            for (int count = 0; count < parameters.libraries.Count; count++)
+            for (int libraryIndex = 0; libraryIndex < parameters.libraries.Count; libraryIndex++)
             {
                if (processDisplay.IsProcessing && !processDisplay.IsCancelled)
                {
-                  MSInterfaces.IMSLibrary library = parameters.libraries[count];
+                  MSInterfaces.IMSLibrary library = parameters.libraries[libraryIndex];
                   RegionSearchParameters regionSearchParameters = this.parameters.regionSearchParameters;
                   SearchLibraryFast(library, sourceData, regionSearchParameters, progressUpdate, ref progressCount);
                   // In touch execution the first search error ends the whole search, and the final
@@ -704,7 +703,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             int sourceCount = sourceData.Keys.Count;
             IntPtr[] sourceDataArray = new IntPtr[sourceCount];
             int j = 0;
-            int nextReferenceToGet = 0;
+            int referencesInBatch = 0;
             foreach(var kvp in sourceData)
             {
                sourceDataArray[j++] = kvp.Value;
@@ -716,18 +715,18 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                var synch = new LibraryComSynch(library, requestStartPosition, requestEndPosition, true);
                processDisplay.SynchContext.Send(getLatestReferenceCallback, synch);
                {
-                  nextReferenceToGet = synch.dsUnk.GetLength(0);
+                  referencesInBatch = synch.dsUnk.GetLength(0);
                   int cReferences = 0;
-                  for (j = 0; j < nextReferenceToGet; ++j)
+                  for (j = 0; j < referencesInBatch; ++j)
                   {
                      if (synch.dsUnk[j] != IntPtr.Zero) ++cReferences;
                   }
                   IntPtr[] references;
-                  if (cReferences < nextReferenceToGet)
+                  if (cReferences < referencesInBatch)
                   {
                      references = new IntPtr[cReferences];
                      int k = 0;
-                     for (j = 0; j < nextReferenceToGet; ++j)
+                     for (j = 0; j < referencesInBatch; ++j)
                      {
                         if (synch.dsUnk[j] != IntPtr.Zero) references[k++] = synch.dsUnk[j];
                      }
@@ -738,7 +737,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                   int[] errors = null;
                   GetSearchCorrelationFast(sourceDataArray, references, ref correlation, ref errors);
                   int corrIndex = 0;
-                  for (j = 0; j < nextReferenceToGet; ++j)
+                  for (j = 0; j < referencesInBatch; ++j)
                   {
                      if (synch.dsUnk[j] != IntPtr.Zero)
                      {
@@ -756,7 +755,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                               string source = bestHitsTable.Rows.Find(keys)["Name(ID)"].ToString();
                               string reference = library.ReferenceName(i + j);
                               string libName = library.LibraryDefinition["Name"].ToString();
-                              SearchErrorEntry entry = new SearchErrorEntry(source, reference, libName, (int)errors[corrIndex]);
+                              SearchErrorEntry entry = new SearchErrorEntry(source, reference, libName, errors[corrIndex]);
                               searchErrorEntries.Add(entry);
                               // In touch execution the first error stops the source loop. The
                               // checks below then also leave the reference loop and the batch
@@ -775,7 +774,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                         string source = GetLString(ResIds.IDS_ALL_SPECTRA);
                         string reference = library.ReferenceName(i + j);
                         string libName = library.LibraryDefinition["Name"].ToString();
-                        searchError = -1;
+                        searchError = SearchErrorCode.InvalidReference;
                         SearchErrorEntry entry = new SearchErrorEntry(source, reference, libName, searchError);
                         searchErrorEntries.Add(entry);
                         if (PEExecutionEnvironment.TouchExecution)
@@ -793,22 +792,22 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                      synch.Dispose();
                      break;
                   }
-                  progressCount = progressCount + nextReferenceToGet;
-                  i += nextReferenceToGet;
+                  progressCount = progressCount + referencesInBatch;
+                  i += referencesInBatch;
                   // Send waits until the progress step has run on the UI thread before the next
                   // batch is requested.
-                  processDisplay.SynchContext.Send(doProgressCallback, nextReferenceToGet);
+                  processDisplay.SynchContext.Send(doProgressCallback, referencesInBatch);
                   synch.Dispose();
                }
             }
             // An empty library, or a request that returned nothing, is recorded as a load error
             // (-1) against reference 0.
-            if (nextReferenceToGet == 0)
+            if (referencesInBatch == 0)
             {
                string source = GetLString(ResIds.IDS_ALL_SPECTRA);
                string reference = library.ReferenceName(0);
                string libName = library.LibraryDefinition["Name"].ToString();
-               searchError = -1;
+               searchError = SearchErrorCode.InvalidReference;
                SearchErrorEntry entry = new SearchErrorEntry(source, reference, libName, searchError);
                searchErrorEntries.Add(entry);
                if (PEExecutionEnvironment.TouchExecution)
@@ -850,9 +849,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
          // correlationValues arrays rely on this order.
          ranks.Sort(new Comparison<CorrelationInfo>(SearchCorrelation));
          bool doTrim = (ranks.Count > parameters.hitsToKeep);
-         // Hits are trimmed only a whole tie-group at a time. If removing the lowest group would
-         // leave fewer than hitsToKeep entries, the loop stops, so ties at the cutoff can keep
-         // more than hitsToKeep hits.
+         // The lowest hit is removed, one at a time, until hitsToKeep hits are left.
          while (doTrim)
          {
             CorrelationInfo lowestCorrelation = ranks[0];
@@ -1034,7 +1031,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
          {
             // If the native call or the result casts fail, every pair gets the error -2.
             searchError = new int[source.Length * reference.Length];
-            for (int j = 0; j < searchError.Length; j++) searchError[j] = -2;
+            for (int j = 0; j < searchError.Length; j++) searchError[j] = SearchErrorCode.Unspecified;
          }
       }
    }
