@@ -313,7 +313,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             graph.StartProcessWithData("Process:DiffMixtureSearch", graph, newSetList);           
         }
 
-        private void UpdatePeakLableParameters()
+        private void UpdatePeakLabelParameters()
         {
             try
             {
@@ -366,7 +366,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                 // are ignored here.
                 if (e.nMenuID == 32950)     //Peak Labels
                 {
-                    UpdatePeakLableParameters();
+                    UpdatePeakLabelParameters();
                 }
             }
             catch (Exception)
@@ -394,7 +394,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
         /// </summary>
         private void resultsGrid_AfterRowActivate(object sender, EventArgs e)
         {
-            ShowResultsSepctrum();
+            ShowResultsSpectrum();
             SetupDetailView();
             ShowTopmostDetailsSpectrum();
         }

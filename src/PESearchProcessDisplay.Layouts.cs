@@ -806,7 +806,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                         UltraGridRow row = resultsGrid.Rows[0];
                         if (row.Activated)
                         {
-                            ShowResultsSepctrum();
+                            ShowResultsSpectrum();
                             ShowTopmostDetailsSpectrum();
                         }
                         else

@@ -127,7 +127,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             // updated first so the labels use the current settings.
             if (axGsgraph321.ArePeakLabelsShowing())
             {
-                UpdatePeakLableParameters();
+                UpdatePeakLabelParameters();
                 axGsgraph321.LabelPeaksOnSelectedCurves();
             }
         }
@@ -305,7 +305,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             }
         }
 
-        private void ShowResultsSepctrum()
+        private void ShowResultsSpectrum()
         {
             UltraGridRow sourceRow = resultsGrid.ActiveRow;
             if (sourceRow != null)
@@ -349,7 +349,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             }
             // After the refresh, the active result spectrum and the topmost details spectrum are
             // drawn again.
-            ShowResultsSepctrum();
+            ShowResultsSpectrum();
             ShowTopmostDetailsSpectrum();
         }
 
