@@ -13,13 +13,13 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             this.splitContainer1 = new System.Windows.Forms.SplitContainer();
             this.splitContainer2 = new System.Windows.Forms.SplitContainer();
             this.tableLayoutPanel3 = new System.Windows.Forms.TableLayoutPanel();
-            this.ultraLabel1 = new Infragistics.Win.Misc.UltraLabel();
+            this.resultsLabel = new Infragistics.Win.Misc.UltraLabel();
             this.resultsGrid = new Infragistics.Win.UltraWinGrid.UltraGrid();
             this.tableLayoutPanel7 = new System.Windows.Forms.TableLayoutPanel();
-            this.ultraLabel2 = new Infragistics.Win.Misc.UltraLabel();
+            this.detailsLabel = new Infragistics.Win.Misc.UltraLabel();
             this.detailsGrid = new Dralaren.GarmeNex.MSControls.PEUltraGrid();
-            this.ultraButton1 = new Infragistics.Win.Misc.UltraButton();
-            this.ultraButton2 = new Infragistics.Win.Misc.UltraButton();
+            this.btnSetAsResult = new Infragistics.Win.Misc.UltraButton();
+            this.btnMixtureSearch = new Infragistics.Win.Misc.UltraButton();
             this.splitContainer3 = new System.Windows.Forms.SplitContainer();
             this.axGsgraph321 = new AxGSGRAPH32Lib.AxGsgraph32();
             this.tableLayoutPanel6 = new System.Windows.Forms.TableLayoutPanel();
@@ -122,7 +122,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             // 
             this.tableLayoutPanel3.ColumnCount = 1;
             this.tableLayoutPanel3.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle(System.Windows.Forms.SizeType.Percent, 100F));
-            this.tableLayoutPanel3.Controls.Add(this.ultraLabel1, 0, 0);
+            this.tableLayoutPanel3.Controls.Add(this.resultsLabel, 0, 0);
             this.tableLayoutPanel3.Controls.Add(this.resultsGrid, 0, 1);
             this.tableLayoutPanel3.Dock = System.Windows.Forms.DockStyle.Fill;
             this.tableLayoutPanel3.Name = "tableLayoutPanel3";
@@ -130,11 +130,11 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             this.tableLayoutPanel3.RowStyles.Add(new System.Windows.Forms.RowStyle(System.Windows.Forms.SizeType.AutoSize));
             this.tableLayoutPanel3.RowStyles.Add(new System.Windows.Forms.RowStyle(System.Windows.Forms.SizeType.Percent, 100F));
             // 
-            // ultraLabel1
+            // resultsLabel
             // 
-            this.ultraLabel1.AutoSize = true;
-            this.ultraLabel1.Dock = System.Windows.Forms.DockStyle.Fill;
-            this.ultraLabel1.Name = "ultraLabel1";
+            this.resultsLabel.AutoSize = true;
+            this.resultsLabel.Dock = System.Windows.Forms.DockStyle.Fill;
+            this.resultsLabel.Name = "resultsLabel";
             // 
             // resultsGrid
             // 
@@ -155,11 +155,11 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             this.tableLayoutPanel7.ColumnCount = 2;
             this.tableLayoutPanel7.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle(System.Windows.Forms.SizeType.Percent, 50F));
             this.tableLayoutPanel7.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle(System.Windows.Forms.SizeType.Percent, 50F));
-            this.tableLayoutPanel7.Controls.Add(this.ultraLabel2, 0, 0);
+            this.tableLayoutPanel7.Controls.Add(this.detailsLabel, 0, 0);
             this.tableLayoutPanel7.Controls.Add(this.detailsGrid, 0, 1);
-            this.tableLayoutPanel7.Controls.Add(this.ultraButton1, 0, 2);
-            this.tableLayoutPanel7.Controls.Add(this.ultraButton2, 1, 2);
-            this.tableLayoutPanel7.SetColumnSpan(this.ultraLabel2, 2);
+            this.tableLayoutPanel7.Controls.Add(this.btnSetAsResult, 0, 2);
+            this.tableLayoutPanel7.Controls.Add(this.btnMixtureSearch, 1, 2);
+            this.tableLayoutPanel7.SetColumnSpan(this.detailsLabel, 2);
             this.tableLayoutPanel7.SetColumnSpan(this.detailsGrid, 2);
             this.tableLayoutPanel7.Dock = System.Windows.Forms.DockStyle.Fill;
             this.tableLayoutPanel7.Name = "tableLayoutPanel7";
@@ -168,11 +168,11 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             this.tableLayoutPanel7.RowStyles.Add(new System.Windows.Forms.RowStyle(System.Windows.Forms.SizeType.Percent, 100F));
             this.tableLayoutPanel7.RowStyles.Add(new System.Windows.Forms.RowStyle(System.Windows.Forms.SizeType.AutoSize));
             // 
-            // ultraLabel2
+            // detailsLabel
             // 
-            this.ultraLabel2.AutoSize = true;
-            this.ultraLabel2.Dock = System.Windows.Forms.DockStyle.Fill;
-            this.ultraLabel2.Name = "ultraLabel2";
+            this.detailsLabel.AutoSize = true;
+            this.detailsLabel.Dock = System.Windows.Forms.DockStyle.Fill;
+            this.detailsLabel.Name = "detailsLabel";
             // 
             // detailsGrid
             // 
@@ -187,19 +187,19 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             this.detailsGrid.MouseClick += new System.Windows.Forms.MouseEventHandler(this.detailsGrid_MouseClick);
             this.detailsGrid.MouseDown += new System.Windows.Forms.MouseEventHandler(this.detailsGrid_MouseDown);
             // 
-            // ultraButton1
+            // btnSetAsResult
             // 
-            this.ultraButton1.AutoSize = true;
-            this.ultraButton1.Dock = System.Windows.Forms.DockStyle.Fill;
-            this.ultraButton1.Name = "ultraButton1";
-            this.ultraButton1.Click += new System.EventHandler(this.ultraButton1_Click);
+            this.btnSetAsResult.AutoSize = true;
+            this.btnSetAsResult.Dock = System.Windows.Forms.DockStyle.Fill;
+            this.btnSetAsResult.Name = "btnSetAsResult";
+            this.btnSetAsResult.Click += new System.EventHandler(this.btnSetAsResult_Click);
             // 
-            // ultraButton2
+            // btnMixtureSearch
             // 
-            this.ultraButton2.AutoSize = true;
-            this.ultraButton2.Dock = System.Windows.Forms.DockStyle.Fill;
-            this.ultraButton2.Name = "ultraButton2";
-            this.ultraButton2.Click += new System.EventHandler(this.ultraButton2_Click);
+            this.btnMixtureSearch.AutoSize = true;
+            this.btnMixtureSearch.Dock = System.Windows.Forms.DockStyle.Fill;
+            this.btnMixtureSearch.Name = "btnMixtureSearch";
+            this.btnMixtureSearch.Click += new System.EventHandler(this.btnMixtureSearch_Click);
             // 
             // splitContainer3
             // 

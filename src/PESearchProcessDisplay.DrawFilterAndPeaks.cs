@@ -267,16 +267,16 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             {
                 // The click handler reads detailsGrid.ActiveRow, so the button is only enabled
                 // when that row exists.
-                ultraButton2.Enabled = detailsGrid.Rows.Count > 0 && detailsGrid.ActiveRow != null;
+                btnMixtureSearch.Enabled = detailsGrid.Rows.Count > 0 && detailsGrid.ActiveRow != null;
             }
             else
             {
-                ultraButton2.Enabled = false;
+                btnMixtureSearch.Enabled = false;
             }
         }
 
 
-        private void ultraButton2_Click(object sender, EventArgs e)
+        private void btnMixtureSearch_Click(object sender, EventArgs e)
         {
             List<NamedIDSet2C1I> newSetList = new List<NamedIDSet2C1I>();
 

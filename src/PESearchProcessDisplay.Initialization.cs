@@ -81,8 +81,8 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             InitializeComponent();
             _context = System.Threading.SynchronizationContext.Current ?? new WindowsFormsSynchronizationContext();
 
-            this.ultraLabel1.Text = localString.LString(ResIds.IDS_PROCESS_SOURCE_SEARCH_RESULTS, "Source Spectra Search Results:");
-            this.ultraLabel2.Text = localString.LString(ResIds.IDS_PROCESS_DETAILS_SEARCH_RESULTS, "Searched references:");
+            this.resultsLabel.Text = localString.LString(ResIds.IDS_PROCESS_SOURCE_SEARCH_RESULTS, "Source Spectra Search Results:");
+            this.detailsLabel.Text = localString.LString(ResIds.IDS_PROCESS_DETAILS_SEARCH_RESULTS, "Searched references:");
 
             // Applies the current permissions once before subscribing, so the initial state
             // matches without waiting for the first change event.
@@ -388,7 +388,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
 
         private void InitializeResultsGridLayout()
         {
-            this.ultraLabel1.Text = localString.LString(ResIds.IDS_PROCESS_SOURCE_SEARCH_RESULTS, "Source Spectra Search Results:");
+            this.resultsLabel.Text = localString.LString(ResIds.IDS_PROCESS_SOURCE_SEARCH_RESULTS, "Source Spectra Search Results:");
 
             // These columns are looked up without an Exists check, so each must be present in the
             // SearchBestHits table. Only the two optional columns further down are checked.

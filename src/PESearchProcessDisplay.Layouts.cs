@@ -29,7 +29,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
         /// </summary>
         private void InitializeDetailsGridLayout()
         {
-            ultraLabel2.Text = localString.LString(ResIds.IDS_PROCESS_DETAILS_SEARCH_RESULTS,
+            detailsLabel.Text = localString.LString(ResIds.IDS_PROCESS_DETAILS_SEARCH_RESULTS,
                                         "Searched references:");
 
             ResIds id;

@@ -433,8 +433,8 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                 DataView sourceview = new DataView();
                 DataView detailview = new DataView();
 
-                sourceview.Table = new DataTable(ultraLabel1.Text);
-                detailview.Table = new DataTable(ultraLabel2.Text);
+                sourceview.Table = new DataTable(resultsLabel.Text);
+                detailview.Table = new DataTable(detailsLabel.Text);
 
                 string searchID = "SearchID";
                 // The active grid row's index is used as a row index into the source table. This

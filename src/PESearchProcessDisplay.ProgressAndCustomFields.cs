@@ -156,7 +156,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             IsCancelled = true;
         }
 
-        private void ultraButton1_Click(object sender, EventArgs e)
+        private void btnSetAsResult_Click(object sender, EventArgs e)
         {
             //Apply hit from MSSDetailsSpectrum on to User record.
             try

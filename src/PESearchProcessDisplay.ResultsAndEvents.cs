@@ -409,11 +409,11 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             if (bCanEnable)
             {
                 // Accepting results is enabled only when the details grid has at least one row.
-                ultraButton1.Enabled = detailsGrid.Rows.Count > 0;
+                btnSetAsResult.Enabled = detailsGrid.Rows.Count > 0;
             }
             else
             {
-                ultraButton1.Enabled = false;
+                btnSetAsResult.Enabled = false;
             }
         }
 
@@ -636,16 +636,16 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             axGsgraph321.ToolBarPosition = 1;
 
             string acceptResult = localString.LString(ResIds.IDS_SEARCH_SET_AS_RESULT);
-            ultraButton1.Text = acceptResult;
-            Infragistics.Win.UltraWinToolTip.UltraToolTipInfo toolTipInfoButton1 = new Infragistics.Win.UltraWinToolTip.UltraToolTipInfo();
-            toolTipInfoButton1.ToolTipText = localString.LString(ResIds.IDS_SEARCH_TOOLTIP_SET_AS_RESULT);
-            ultraToolTipManager1.SetUltraToolTip(ultraButton1, toolTipInfoButton1);
+            btnSetAsResult.Text = acceptResult;
+            Infragistics.Win.UltraWinToolTip.UltraToolTipInfo toolTipInfoSetAsResult = new Infragistics.Win.UltraWinToolTip.UltraToolTipInfo();
+            toolTipInfoSetAsResult.ToolTipText = localString.LString(ResIds.IDS_SEARCH_TOOLTIP_SET_AS_RESULT);
+            ultraToolTipManager1.SetUltraToolTip(btnSetAsResult, toolTipInfoSetAsResult);
 
             string mixtureSearch = localString.LString(ResIds.IDS_SEARCH_MIXTURE_SEARCH);
-            ultraButton2.Text = mixtureSearch;
-            Infragistics.Win.UltraWinToolTip.UltraToolTipInfo toolTipInfoButton2 = new Infragistics.Win.UltraWinToolTip.UltraToolTipInfo();
-            toolTipInfoButton2.ToolTipText = localString.LString(ResIds.IDS_SEARCH_MIXTURE_SEARCH_TOOLTIP);
-            ultraToolTipManager1.SetUltraToolTip(ultraButton2, toolTipInfoButton2);
+            btnMixtureSearch.Text = mixtureSearch;
+            Infragistics.Win.UltraWinToolTip.UltraToolTipInfo toolTipInfoMixtureSearch = new Infragistics.Win.UltraWinToolTip.UltraToolTipInfo();
+            toolTipInfoMixtureSearch.ToolTipText = localString.LString(ResIds.IDS_SEARCH_MIXTURE_SEARCH_TOOLTIP);
+            ultraToolTipManager1.SetUltraToolTip(btnMixtureSearch, toolTipInfoMixtureSearch);
 
             besthitColumnChooserTooltip = localString.LString(ResIds.IDS_TOOLTIP_COLUMN_CHOOSER_BEST_HIT);
             detailsColumnChooserTooltip = localString.LString(ResIds.IDS_TOOLTIP_COLUMN_CHOOSER_DETAILS);

@@ -53,7 +53,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
         private Infragistics.Win.UltraWinGrid.UltraGrid resultsGrid;
         private System.Windows.Forms.TableLayoutPanel tableLayoutPanel4;
         private System.Windows.Forms.TableLayoutPanel tableLayoutPanel2;
-        private UltraLabel ultraLabel1;
+        private UltraLabel resultsLabel;
         private Infragistics.Win.UltraWinProgressBar.UltraProgressBar searchProgressBar;
         private UltraButton btnCancel;
         private System.Windows.Forms.TableLayoutPanel tableLayoutPanel5;
@@ -73,11 +73,11 @@ namespace Dralaren.GarmeNex.MSSearchProcess
 
 
         private UltraToolTipManager ultraToolTipManager1;
-        private UltraLabel ultraLabel2;
+        private UltraLabel detailsLabel;
         private PEUltraGrid detailsGrid;
         private TableLayoutPanel tableLayoutPanel7;
-        private UltraButton ultraButton1;
-        private UltraButton ultraButton2;
+        private UltraButton btnSetAsResult;
+        private UltraButton btnMixtureSearch;
         private ModuleLocalString localString;
         private DataView sourceView;
         private DataView detailView;

@@ -165,9 +165,9 @@ public class SearchTests
             Assert.Contains("Sample\tPolyester", Clipboard.GetText());
             string[] hits = Column(details, "HitSpectrumID");
             Click(details, 1);
-            ((Button)F(Display(t), "ultraButton1")).PerformClick(); // Set as Result
+            ((Button)F(Display(t), "btnSetAsResult")).PerformClick(); // Set as Result
             Assert.Equal(hits[1], results.Rows[0].Cells["HitSpectrumID"].Value);
-            ((Button)F(Display(t), "ultraButton2")).PerformClick(); // Mixture Search
+            ((Button)F(Display(t), "btnMixtureSearch")).PerformClick(); // Mixture Search
             var handed = t.Graph.StartedWithData.Single();
             Assert.Equal(new[] { "Process:DiffMixtureSearch", "Sample", hits[1] }, new[] { handed.Key }.Concat(handed.Value.Select(s => s.DisplayName)));
             Assert.Equal("Print preview - Search|", Dialog(() => t.Graph.PrintActiveTab(true)));
@@ -234,7 +234,7 @@ public class SearchTests
         Ui.Run(() =>
         {
             Click(Results(moved), 0);
-            ((Button)F(Display(moved), "ultraButton2")).PerformClick();
+            ((Button)F(Display(moved), "btnMixtureSearch")).PerformClick();
             Assert.Equal(new[] { "Sample", "Polyester" }, moved.Graph.StartedWithData.Single().Value.Select(s => s.DisplayName));
         });
     }
