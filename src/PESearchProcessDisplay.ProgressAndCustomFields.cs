@@ -559,7 +559,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                 panel.UIElement.Control.Refresh();
                 Thread.Sleep(1000);
             }
-            this.ShowInProgressControls(false, false, (bool)data[0]); 
+            this.ShowInProgressControls(false, false, data[0]); 
             
             // Value is reset only after the controls are hidden, so the full bar is the last thing
             // the user sees.
@@ -576,7 +576,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             IMSGraph gral = graphPlugin as IMSGraph;
             if (gral != null)
             {
-                if ((bool)data[1] == true)
+                if (data[1] == true)
                 {
                     gral.CompleteProcess(tabID, TransformUIClass.MANIPULATEUICLASS, true, false);
                 }
@@ -758,7 +758,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                         }
 
                         string filename = Path.GetFileName(path);
-                        String imagedCustomFields = String.Format(localString.LString(ResIds.IDS_SEARCH_CUSTOM_FIELDS_CAPTION), (string)filename);
+                        String imagedCustomFields = String.Format(localString.LString(ResIds.IDS_SEARCH_CUSTOM_FIELDS_CAPTION), filename);
                         this.peCustomFieldsUserControl1.Caption = imagedCustomFields;
                         Object customFieldsObject = null;
                         set.GetCustomFields(ref customFieldsObject);
@@ -781,7 +781,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                                         case tagCustomFieldTypes.CUSTOMFIELDSTRING:
                                             if (valueObject is string)
                                             {
-                                                xmlObject.Object = (string)valueObject;
+                                                xmlObject.Object = valueObject;
                                             }
                                             else continue;
                                             break;
@@ -802,18 +802,18 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                                             }
                                             else
                                             {
-                                                xmlObject.Object = (string)string.Empty;
+                                                xmlObject.Object = string.Empty;
                                             }
                                             break;
                                         case tagCustomFieldTypes.CUSTOMFIELDAUTO:
                                             if (valueObject is string)
                                             {
-                                                xmlObject.Object = (string)valueObject;
+                                                xmlObject.Object = valueObject;
                                             }
                                             else continue;
                                             break;
                                         default:
-                                            xmlObject.Object = (Object)valueObject;
+                                            xmlObject.Object = valueObject;
                                             break;
                                     }
 

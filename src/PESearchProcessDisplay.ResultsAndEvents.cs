@@ -759,9 +759,9 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                     if (libraryRow != null)
                     {
                         string errorString = "";
-                        string referenceID = (string)libraryRow.Cells["ReferenceID"].Value.ToString();
-                        string libraryID = (string)libraryRow.Cells["LibraryID"].Value.ToString();
-                        string referenceName = (string)libraryRow.Cells["HitSpectrumID"].Value.ToString();
+                        string referenceID = libraryRow.Cells["ReferenceID"].Value.ToString();
+                        string libraryID = libraryRow.Cells["LibraryID"].Value.ToString();
+                        string referenceName = libraryRow.Cells["HitSpectrumID"].Value.ToString();
                         if (!AddLibraryGraph(libraryID, referenceID, referenceName, ref errorString))
                         {
                             if (errorString.Length > 0)
@@ -820,9 +820,9 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                     if (libraryRow != null)
                     {
                         string errorString = "";
-                        string referenceID = (string)libraryRow.Cells["ReferenceID"].Value.ToString();
-                        string libraryID = (string)libraryRow.Cells["LibraryID"].Value.ToString();
-                        string referenceName = (string)libraryRow.Cells["HitSpectrumID"].Value.ToString();
+                        string referenceID = libraryRow.Cells["ReferenceID"].Value.ToString();
+                        string libraryID = libraryRow.Cells["LibraryID"].Value.ToString();
+                        string referenceName = libraryRow.Cells["HitSpectrumID"].Value.ToString();
                         if (!AddLibraryGraph(libraryID, referenceID, referenceName, ref errorString))
                         {
                             if (errorString.Length > 0)
