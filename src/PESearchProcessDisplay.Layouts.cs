@@ -347,7 +347,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                     axGsgraph321.CurveMenuItemSelected += new _DGsgraph32Events_CurveMenuItemSelectedEventHandler(OnCurveMenuItemSelected);
 
                     int displayType = (int)row.Cells["Flags"].Value;
-                    if (2 == displayType)
+                    if ((int)FlagsRows.Range == displayType)
                     {
                         double[] dRange = (double[])row.Cells["RangeDoubleArray"].Value;
                         SetupGraphRangeMarkers(dRange);
@@ -483,7 +483,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                     AddGraph(operand, keyname);
                     axGsgraph321.YUnits = (int)GetGraphYDisplayUnit();
                     int displayType = (int)row.Cells["Flags"].Value;
-                    if (2 == displayType)
+                    if ((int)FlagsRows.Range == displayType)
                     {
                         double[] dRange = (double[])row.Cells["RangeDoubleArray"].Value;
                         SetupGraphRangeMarkers(dRange);

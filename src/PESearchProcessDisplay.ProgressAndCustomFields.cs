@@ -470,7 +470,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             {
                 if (bShow)
                 {
-                    this.tableLayoutPanel2.RowStyles[1].Height = 30;
+                    this.tableLayoutPanel2.RowStyles[inProgressControlsIndex].Height = inProgressControlsAbsRowHeight;
                     ShowErrorLinkControl(false);
                     this.searchProgressBar.Visible = true;
                     this.btnCancel.Visible = bShowCancel;
@@ -494,7 +494,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                 }
                 else
                 {
-                    this.tableLayoutPanel2.RowStyles[1].Height = 0;
+                    this.tableLayoutPanel2.RowStyles[inProgressControlsIndex].Height = 0;
                     ShowErrorLinkControl(showErrorLink);
                     this.searchProgressBar.Visible = false;
                     this.btnCancel.Visible = false;

@@ -157,7 +157,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             if (bShow)
             {
                 // Show progress controls.
-                tableLayoutPanel2.RowStyles[(int)tableLayoutRows.inProgress].Height = 30;
+                tableLayoutPanel2.RowStyles[(int)tableLayoutRows.inProgress].Height = inProgressControlsAbsRowHeight;
             }
             else
             {
@@ -174,7 +174,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             if (bShow)
             {
                 // Show error link control.
-                tableLayoutPanel2.RowStyles[(int)tableLayoutRows.errorLink].Height = 26;
+                tableLayoutPanel2.RowStyles[(int)tableLayoutRows.errorLink].Height = errorLinkLabelAbsRowHeight;
             }
             else
             {
