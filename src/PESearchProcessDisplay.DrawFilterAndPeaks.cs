@@ -403,8 +403,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
         {
             // The permission is cached so resultsGrid_MouseDown can set the copy menu item without
             // re-checking.
-            bool bCopy = PECommandEnabler.CanRunWithPermission(Permissions.BUILT_IN_PERM_ITI_COPY);
-            bCopyAllowed = bCopy;
+            bCopyAllowed = PECommandEnabler.CanRunWithPermission(Permissions.BUILT_IN_PERM_ITI_COPY);
 
             SetupGraphCopyToClipboard(axGsgraph321);
         }

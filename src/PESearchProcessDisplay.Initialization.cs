@@ -200,8 +200,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                         }
                     }
 
-                    String pluginId = graphPlugin.ID;
-                    layoutRow = store.GetLayout(pluginId);
+                    layoutRow = store.GetLayout(graphPlugin.ID);
                 }
             }
 
@@ -292,7 +291,6 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             {
                 IMSProcessResult processResult = graph.ProcessResult("Search");
                 DataTable dt = processResult.Result.Tables["SearchBestHits"];
-                DataTable dt2 = processResult.Result.Tables["SearchDetails"];
 
                 // Builds a filter such as Operand = 'abc' with the graph ID inside single quotes.
                 string searchFilter = string.Format(@"{0} = '{1}'", "Operand", graphPlugin.ID);

@@ -295,8 +295,6 @@ namespace Dralaren.GarmeNex.MSSearchProcess
         {
             if (null != defaultLayoutRow)
             {
-                string graphID = defaultLayoutRow["GraphID"].ToString();
-
                 string Grid1Layout = defaultLayoutRow["Grid1Layout"].ToString();
                 string Grid2Layout = defaultLayoutRow["Grid2Layout"].ToString();
                 string Grid3Layout = defaultLayoutRow["Grid3Layout"].ToString();
@@ -401,8 +399,6 @@ namespace Dralaren.GarmeNex.MSSearchProcess
         {
             if (null != layoutRow)
             {
-                string graphID = layoutRow["GraphID"].ToString();
-
                 string Grid1Layout = layoutRow["Grid1Layout"].ToString();
                 string Grid2Layout = layoutRow["Grid2Layout"].ToString();
                 string Grid3Layout = layoutRow["Grid3Layout"].ToString();

@@ -396,10 +396,8 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                 if (!PECommandEnabler.IsEnhancedSecurity)
                 {
                     PopupMenuTool sourceMenu = (PopupMenuTool)ultraToolbarsManager1.Tools[sourceGridContextMenuID];
-                    string deleteID = sourceGridMenuDeleteID;
-                    string deleteAllID = sourceGridMenuDeleteAllID;
-                    ButtonTool deleteButton = (ButtonTool)sourceMenu.Tools[deleteID];
-                    ButtonTool deleteAllButton = (ButtonTool)sourceMenu.Tools[deleteAllID];
+                    ButtonTool deleteButton = (ButtonTool)sourceMenu.Tools[sourceGridMenuDeleteID];
+                    ButtonTool deleteAllButton = (ButtonTool)sourceMenu.Tools[sourceGridMenuDeleteAllID];
                     deleteButton.SharedProps.Enabled = enable;
                     deleteAllButton.SharedProps.Enabled = enable;
                 }

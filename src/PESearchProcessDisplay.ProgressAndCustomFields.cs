@@ -380,13 +380,11 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                         if (!PECommandEnabler.IsEnhancedSecurity)
                         {
                             PopupMenuTool popupMenuTool;
-                            string obj;
                             ButtonTool buttonTool;
                             bool enabled;
 
                             popupMenuTool = (PopupMenuTool)ultraToolbarsManager1.Tools[sourceGridContextMenuID];
-                            obj = sourceGridMenuDeleteID;
-                            buttonTool = (ButtonTool)popupMenuTool.Tools[obj];
+                            buttonTool = (ButtonTool)popupMenuTool.Tools[sourceGridMenuDeleteID];
                             enabled = buttonTool.EnabledResolved;
 
                             if (enabled == true)
