@@ -571,12 +571,12 @@ namespace Dralaren.GarmeNex.MSSearchProcess
 
             // If we are searching single spectrum, update the graph.
 
-            IMSGraph gral = graphPlugin as IMSGraph;
-            if (gral != null)
+            IMSGraph graph = graphPlugin as IMSGraph;
+            if (graph != null)
             {
                 if (data[1] == true)
                 {
-                    gral.CompleteProcess(tabID, TransformUIClass.MANIPULATEUICLASS, true, false);
+                    graph.CompleteProcess(tabID, TransformUIClass.MANIPULATEUICLASS, true, false);
                 }
 
                 // When this display belongs to a multi-graph host, each child graph whose active
@@ -678,15 +678,15 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                 Dictionary<string, Dralaren.GarmeNex.MSControls.CustomFieldColumnConfiguration> columnNameAndWidthDict = new Dictionary<string, Dralaren.GarmeNex.MSControls.CustomFieldColumnConfiguration>();
 
                 ColumnVisibility externalVisibility = ColumnVisibility.VisibleFilterable;
-                string imagedProperties = localString.LString(ResIds.IDS_CUSTOM_PROPERTY);
-                string imagedPropertyTooltip = localString.LString(ResIds.IDS_CUSTOM_PROPERTY_TOOLTIP);
-                Dralaren.GarmeNex.MSControls.CustomFieldColumnConfiguration columnData1 = new Dralaren.GarmeNex.MSControls.CustomFieldColumnConfiguration(imagedProperties, externalVisibility, imagedPropertyTooltip);
+                string caption = localString.LString(ResIds.IDS_CUSTOM_PROPERTY);
+                string tooltip = localString.LString(ResIds.IDS_CUSTOM_PROPERTY_TOOLTIP);
+                Dralaren.GarmeNex.MSControls.CustomFieldColumnConfiguration columnData1 = new Dralaren.GarmeNex.MSControls.CustomFieldColumnConfiguration(caption, externalVisibility, tooltip);
                 columnNameAndWidthDict["Property"] = columnData1;
 
                 externalVisibility = ColumnVisibility.VisibleFilterable;
-                imagedProperties = localString.LString(ResIds.IDS_CUSTOM_INFORMATION);
-                imagedPropertyTooltip = localString.LString(ResIds.IDS_CUSTOM_INFORMATION_TOOLTIP);
-                Dralaren.GarmeNex.MSControls.CustomFieldColumnConfiguration columnData2 = new Dralaren.GarmeNex.MSControls.CustomFieldColumnConfiguration(imagedProperties, externalVisibility, imagedPropertyTooltip);
+                caption = localString.LString(ResIds.IDS_CUSTOM_INFORMATION);
+                tooltip = localString.LString(ResIds.IDS_CUSTOM_INFORMATION_TOOLTIP);
+                Dralaren.GarmeNex.MSControls.CustomFieldColumnConfiguration columnData2 = new Dralaren.GarmeNex.MSControls.CustomFieldColumnConfiguration(caption, externalVisibility, tooltip);
                 columnNameAndWidthDict["Information"] = columnData2;
 
                 this.peCustomFieldsUserControl1.InitializeControl(localString.LString(ResIds.IDS_CUSTOM_GRID_CAPTION), dv, null, columnNameAndWidthDict);
@@ -756,8 +756,8 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                         }
 
                         string filename = Path.GetFileName(path);
-                        String imagedCustomFields = String.Format(localString.LString(ResIds.IDS_SEARCH_CUSTOM_FIELDS_CAPTION), filename);
-                        this.peCustomFieldsUserControl1.Caption = imagedCustomFields;
+                        String caption = String.Format(localString.LString(ResIds.IDS_SEARCH_CUSTOM_FIELDS_CAPTION), filename);
+                        this.peCustomFieldsUserControl1.Caption = caption;
                         Object customFieldsObject = null;
                         set.GetCustomFields(ref customFieldsObject);
 

@@ -78,23 +78,23 @@ namespace Dralaren.GarmeNex.MSSearchProcess
         /// </summary>
         private bool LookupNamedIDSet2C1I(string sourceID, string srcName, ref NamedIDSet2C1I namedDS)
         {
-            bool look = false;
+            bool found = false;
 
             int countNamedIDs = sourceGraphSpectra.Count;
 
-            for (int i = 0; i < countNamedIDs && !look; i++)
+            for (int i = 0; i < countNamedIDs && !found; i++)
             {
 
                 if (sourceGraphSpectra[i].dataSetId == sourceID)
                 {
                     namedDS = sourceGraphSpectra[i];
-                    look = true;
+                    found = true;
                 }
             }
 
-            // This second pass runs only when the ID pass found nothing, because the look flag
+            // This second pass runs only when the ID pass found nothing, because the found flag
             // ends both loops.
-            for (int i = 0; i < countNamedIDs && !look; i++)
+            for (int i = 0; i < countNamedIDs && !found; i++)
             {
 
                 if (sourceGraphSpectra[i].DisplayName == srcName)
@@ -115,10 +115,10 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                         namedDS.dataSetId = sourceID;
                     }
 
-                    look = true;
+                    found = true;
                 }
             }
-            return look;
+            return found;
         }
 
         public void RefreshPeaks()
@@ -339,8 +339,8 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             {
                 // Each curve's handle is read and written back to its own slot, so the graph
                 // control reloads its data set.
-                object var = axGsgraph321.get_DSHandles(i);
-                axGsgraph321.set_DSHandles(i, var);
+                object handle = axGsgraph321.get_DSHandles(i);
+                axGsgraph321.set_DSHandles(i, handle);
                 short nReadoutLines = (short)axGsgraph321.NumberOfCurves;
                 if (nReadoutLines <= maxReadoutLines)
                 {
@@ -814,9 +814,9 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                 int i = 0;
                 // In cell selection, a row with several selected cells is visited once per cell.
                 // AddLibraryGraph skips repeats by name.
-                foreach (UltraGridCell dummyCell in detailsGrid.Selected.Cells)
+                foreach (UltraGridCell cell in detailsGrid.Selected.Cells)
                 {
-                    UltraGridRow libraryRow = dummyCell.Row;
+                    UltraGridRow libraryRow = cell.Row;
                     if (libraryRow != null)
                     {
                         string errorString = "";
