@@ -332,10 +332,10 @@ namespace Dralaren.GarmeNex.MSSearchProcess
         /// </summary>
         private void SetupDetailView()
         {
-            UltraGridRow selectedResultGridRow = resultsGrid.ActiveRow;
-            if (selectedResultGridRow != null)
+            UltraGridRow activeRow = resultsGrid.ActiveRow;
+            if (activeRow != null)
             {
-                string searchId = selectedResultGridRow.Cells["SearchID"].Value.ToString();
+                string searchId = activeRow.Cells["SearchID"].Value.ToString();
 
                 StringBuilder filter = new StringBuilder();
                 filter.Append("SearchID");

@@ -42,8 +42,8 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                 // stay in step.
                 if (!bSecurity)
                 {
-                    string key = localString.LString(ResIds.IDS_SEARCH_DELETE_RESULT, "Delete Selected Result");
-                    deleteButton.SharedProps.Caption = key;
+                    string caption = localString.LString(ResIds.IDS_SEARCH_DELETE_RESULT, "Delete Selected Result");
+                    deleteButton.SharedProps.Caption = caption;
                     deleteButton.SharedProps.ShowInCustomizer = false;
                     Infragistics.Win.Appearance appearance = new Infragistics.Win.Appearance();
                     appearance.Image = imageListSmall.Images["delete.ico"];
@@ -60,8 +60,8 @@ namespace Dralaren.GarmeNex.MSSearchProcess
 
                     id = sourceGridMenuDeleteAllID;
                     deleteButton = new ButtonTool(id);
-                    key = localString.LString(ResIds.IDS_SEARCH_DELETE_ALL_RESULTS, "Delete All Results");
-                    deleteButton.SharedProps.Caption = key;
+                    caption = localString.LString(ResIds.IDS_SEARCH_DELETE_ALL_RESULTS, "Delete All Results");
+                    deleteButton.SharedProps.Caption = caption;
                     deleteButton.SharedProps.ShowInCustomizer = false;
                     Infragistics.Win.Appearance appearance2 = new Infragistics.Win.Appearance();
                     appearance2.Image = imageListSmall.Images["delete.ico"];
@@ -76,8 +76,8 @@ namespace Dralaren.GarmeNex.MSSearchProcess
 
                 id = copyResultsMenuID;
                 ButtonTool copyButton = new ButtonTool(id);
-                string copyKey = localString.LString(ResIds.IDS_COPY, "Copy");
-                copyButton.SharedProps.Caption = copyKey;
+                string copyCaption = localString.LString(ResIds.IDS_COPY, "Copy");
+                copyButton.SharedProps.Caption = copyCaption;
 
                 copyButton.SharedProps.Shortcut = Shortcut.CtrlC;
                 copyButton.SharedProps.ShowInCustomizer = false;
@@ -116,8 +116,8 @@ namespace Dralaren.GarmeNex.MSSearchProcess
 
                 id = copyDetailsMenuID;
                 ButtonTool copyButton = new ButtonTool(id);
-                string copyKey = localString.LString(ResIds.IDS_COPY, "Copy");
-                copyButton.SharedProps.Caption = copyKey;
+                string copyCaption = localString.LString(ResIds.IDS_COPY, "Copy");
+                copyButton.SharedProps.Caption = copyCaption;
 
                 copyButton.SharedProps.Shortcut = Shortcut.CtrlC;
                 copyButton.SharedProps.ShowInCustomizer = false;
@@ -148,7 +148,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             }
 
             List<IMSPlugin> plugins = processPlugin.HostApplication.FindPluginsByInterfaceType(typeof(IMSGraph));
-            string key = localString.LString(ResIds.IDS_SEARCH_SENDTO_SAMPLENODE, "Send to");
+            string caption = localString.LString(ResIds.IDS_SEARCH_SENDTO_SAMPLENODE, "Send to");
 
             foreach (IMSPlugin plugin in plugins)
             {
@@ -160,8 +160,8 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                 {
                     imsplugin = graph as IMSPlugin;
 
-                    key = localString.LString(ResIds.IDS_SEARCH_SENDTO_SAMPLENODE, "Send to");
-                    key += imsplugin.DisplayName;
+                    caption = localString.LString(ResIds.IDS_SEARCH_SENDTO_SAMPLENODE, "Send to");
+                    caption += imsplugin.DisplayName;
 
                     // The plugin ID is used as the tool key, so each graph plugin gets at most one
                     // button. On later calls an existing button only has its caption refreshed.
@@ -173,7 +173,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                         // Tag keeps the plugin ID on the tool so the click handler can resolve the
                         // target graph.
                         sendTo.Tag = imsplugin.ID;
-                        sendTo.SharedProps.Caption = key;
+                        sendTo.SharedProps.Caption = caption;
                         sendTo.SharedProps.ShowInCustomizer = false;
                         Infragistics.Win.Appearance appearance = new Infragistics.Win.Appearance();
                         appearance.Image = imageListSmall.Images["graph.ico"];
@@ -188,7 +188,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                     else
                     {
                         ButtonTool sendTo = (ButtonTool)ultraToolbarsManager1.Tools.GetItem(index);
-                        sendTo.SharedProps.Caption = key;
+                        sendTo.SharedProps.Caption = caption;
                     }
                 }
             }
@@ -212,8 +212,8 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                 // Only the first selected row is deleted, even when several rows are selected.
                 string SearchID = resultsGrid.Selected.Rows[0].Cells["SearchID2"].Value.ToString();
                 string GraphID = resultsGrid.Selected.Rows[0].Cells["GraphID"].Value.ToString();
-                string Operator = resultsGrid.Selected.Rows[0].Cells["Operand"].Value.ToString();
-                DeleteResult(GraphID, Operator, SearchID);
+                string Operand = resultsGrid.Selected.Rows[0].Cells["Operand"].Value.ToString();
+                DeleteResult(GraphID, Operand, SearchID);
 
                 //update layouts
 
@@ -251,8 +251,8 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                 {
                     string SearchID = (resultsGrid.Rows[i].Cells["SearchID2"].Value).ToString();
                     string GraphID = (resultsGrid.Rows[i].Cells["GraphID"].Value).ToString();
-                    string Operator = (resultsGrid.Rows[i].Cells["Operand"].Value).ToString();
-                    DeleteResult(GraphID, Operator, SearchID);
+                    string Operand = (resultsGrid.Rows[i].Cells["Operand"].Value).ToString();
+                    DeleteResult(GraphID, Operand, SearchID);
 
                 }//for
                 //update layouts
@@ -428,11 +428,11 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                 tool.Add("\n" + processPlugin.HostApplication.ApplicationInfo.UserLoginName + "\n", FontTextStyle.BOLD, TextAlignment.CENTER, 11);
                 tool.Add(time.ToLongDateString() + "\n", FontTextStyle.BOLD, TextAlignment.CENTER, 11);
 
-                DataView sourceview = new DataView();
-                DataView detailview = new DataView();
+                DataView exportSourceView = new DataView();
+                DataView exportDetailView = new DataView();
 
-                sourceview.Table = new DataTable(resultsLabel.Text);
-                detailview.Table = new DataTable(detailsLabel.Text);
+                exportSourceView.Table = new DataTable(resultsLabel.Text);
+                exportDetailView.Table = new DataTable(detailsLabel.Text);
 
                 string searchID = "SearchID";
                 // The active grid row's index is used as a row index into the source table. This
@@ -445,17 +445,17 @@ namespace Dralaren.GarmeNex.MSSearchProcess
 
                 // SearchID is added first so it becomes the leading export column. The loop below
                 // skips it to avoid adding it twice.
-                sourceview.Table.Columns.Add(searchID);
+                exportSourceView.Table.Columns.Add(searchID);
 
                 //copy visible columns
-                foreach (DataColumn statisticscolumn in sourceView.Table.Columns)
+                foreach (DataColumn sourceColumn in sourceView.Table.Columns)
                 {
-                    UltraGridColumn gridColumn = resultsGrid.Rows.Band.Columns[statisticscolumn.ColumnName];
+                    UltraGridColumn gridColumn = resultsGrid.Rows.Band.Columns[sourceColumn.ColumnName];
                     // Only columns visible in the grid are exported, and they use the grid header
                     // captions.
-                    if ((!gridColumn.Hidden) && (statisticscolumn.ColumnName != searchID))
+                    if ((!gridColumn.Hidden) && (sourceColumn.ColumnName != searchID))
                     {
-                        DataColumn dc = sourceview.Table.Columns.Add(statisticscolumn.ColumnName);
+                        DataColumn dc = exportSourceView.Table.Columns.Add(sourceColumn.ColumnName);
                         dc.Caption = gridColumn.Header.Caption;
                     }
                 }
@@ -463,12 +463,12 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                 //Copy source rows.
                 foreach (DataRow row0 in sourceView.Table.Rows)
                 {
-                    DataRow row = sourceview.Table.NewRow();
-                    foreach (DataColumn col in sourceview.Table.Columns)
+                    DataRow row = exportSourceView.Table.NewRow();
+                    foreach (DataColumn col in exportSourceView.Table.Columns)
                     {
                         row[col.ColumnName] = row0[col.ColumnName];
                     }
-                    sourceview.Table.Rows.Add(row);
+                    exportSourceView.Table.Rows.Add(row);
                 }
 
                 //copy visible columns
@@ -477,7 +477,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                     UltraGridColumn gridColumn = detailsGrid.Rows.Band.Columns[datacolumn.ColumnName];
                     if (!gridColumn.Hidden)
                     {
-                        DataColumn dc = detailview.Table.Columns.Add(datacolumn.ColumnName, datacolumn.DataType);
+                        DataColumn dc = exportDetailView.Table.Columns.Add(datacolumn.ColumnName, datacolumn.DataType);
                         dc.Caption = gridColumn.Header.Caption;
                     }
                 }
@@ -488,24 +488,24 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                     // Only detail rows belonging to the active search are exported.
                     if (row0[searchID].ToString() == strSearchID)
                     {
-                        DataRow row = detailview.Table.NewRow();
-                        foreach (DataColumn col in detailview.Table.Columns)
+                        DataRow row = exportDetailView.Table.NewRow();
+                        foreach (DataColumn col in exportDetailView.Table.Columns)
                         {
                             row[col.ColumnName] = row0[col.ColumnName];
                         }
-                        detailview.Table.Rows.Add(row);
+                        exportDetailView.Table.Rows.Add(row);
                     }
                 }
 
                 //rename column
-                DataColumn columnrename = detailview.Table.Columns["HitSpectrumID"];
+                DataColumn columnrename = exportDetailView.Table.Columns["HitSpectrumID"];
                 if (columnrename != null)
                 {
                     columnrename.Caption = localString.LString(ResIds.IDS_SAMPLEID);
                 }
 
                 //rename column
-                DataColumn sourcerename = sourceview.Table.Columns[searchID];
+                DataColumn sourcerename = exportSourceView.Table.Columns[searchID];
                 if (sourcerename != null)
                 {
                     // The column name, not only the caption, becomes the localized index label.
@@ -567,17 +567,17 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                 string details = localString.LString(ResIds.IDS_DETAILS);
                 string spectra = localString.LString(ResIds.IDS_SPECTRA);
 
-                tool.Add(sourceview);
+                tool.Add(exportSourceView);
 
                 tool.Add("\n" + details + "\n", FontTextStyle.BOLD, TextAlignment.LEFT, 11);
 
                 //sort order doesn't export, sort order needs to be in DataView.
-                detailview.Sort = "HitCorrelation DESC";
+                exportDetailView.Sort = "HitCorrelation DESC";
 
 
                 // ToTable copies the rows in the sorted order, so the exported view keeps the
                 // highest correlation first.
-                DataView sortedView = new DataView(detailview.ToTable());
+                DataView sortedView = new DataView(exportDetailView.ToTable());
 
                 tool.Add(sortedView);
                 

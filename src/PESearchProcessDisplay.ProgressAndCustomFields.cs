@@ -675,21 +675,21 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                 DataTable dt = ConfigureCustomFieldsTable();
                 DataView dv = dt.DefaultView;
 
-                Dictionary<string, Dralaren.GarmeNex.MSControls.CustomFieldColumnConfiguration> columnNameAndWidthDict = new Dictionary<string, Dralaren.GarmeNex.MSControls.CustomFieldColumnConfiguration>();
+                Dictionary<string, Dralaren.GarmeNex.MSControls.CustomFieldColumnConfiguration> columnConfigurations = new Dictionary<string, Dralaren.GarmeNex.MSControls.CustomFieldColumnConfiguration>();
 
                 ColumnVisibility externalVisibility = ColumnVisibility.VisibleFilterable;
                 string caption = localString.LString(ResIds.IDS_CUSTOM_PROPERTY);
                 string tooltip = localString.LString(ResIds.IDS_CUSTOM_PROPERTY_TOOLTIP);
                 Dralaren.GarmeNex.MSControls.CustomFieldColumnConfiguration columnData1 = new Dralaren.GarmeNex.MSControls.CustomFieldColumnConfiguration(caption, externalVisibility, tooltip);
-                columnNameAndWidthDict["Property"] = columnData1;
+                columnConfigurations["Property"] = columnData1;
 
                 externalVisibility = ColumnVisibility.VisibleFilterable;
                 caption = localString.LString(ResIds.IDS_CUSTOM_INFORMATION);
                 tooltip = localString.LString(ResIds.IDS_CUSTOM_INFORMATION_TOOLTIP);
                 Dralaren.GarmeNex.MSControls.CustomFieldColumnConfiguration columnData2 = new Dralaren.GarmeNex.MSControls.CustomFieldColumnConfiguration(caption, externalVisibility, tooltip);
-                columnNameAndWidthDict["Information"] = columnData2;
+                columnConfigurations["Information"] = columnData2;
 
-                this.peCustomFieldsUserControl1.InitializeControl(localString.LString(ResIds.IDS_CUSTOM_GRID_CAPTION), dv, null, columnNameAndWidthDict);
+                this.peCustomFieldsUserControl1.InitializeControl(localString.LString(ResIds.IDS_CUSTOM_GRID_CAPTION), dv, null, columnConfigurations);
 
                 this.peCustomFieldsUserControl1.AfterGridColPosChanged += new Infragistics.Win.UltraWinGrid.AfterColPosChangedEventHandler(AfterCustomFieldsColPosChanged);
             }

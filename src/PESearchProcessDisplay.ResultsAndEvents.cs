@@ -962,10 +962,10 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             dialog.ColumnChooserControl.Style = ColumnChooserStyle.SingleNestedList;
             dialog.Text = title;
             dialog.StartPosition = FormStartPosition.Manual;
-            Rectangle toolStripBounds = resultsGrid.Bounds;
-            Point toolStripLoc = new Point(toolStripBounds.Left, toolStripBounds.Top);
-            Point scrStripLoc = resultsGrid.PointToScreen(toolStripLoc);
-            dialog.Location = scrStripLoc;
+            Rectangle gridBounds = resultsGrid.Bounds;
+            Point gridLocation = new Point(gridBounds.Left, gridBounds.Top);
+            Point screenLocation = resultsGrid.PointToScreen(gridLocation);
+            dialog.Location = screenLocation;
             dialog.FormClosing += new FormClosingEventHandler(ResultsGridChooserFormClosing_EventHandler);
             resultsGridColumnChooserDialog = dialog;
         }
@@ -982,10 +982,10 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             string title = localString.LString(ResIds.IDS_COLUMN_CHOOSER_SEARCH_DETAILS, "Search Details");
             dialog.Text = title;
             dialog.StartPosition = FormStartPosition.Manual;
-            Rectangle toolStripBounds = detailsGrid.Bounds;
-            Point toolStripLoc = new Point(toolStripBounds.Left, toolStripBounds.Top);
-            Point scrStripLoc = detailsGrid.PointToScreen(toolStripLoc);
-            dialog.Location = scrStripLoc;
+            Rectangle gridBounds = detailsGrid.Bounds;
+            Point gridLocation = new Point(gridBounds.Left, gridBounds.Top);
+            Point screenLocation = detailsGrid.PointToScreen(gridLocation);
+            dialog.Location = screenLocation;
             dialog.FormClosing += new FormClosingEventHandler(DetailsGridChooserFormClosing_EventHandler);
             // The dialog is remembered so CloseChooserDialogs can close it. The FormClosing
             // handler clears the reference.
