@@ -207,7 +207,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                 resultsGrid.ActiveRow.Selected = true;
             }
 
-            if (resultsGrid.Selected.Rows.Count > 0 && resultsGrid.Selected.Rows.Count > 0)
+            if (resultsGrid.Selected.Rows.Count > 0)
             {
                 // Only the first selected row is deleted, even when several rows are selected.
                 string SearchID = resultsGrid.Selected.Rows[0].Cells["SearchID2"].Value.ToString();
