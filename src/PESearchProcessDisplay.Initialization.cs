@@ -91,7 +91,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             PECommandEnabler.PermissionsChanged += new EventHandler(PermissionsChanged_EventHandler);
         }
 
-        #region IMSLayout interface      
+        #region Properties
 
         public System.Threading.SynchronizationContext SynchContext
         {

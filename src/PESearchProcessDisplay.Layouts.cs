@@ -328,8 +328,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                 // active and selected.
                 if ((iSelectedSourceRow < resultsGrid.Rows.Count) && (iActiveSourceRow == iSelectedSourceRow))
                 {
-                    // The handler is detached while the row is selected in code. This stops it
-                    // from running for the restore and drawing the graph a second time.
+                    // The selection handler is detached while the row is selected in code.
                     resultsGrid.AfterSelectChange -= resultsGrid_AfterSelectChange;
                     detailsGrid.Selected.Rows.Clear();
 

@@ -605,7 +605,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
         /// <summary>
         /// This method will print
         /// </summary>
-        /// <param name="doPrintPreview">true to diplay printpreivew dialog non-zero to diplay printer dialog box</param>
+        /// <param name="doPrintPreview">true to display the print preview dialog, false to display the printer dialog box</param>
         public void Print(bool doPrintPreview)
         {
             try

@@ -22,12 +22,12 @@ namespace Dralaren.GarmeNex.MSSearchProcess
     {
         #region Constants
         /// <summary>
-        /// These indexes are positions on the super tab, so they have to stay in step with its tab
+        /// These indexes are rows of tableLayoutPanel2, so they have to stay in step with its row
         /// order.
         /// </summary>
-        private const int inProgressControlsIndex = 1;   // the index number on the super tab for the UI with progress bar and Cancel button controls
+        private const int inProgressControlsIndex = 1;   // the row of tableLayoutPanel2 for the UI with progress bar and Cancel button controls
         private const int inProgressControlsAbsRowHeight = 30;
-        private const int errorLinkLabelIndex = 2;       // the index number on the super tab for the UI with link label control
+        private const int errorLinkLabelIndex = 2;       // the row of tableLayoutPanel2 for the UI with link label control
         private const int errorLinkLabelAbsRowHeight = 26;
         #endregion Constants
         #region Fields
