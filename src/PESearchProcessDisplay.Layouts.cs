@@ -759,9 +759,9 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             }
         }
 
-        private void CloseEmptyTab(IMSGraph graphPlugin)
+        private void CloseEmptyTab(IMSGraph graph)
         {
-            IMSGraphProcessResults r = graphPlugin as IMSGraphProcessResults;
+            IMSGraphProcessResults r = graph as IMSGraphProcessResults;
             if (null != r)
             {
                 // The tab is removed when the graph has no "Search" result at all, or one with
@@ -778,7 +778,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                     IMSProcess p = processPlugin as IMSProcess;
                     if (null != p)
                     {
-                        graphPlugin.RemoveTab(p.ProcessID, "Search");
+                        graph.RemoveTab(p.ProcessID, "Search");
                     }
                 }
             }
