@@ -498,9 +498,8 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                     ArrayList errorList = (ArrayList)state;
                     PESearchProcessPlugin plugin = (PESearchProcessPlugin)processPlugin;
 
-                    foreach (Object obj in errorList)
+                    foreach (SearchErrorEntry entry in errorList)
                     {
-                        SearchErrorEntry entry = (SearchErrorEntry)obj;
                         String error = string.Empty;
                         if (errorMap.ContainsKey(entry.errorCode))
                         {
