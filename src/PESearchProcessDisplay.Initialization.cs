@@ -59,16 +59,16 @@ namespace Dralaren.GarmeNex.MSSearchProcess
         static PESearchProcessDisplay()
         {
             // error mapping note: to be compatible with PEDATASERVER.CPP -1 is to be used for invalid reference
-            errorMap[-1] = ResIds.IDS_SEARCH_ERROR_INVALID_REFERENCE;
-            errorMap[1005] = ResIds.IDS_SEARCH_WARN_DSINVALID;
-            errorMap[1007] = ResIds.IDS_SEARCH_ERROR_INCOMPATIBLE;
-            errorMap[1011] = ResIds.IDS_SEARCH_ERROR_INVALID_RANGE;
-            errorMap[1012] = ResIds.IDS_SEARCH_ERROR_XAXIS_INVALID;
-            errorMap[1019] = ResIds.IDS_SEARCH_ERROR_DELTA_DIFFERENT;
-            errorMap[1020] = ResIds.IDS_SEARCH_ERROR_NO_INTERSECT;
-            errorMap[1028] = ResIds.IDS_SEARCH_ERROR_INVALID_NO_POINTS;
-            errorMap[1035] = ResIds.IDS_SEARCH_ERROR_NO_SPACE;
-            errorMap[1045] = ResIds.IDS_SEARCH_ERROR_TOO_FEW_POINTS;
+            errorMap[SearchErrorCode.InvalidReference] = ResIds.IDS_SEARCH_ERROR_INVALID_REFERENCE;
+            errorMap[SearchErrorCode.DsInvalid] = ResIds.IDS_SEARCH_WARN_DSINVALID;
+            errorMap[SearchErrorCode.DsIncompatible] = ResIds.IDS_SEARCH_ERROR_INCOMPATIBLE;
+            errorMap[SearchErrorCode.InvalidRange] = ResIds.IDS_SEARCH_ERROR_INVALID_RANGE;
+            errorMap[SearchErrorCode.XAxisIsNotValid] = ResIds.IDS_SEARCH_ERROR_XAXIS_INVALID;
+            errorMap[SearchErrorCode.DeltaDifferent] = ResIds.IDS_SEARCH_ERROR_DELTA_DIFFERENT;
+            errorMap[SearchErrorCode.DsNoIntersect] = ResIds.IDS_SEARCH_ERROR_NO_INTERSECT;
+            errorMap[SearchErrorCode.InvalidNoPoints] = ResIds.IDS_SEARCH_ERROR_INVALID_NO_POINTS;
+            errorMap[SearchErrorCode.NoSpace] = ResIds.IDS_SEARCH_ERROR_NO_SPACE;
+            errorMap[SearchErrorCode.TooFewPoints] = ResIds.IDS_SEARCH_ERROR_TOO_FEW_POINTS;
         }
 
         public PESearchProcessDisplay()
