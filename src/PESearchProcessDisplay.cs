@@ -22,12 +22,12 @@ namespace Dralaren.GarmeNex.MSSearchProcess
     {
         #region Constants
         /// <summary>
-        /// These indexes are positions on the super tab, so they have to stay in step with its tab
+        /// These indexes are rows of tableLayoutPanel2, so they have to stay in step with its row
         /// order.
         /// </summary>
-        private const int inProgressControlsIndex = 1;   // the index number on the super tab for the UI with progress bar and Cancel button controls
+        private const int inProgressControlsIndex = 1;   // the row of tableLayoutPanel2 for the UI with progress bar and Cancel button controls
         private const int inProgressControlsAbsRowHeight = 30;
-        private const int errorLinkLabelIndex = 2;       // the index number on the super tab for the UI with link label control
+        private const int errorLinkLabelIndex = 2;       // the row of tableLayoutPanel2 for the UI with link label control
         private const int errorLinkLabelAbsRowHeight = 26;
         #endregion Constants
         #region Fields
@@ -53,7 +53,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
         private Infragistics.Win.UltraWinGrid.UltraGrid resultsGrid;
         private System.Windows.Forms.TableLayoutPanel tableLayoutPanel4;
         private System.Windows.Forms.TableLayoutPanel tableLayoutPanel2;
-        private UltraLabel ultraLabel1;
+        private UltraLabel resultsLabel;
         private Infragistics.Win.UltraWinProgressBar.UltraProgressBar searchProgressBar;
         private UltraButton btnCancel;
         private System.Windows.Forms.TableLayoutPanel tableLayoutPanel5;
@@ -73,11 +73,11 @@ namespace Dralaren.GarmeNex.MSSearchProcess
 
 
         private UltraToolTipManager ultraToolTipManager1;
-        private UltraLabel ultraLabel2;
+        private UltraLabel detailsLabel;
         private PEUltraGrid detailsGrid;
         private TableLayoutPanel tableLayoutPanel7;
-        private UltraButton ultraButton1;
-        private UltraButton ultraButton2;
+        private UltraButton btnSetAsResult;
+        private UltraButton btnMixtureSearch;
         private ModuleLocalString localString;
         private DataView sourceView;
         private DataView detailView;

@@ -29,7 +29,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
         /// </summary>
         private void InitializeDetailsGridLayout()
         {
-            ultraLabel2.Text = localString.LString(ResIds.IDS_PROCESS_DETAILS_SEARCH_RESULTS,
+            detailsLabel.Text = localString.LString(ResIds.IDS_PROCESS_DETAILS_SEARCH_RESULTS,
                                         "Searched references:");
 
             ResIds id;
@@ -295,8 +295,6 @@ namespace Dralaren.GarmeNex.MSSearchProcess
         {
             if (null != defaultLayoutRow)
             {
-                string graphID = defaultLayoutRow["GraphID"].ToString();
-
                 string Grid1Layout = defaultLayoutRow["Grid1Layout"].ToString();
                 string Grid2Layout = defaultLayoutRow["Grid2Layout"].ToString();
                 string Grid3Layout = defaultLayoutRow["Grid3Layout"].ToString();
@@ -330,8 +328,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                 // active and selected.
                 if ((iSelectedSourceRow < resultsGrid.Rows.Count) && (iActiveSourceRow == iSelectedSourceRow))
                 {
-                    // The handler is detached while the row is selected in code. This stops it
-                    // from running for the restore and drawing the graph a second time.
+                    // The selection handler is detached while the row is selected in code.
                     resultsGrid.AfterSelectChange -= resultsGrid_AfterSelectChange;
                     detailsGrid.Selected.Rows.Clear();
 
@@ -347,7 +344,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                     axGsgraph321.CurveMenuItemSelected += new _DGsgraph32Events_CurveMenuItemSelectedEventHandler(OnCurveMenuItemSelected);
 
                     int displayType = (int)row.Cells["Flags"].Value;
-                    if (2 == displayType)
+                    if ((int)FlagsRows.Range == displayType)
                     {
                         double[] dRange = (double[])row.Cells["RangeDoubleArray"].Value;
                         SetupGraphRangeMarkers(dRange);
@@ -401,8 +398,6 @@ namespace Dralaren.GarmeNex.MSSearchProcess
         {
             if (null != layoutRow)
             {
-                string graphID = layoutRow["GraphID"].ToString();
-
                 string Grid1Layout = layoutRow["Grid1Layout"].ToString();
                 string Grid2Layout = layoutRow["Grid2Layout"].ToString();
                 string Grid3Layout = layoutRow["Grid3Layout"].ToString();
@@ -483,7 +478,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                     AddGraph(operand, keyname);
                     axGsgraph321.YUnits = (int)GetGraphYDisplayUnit();
                     int displayType = (int)row.Cells["Flags"].Value;
-                    if (2 == displayType)
+                    if ((int)FlagsRows.Range == displayType)
                     {
                         double[] dRange = (double[])row.Cells["RangeDoubleArray"].Value;
                         SetupGraphRangeMarkers(dRange);
@@ -764,9 +759,9 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             }
         }
 
-        private void CloseEmptyTab(IMSGraph graphPlugin)
+        private void CloseEmptyTab(IMSGraph graph)
         {
-            IMSGraphProcessResults r = graphPlugin as IMSGraphProcessResults;
+            IMSGraphProcessResults r = graph as IMSGraphProcessResults;
             if (null != r)
             {
                 // The tab is removed when the graph has no "Search" result at all, or one with
@@ -783,7 +778,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                     IMSProcess p = processPlugin as IMSProcess;
                     if (null != p)
                     {
-                        graphPlugin.RemoveTab(p.ProcessID, "Search");
+                        graph.RemoveTab(p.ProcessID, "Search");
                     }
                 }
             }
@@ -806,7 +801,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                         UltraGridRow row = resultsGrid.Rows[0];
                         if (row.Activated)
                         {
-                            ShowResultsSepctrum();
+                            ShowResultsSpectrum();
                             ShowTopmostDetailsSpectrum();
                         }
                         else

@@ -156,7 +156,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             IsCancelled = true;
         }
 
-        private void ultraButton1_Click(object sender, EventArgs e)
+        private void btnSetAsResult_Click(object sender, EventArgs e)
         {
             //Apply hit from MSSDetailsSpectrum on to User record.
             try
@@ -380,13 +380,11 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                         if (!PECommandEnabler.IsEnhancedSecurity)
                         {
                             PopupMenuTool popupMenuTool;
-                            string obj;
                             ButtonTool buttonTool;
                             bool enabled;
 
                             popupMenuTool = (PopupMenuTool)ultraToolbarsManager1.Tools[sourceGridContextMenuID];
-                            obj = sourceGridMenuDeleteID;
-                            buttonTool = (ButtonTool)popupMenuTool.Tools[obj];
+                            buttonTool = (ButtonTool)popupMenuTool.Tools[sourceGridMenuDeleteID];
                             enabled = buttonTool.EnabledResolved;
 
                             if (enabled == true)
@@ -470,7 +468,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             {
                 if (bShow)
                 {
-                    this.tableLayoutPanel2.RowStyles[1].Height = 30;
+                    this.tableLayoutPanel2.RowStyles[inProgressControlsIndex].Height = inProgressControlsAbsRowHeight;
                     ShowErrorLinkControl(false);
                     this.searchProgressBar.Visible = true;
                     this.btnCancel.Visible = bShowCancel;
@@ -494,7 +492,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                 }
                 else
                 {
-                    this.tableLayoutPanel2.RowStyles[1].Height = 0;
+                    this.tableLayoutPanel2.RowStyles[inProgressControlsIndex].Height = 0;
                     ShowErrorLinkControl(showErrorLink);
                     this.searchProgressBar.Visible = false;
                     this.btnCancel.Visible = false;
@@ -559,7 +557,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                 panel.UIElement.Control.Refresh();
                 Thread.Sleep(1000);
             }
-            this.ShowInProgressControls(false, false, (bool)data[0]); 
+            this.ShowInProgressControls(false, false, data[0]); 
             
             // Value is reset only after the controls are hidden, so the full bar is the last thing
             // the user sees.
@@ -573,12 +571,12 @@ namespace Dralaren.GarmeNex.MSSearchProcess
 
             // If we are searching single spectrum, update the graph.
 
-            IMSGraph gral = graphPlugin as IMSGraph;
-            if (gral != null)
+            IMSGraph graph = graphPlugin as IMSGraph;
+            if (graph != null)
             {
-                if ((bool)data[1] == true)
+                if (data[1] == true)
                 {
-                    gral.CompleteProcess(tabID, TransformUIClass.MANIPULATEUICLASS, true, false);
+                    graph.CompleteProcess(tabID, TransformUIClass.MANIPULATEUICLASS, true, false);
                 }
 
                 // When this display belongs to a multi-graph host, each child graph whose active
@@ -677,21 +675,21 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                 DataTable dt = ConfigureCustomFieldsTable();
                 DataView dv = dt.DefaultView;
 
-                Dictionary<string, Dralaren.GarmeNex.MSControls.CustomFieldColumnConfiguration> columnNameAndWidthDict = new Dictionary<string, Dralaren.GarmeNex.MSControls.CustomFieldColumnConfiguration>();
+                Dictionary<string, Dralaren.GarmeNex.MSControls.CustomFieldColumnConfiguration> columnConfigurations = new Dictionary<string, Dralaren.GarmeNex.MSControls.CustomFieldColumnConfiguration>();
 
                 ColumnVisibility externalVisibility = ColumnVisibility.VisibleFilterable;
-                string imagedProperties = localString.LString(ResIds.IDS_CUSTOM_PROPERTY);
-                string imagedPropertyTooltip = localString.LString(ResIds.IDS_CUSTOM_PROPERTY_TOOLTIP);
-                Dralaren.GarmeNex.MSControls.CustomFieldColumnConfiguration columnData1 = new Dralaren.GarmeNex.MSControls.CustomFieldColumnConfiguration(imagedProperties, externalVisibility, imagedPropertyTooltip);
-                columnNameAndWidthDict["Property"] = columnData1;
+                string caption = localString.LString(ResIds.IDS_CUSTOM_PROPERTY);
+                string tooltip = localString.LString(ResIds.IDS_CUSTOM_PROPERTY_TOOLTIP);
+                Dralaren.GarmeNex.MSControls.CustomFieldColumnConfiguration columnData1 = new Dralaren.GarmeNex.MSControls.CustomFieldColumnConfiguration(caption, externalVisibility, tooltip);
+                columnConfigurations["Property"] = columnData1;
 
                 externalVisibility = ColumnVisibility.VisibleFilterable;
-                imagedProperties = localString.LString(ResIds.IDS_CUSTOM_INFORMATION);
-                imagedPropertyTooltip = localString.LString(ResIds.IDS_CUSTOM_INFORMATION_TOOLTIP);
-                Dralaren.GarmeNex.MSControls.CustomFieldColumnConfiguration columnData2 = new Dralaren.GarmeNex.MSControls.CustomFieldColumnConfiguration(imagedProperties, externalVisibility, imagedPropertyTooltip);
-                columnNameAndWidthDict["Information"] = columnData2;
+                caption = localString.LString(ResIds.IDS_CUSTOM_INFORMATION);
+                tooltip = localString.LString(ResIds.IDS_CUSTOM_INFORMATION_TOOLTIP);
+                Dralaren.GarmeNex.MSControls.CustomFieldColumnConfiguration columnData2 = new Dralaren.GarmeNex.MSControls.CustomFieldColumnConfiguration(caption, externalVisibility, tooltip);
+                columnConfigurations["Information"] = columnData2;
 
-                this.peCustomFieldsUserControl1.InitializeControl(localString.LString(ResIds.IDS_CUSTOM_GRID_CAPTION), dv, null, columnNameAndWidthDict);
+                this.peCustomFieldsUserControl1.InitializeControl(localString.LString(ResIds.IDS_CUSTOM_GRID_CAPTION), dv, null, columnConfigurations);
 
                 this.peCustomFieldsUserControl1.AfterGridColPosChanged += new Infragistics.Win.UltraWinGrid.AfterColPosChangedEventHandler(AfterCustomFieldsColPosChanged);
             }
@@ -758,8 +756,8 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                         }
 
                         string filename = Path.GetFileName(path);
-                        String imagedCustomFields = String.Format(localString.LString(ResIds.IDS_SEARCH_CUSTOM_FIELDS_CAPTION), (string)filename);
-                        this.peCustomFieldsUserControl1.Caption = imagedCustomFields;
+                        String caption = String.Format(localString.LString(ResIds.IDS_SEARCH_CUSTOM_FIELDS_CAPTION), filename);
+                        this.peCustomFieldsUserControl1.Caption = caption;
                         Object customFieldsObject = null;
                         set.GetCustomFields(ref customFieldsObject);
 
@@ -781,7 +779,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                                         case tagCustomFieldTypes.CUSTOMFIELDSTRING:
                                             if (valueObject is string)
                                             {
-                                                xmlObject.Object = (string)valueObject;
+                                                xmlObject.Object = valueObject;
                                             }
                                             else continue;
                                             break;
@@ -802,18 +800,18 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                                             }
                                             else
                                             {
-                                                xmlObject.Object = (string)string.Empty;
+                                                xmlObject.Object = string.Empty;
                                             }
                                             break;
                                         case tagCustomFieldTypes.CUSTOMFIELDAUTO:
                                             if (valueObject is string)
                                             {
-                                                xmlObject.Object = (string)valueObject;
+                                                xmlObject.Object = valueObject;
                                             }
                                             else continue;
                                             break;
                                         default:
-                                            xmlObject.Object = (Object)valueObject;
+                                            xmlObject.Object = valueObject;
                                             break;
                                     }
 

@@ -267,16 +267,16 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             {
                 // The click handler reads detailsGrid.ActiveRow, so the button is only enabled
                 // when that row exists.
-                ultraButton2.Enabled = detailsGrid.Rows.Count > 0 && detailsGrid.ActiveRow != null;
+                btnMixtureSearch.Enabled = detailsGrid.Rows.Count > 0 && detailsGrid.ActiveRow != null;
             }
             else
             {
-                ultraButton2.Enabled = false;
+                btnMixtureSearch.Enabled = false;
             }
         }
 
 
-        private void ultraButton2_Click(object sender, EventArgs e)
+        private void btnMixtureSearch_Click(object sender, EventArgs e)
         {
             List<NamedIDSet2C1I> newSetList = new List<NamedIDSet2C1I>();
 
@@ -313,7 +313,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             graph.StartProcessWithData("Process:DiffMixtureSearch", graph, newSetList);           
         }
 
-        private void UpdatePeakLableParameters()
+        private void UpdatePeakLabelParameters()
         {
             try
             {
@@ -366,7 +366,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                 // are ignored here.
                 if (e.nMenuID == 32950)     //Peak Labels
                 {
-                    UpdatePeakLableParameters();
+                    UpdatePeakLabelParameters();
                 }
             }
             catch (Exception)
@@ -394,7 +394,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
         /// </summary>
         private void resultsGrid_AfterRowActivate(object sender, EventArgs e)
         {
-            ShowResultsSepctrum();
+            ShowResultsSpectrum();
             SetupDetailView();
             ShowTopmostDetailsSpectrum();
         }
@@ -403,8 +403,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
         {
             // The permission is cached so resultsGrid_MouseDown can set the copy menu item without
             // re-checking.
-            bool bCopy = PECommandEnabler.CanRunWithPermission(Permissions.BUILT_IN_PERM_ITI_COPY);
-            bCopyAllowed = bCopy;
+            bCopyAllowed = PECommandEnabler.CanRunWithPermission(Permissions.BUILT_IN_PERM_ITI_COPY);
 
             SetupGraphCopyToClipboard(axGsgraph321);
         }

@@ -59,16 +59,16 @@ namespace Dralaren.GarmeNex.MSSearchProcess
         static PESearchProcessDisplay()
         {
             // error mapping note: to be compatible with PEDATASERVER.CPP -1 is to be used for invalid reference
-            errorMap[-1] = ResIds.IDS_SEARCH_ERROR_INVALID_REFERENCE;
-            errorMap[1005] = ResIds.IDS_SEARCH_WARN_DSINVALID;
-            errorMap[1007] = ResIds.IDS_SEARCH_ERROR_INCOMPATIBLE;
-            errorMap[1011] = ResIds.IDS_SEARCH_ERROR_INVALID_RANGE;
-            errorMap[1012] = ResIds.IDS_SEARCH_ERROR_XAXIS_INVALID;
-            errorMap[1019] = ResIds.IDS_SEARCH_ERROR_DELTA_DIFFERENT;
-            errorMap[1020] = ResIds.IDS_SEARCH_ERROR_NO_INTERSECT;
-            errorMap[1028] = ResIds.IDS_SEARCH_ERROR_INVALID_NO_POINTS;
-            errorMap[1035] = ResIds.IDS_SEARCH_ERROR_NO_SPACE;
-            errorMap[1045] = ResIds.IDS_SEARCH_ERROR_TOO_FEW_POINTS;
+            errorMap[SearchErrorCode.InvalidReference] = ResIds.IDS_SEARCH_ERROR_INVALID_REFERENCE;
+            errorMap[SearchErrorCode.DsInvalid] = ResIds.IDS_SEARCH_WARN_DSINVALID;
+            errorMap[SearchErrorCode.DsIncompatible] = ResIds.IDS_SEARCH_ERROR_INCOMPATIBLE;
+            errorMap[SearchErrorCode.InvalidRange] = ResIds.IDS_SEARCH_ERROR_INVALID_RANGE;
+            errorMap[SearchErrorCode.XAxisIsNotValid] = ResIds.IDS_SEARCH_ERROR_XAXIS_INVALID;
+            errorMap[SearchErrorCode.DeltaDifferent] = ResIds.IDS_SEARCH_ERROR_DELTA_DIFFERENT;
+            errorMap[SearchErrorCode.DsNoIntersect] = ResIds.IDS_SEARCH_ERROR_NO_INTERSECT;
+            errorMap[SearchErrorCode.InvalidNoPoints] = ResIds.IDS_SEARCH_ERROR_INVALID_NO_POINTS;
+            errorMap[SearchErrorCode.NoSpace] = ResIds.IDS_SEARCH_ERROR_NO_SPACE;
+            errorMap[SearchErrorCode.TooFewPoints] = ResIds.IDS_SEARCH_ERROR_TOO_FEW_POINTS;
         }
 
         public PESearchProcessDisplay()
@@ -81,8 +81,8 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             InitializeComponent();
             _context = System.Threading.SynchronizationContext.Current ?? new WindowsFormsSynchronizationContext();
 
-            this.ultraLabel1.Text = localString.LString(ResIds.IDS_PROCESS_SOURCE_SEARCH_RESULTS, "Source Spectra Search Results:");
-            this.ultraLabel2.Text = localString.LString(ResIds.IDS_PROCESS_DETAILS_SEARCH_RESULTS, "Searched references:");
+            this.resultsLabel.Text = localString.LString(ResIds.IDS_PROCESS_SOURCE_SEARCH_RESULTS, "Source Spectra Search Results:");
+            this.detailsLabel.Text = localString.LString(ResIds.IDS_PROCESS_DETAILS_SEARCH_RESULTS, "Searched references:");
 
             // Applies the current permissions once before subscribing, so the initial state
             // matches without waiting for the first change event.
@@ -91,7 +91,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             PECommandEnabler.PermissionsChanged += new EventHandler(PermissionsChanged_EventHandler);
         }
 
-        #region IMSLayout interface      
+        #region Properties
 
         public System.Threading.SynchronizationContext SynchContext
         {
@@ -200,8 +200,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                         }
                     }
 
-                    String pluginId = graphPlugin.ID;
-                    layoutRow = store.GetLayout(pluginId);
+                    layoutRow = store.GetLayout(graphPlugin.ID);
                 }
             }
 
@@ -292,7 +291,6 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             {
                 IMSProcessResult processResult = graph.ProcessResult("Search");
                 DataTable dt = processResult.Result.Tables["SearchBestHits"];
-                DataTable dt2 = processResult.Result.Tables["SearchDetails"];
 
                 // Builds a filter such as Operand = 'abc' with the graph ID inside single quotes.
                 string searchFilter = string.Format(@"{0} = '{1}'", "Operand", graphPlugin.ID);
@@ -334,10 +332,10 @@ namespace Dralaren.GarmeNex.MSSearchProcess
         /// </summary>
         private void SetupDetailView()
         {
-            UltraGridRow selectedResultGridRow = resultsGrid.ActiveRow;
-            if (selectedResultGridRow != null)
+            UltraGridRow activeRow = resultsGrid.ActiveRow;
+            if (activeRow != null)
             {
-                string searchId = selectedResultGridRow.Cells["SearchID"].Value.ToString();
+                string searchId = activeRow.Cells["SearchID"].Value.ToString();
 
                 StringBuilder filter = new StringBuilder();
                 filter.Append("SearchID");
@@ -388,7 +386,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
 
         private void InitializeResultsGridLayout()
         {
-            this.ultraLabel1.Text = localString.LString(ResIds.IDS_PROCESS_SOURCE_SEARCH_RESULTS, "Source Spectra Search Results:");
+            this.resultsLabel.Text = localString.LString(ResIds.IDS_PROCESS_SOURCE_SEARCH_RESULTS, "Source Spectra Search Results:");
 
             // These columns are looked up without an Exists check, so each must be present in the
             // SearchBestHits table. Only the two optional columns further down are checked.

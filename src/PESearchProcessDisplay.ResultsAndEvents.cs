@@ -78,23 +78,23 @@ namespace Dralaren.GarmeNex.MSSearchProcess
         /// </summary>
         private bool LookupNamedIDSet2C1I(string sourceID, string srcName, ref NamedIDSet2C1I namedDS)
         {
-            bool look = false;
+            bool found = false;
 
             int countNamedIDs = sourceGraphSpectra.Count;
 
-            for (int i = 0; i < countNamedIDs && !look; i++)
+            for (int i = 0; i < countNamedIDs && !found; i++)
             {
 
                 if (sourceGraphSpectra[i].dataSetId == sourceID)
                 {
                     namedDS = sourceGraphSpectra[i];
-                    look = true;
+                    found = true;
                 }
             }
 
-            // This second pass runs only when the ID pass found nothing, because the look flag
+            // This second pass runs only when the ID pass found nothing, because the found flag
             // ends both loops.
-            for (int i = 0; i < countNamedIDs && !look; i++)
+            for (int i = 0; i < countNamedIDs && !found; i++)
             {
 
                 if (sourceGraphSpectra[i].DisplayName == srcName)
@@ -115,10 +115,10 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                         namedDS.dataSetId = sourceID;
                     }
 
-                    look = true;
+                    found = true;
                 }
             }
-            return look;
+            return found;
         }
 
         public void RefreshPeaks()
@@ -127,7 +127,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             // updated first so the labels use the current settings.
             if (axGsgraph321.ArePeakLabelsShowing())
             {
-                UpdatePeakLableParameters();
+                UpdatePeakLabelParameters();
                 axGsgraph321.LabelPeaksOnSelectedCurves();
             }
         }
@@ -157,7 +157,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             if (bShow)
             {
                 // Show progress controls.
-                tableLayoutPanel2.RowStyles[(int)tableLayoutRows.inProgress].Height = 30;
+                tableLayoutPanel2.RowStyles[(int)tableLayoutRows.inProgress].Height = inProgressControlsAbsRowHeight;
             }
             else
             {
@@ -174,7 +174,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             if (bShow)
             {
                 // Show error link control.
-                tableLayoutPanel2.RowStyles[(int)tableLayoutRows.errorLink].Height = 26;
+                tableLayoutPanel2.RowStyles[(int)tableLayoutRows.errorLink].Height = errorLinkLabelAbsRowHeight;
             }
             else
             {
@@ -305,7 +305,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             }
         }
 
-        private void ShowResultsSepctrum()
+        private void ShowResultsSpectrum()
         {
             UltraGridRow sourceRow = resultsGrid.ActiveRow;
             if (sourceRow != null)
@@ -339,8 +339,8 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             {
                 // Each curve's handle is read and written back to its own slot, so the graph
                 // control reloads its data set.
-                object var = axGsgraph321.get_DSHandles(i);
-                axGsgraph321.set_DSHandles(i, var);
+                object handle = axGsgraph321.get_DSHandles(i);
+                axGsgraph321.set_DSHandles(i, handle);
                 short nReadoutLines = (short)axGsgraph321.NumberOfCurves;
                 if (nReadoutLines <= maxReadoutLines)
                 {
@@ -349,7 +349,7 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             }
             // After the refresh, the active result spectrum and the topmost details spectrum are
             // drawn again.
-            ShowResultsSepctrum();
+            ShowResultsSpectrum();
             ShowTopmostDetailsSpectrum();
         }
 
@@ -409,11 +409,11 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             if (bCanEnable)
             {
                 // Accepting results is enabled only when the details grid has at least one row.
-                ultraButton1.Enabled = detailsGrid.Rows.Count > 0;
+                btnSetAsResult.Enabled = detailsGrid.Rows.Count > 0;
             }
             else
             {
-                ultraButton1.Enabled = false;
+                btnSetAsResult.Enabled = false;
             }
         }
 
@@ -498,9 +498,8 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                     ArrayList errorList = (ArrayList)state;
                     PESearchProcessPlugin plugin = (PESearchProcessPlugin)processPlugin;
 
-                    foreach (Object obj in errorList)
+                    foreach (SearchErrorEntry entry in errorList)
                     {
-                        SearchErrorEntry entry = (SearchErrorEntry)obj;
                         String error = string.Empty;
                         if (errorMap.ContainsKey(entry.errorCode))
                         {
@@ -636,16 +635,16 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             axGsgraph321.ToolBarPosition = 1;
 
             string acceptResult = localString.LString(ResIds.IDS_SEARCH_SET_AS_RESULT);
-            ultraButton1.Text = acceptResult;
-            Infragistics.Win.UltraWinToolTip.UltraToolTipInfo toolTipInfoButton1 = new Infragistics.Win.UltraWinToolTip.UltraToolTipInfo();
-            toolTipInfoButton1.ToolTipText = localString.LString(ResIds.IDS_SEARCH_TOOLTIP_SET_AS_RESULT);
-            ultraToolTipManager1.SetUltraToolTip(ultraButton1, toolTipInfoButton1);
+            btnSetAsResult.Text = acceptResult;
+            Infragistics.Win.UltraWinToolTip.UltraToolTipInfo toolTipInfoSetAsResult = new Infragistics.Win.UltraWinToolTip.UltraToolTipInfo();
+            toolTipInfoSetAsResult.ToolTipText = localString.LString(ResIds.IDS_SEARCH_TOOLTIP_SET_AS_RESULT);
+            ultraToolTipManager1.SetUltraToolTip(btnSetAsResult, toolTipInfoSetAsResult);
 
             string mixtureSearch = localString.LString(ResIds.IDS_SEARCH_MIXTURE_SEARCH);
-            ultraButton2.Text = mixtureSearch;
-            Infragistics.Win.UltraWinToolTip.UltraToolTipInfo toolTipInfoButton2 = new Infragistics.Win.UltraWinToolTip.UltraToolTipInfo();
-            toolTipInfoButton2.ToolTipText = localString.LString(ResIds.IDS_SEARCH_MIXTURE_SEARCH_TOOLTIP);
-            ultraToolTipManager1.SetUltraToolTip(ultraButton2, toolTipInfoButton2);
+            btnMixtureSearch.Text = mixtureSearch;
+            Infragistics.Win.UltraWinToolTip.UltraToolTipInfo toolTipInfoMixtureSearch = new Infragistics.Win.UltraWinToolTip.UltraToolTipInfo();
+            toolTipInfoMixtureSearch.ToolTipText = localString.LString(ResIds.IDS_SEARCH_MIXTURE_SEARCH_TOOLTIP);
+            ultraToolTipManager1.SetUltraToolTip(btnMixtureSearch, toolTipInfoMixtureSearch);
 
             besthitColumnChooserTooltip = localString.LString(ResIds.IDS_TOOLTIP_COLUMN_CHOOSER_BEST_HIT);
             detailsColumnChooserTooltip = localString.LString(ResIds.IDS_TOOLTIP_COLUMN_CHOOSER_DETAILS);
@@ -759,9 +758,9 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                     if (libraryRow != null)
                     {
                         string errorString = "";
-                        string referenceID = (string)libraryRow.Cells["ReferenceID"].Value.ToString();
-                        string libraryID = (string)libraryRow.Cells["LibraryID"].Value.ToString();
-                        string referenceName = (string)libraryRow.Cells["HitSpectrumID"].Value.ToString();
+                        string referenceID = libraryRow.Cells["ReferenceID"].Value.ToString();
+                        string libraryID = libraryRow.Cells["LibraryID"].Value.ToString();
+                        string referenceName = libraryRow.Cells["HitSpectrumID"].Value.ToString();
                         if (!AddLibraryGraph(libraryID, referenceID, referenceName, ref errorString))
                         {
                             if (errorString.Length > 0)
@@ -814,15 +813,15 @@ namespace Dralaren.GarmeNex.MSSearchProcess
                 int i = 0;
                 // In cell selection, a row with several selected cells is visited once per cell.
                 // AddLibraryGraph skips repeats by name.
-                foreach (UltraGridCell dummyCell in detailsGrid.Selected.Cells)
+                foreach (UltraGridCell cell in detailsGrid.Selected.Cells)
                 {
-                    UltraGridRow libraryRow = dummyCell.Row;
+                    UltraGridRow libraryRow = cell.Row;
                     if (libraryRow != null)
                     {
                         string errorString = "";
-                        string referenceID = (string)libraryRow.Cells["ReferenceID"].Value.ToString();
-                        string libraryID = (string)libraryRow.Cells["LibraryID"].Value.ToString();
-                        string referenceName = (string)libraryRow.Cells["HitSpectrumID"].Value.ToString();
+                        string referenceID = libraryRow.Cells["ReferenceID"].Value.ToString();
+                        string libraryID = libraryRow.Cells["LibraryID"].Value.ToString();
+                        string referenceName = libraryRow.Cells["HitSpectrumID"].Value.ToString();
                         if (!AddLibraryGraph(libraryID, referenceID, referenceName, ref errorString))
                         {
                             if (errorString.Length > 0)
@@ -962,10 +961,10 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             dialog.ColumnChooserControl.Style = ColumnChooserStyle.SingleNestedList;
             dialog.Text = title;
             dialog.StartPosition = FormStartPosition.Manual;
-            Rectangle toolStripBounds = resultsGrid.Bounds;
-            Point toolStripLoc = new Point(toolStripBounds.Left, toolStripBounds.Top);
-            Point scrStripLoc = resultsGrid.PointToScreen(toolStripLoc);
-            dialog.Location = scrStripLoc;
+            Rectangle gridBounds = resultsGrid.Bounds;
+            Point gridLocation = new Point(gridBounds.Left, gridBounds.Top);
+            Point screenLocation = resultsGrid.PointToScreen(gridLocation);
+            dialog.Location = screenLocation;
             dialog.FormClosing += new FormClosingEventHandler(ResultsGridChooserFormClosing_EventHandler);
             resultsGridColumnChooserDialog = dialog;
         }
@@ -982,10 +981,10 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             string title = localString.LString(ResIds.IDS_COLUMN_CHOOSER_SEARCH_DETAILS, "Search Details");
             dialog.Text = title;
             dialog.StartPosition = FormStartPosition.Manual;
-            Rectangle toolStripBounds = detailsGrid.Bounds;
-            Point toolStripLoc = new Point(toolStripBounds.Left, toolStripBounds.Top);
-            Point scrStripLoc = detailsGrid.PointToScreen(toolStripLoc);
-            dialog.Location = scrStripLoc;
+            Rectangle gridBounds = detailsGrid.Bounds;
+            Point gridLocation = new Point(gridBounds.Left, gridBounds.Top);
+            Point screenLocation = detailsGrid.PointToScreen(gridLocation);
+            dialog.Location = screenLocation;
             dialog.FormClosing += new FormClosingEventHandler(DetailsGridChooserFormClosing_EventHandler);
             // The dialog is remembered so CloseChooserDialogs can close it. The FormClosing
             // handler clears the reference.
