@@ -81,10 +81,6 @@ namespace Dralaren.GarmeNex.MSSearchProcess
             Dictionary<int, IntPtr> sourceData = new Dictionary<int, IntPtr>(parameters.sourceDSets.Count);
             if (InitializeWithSource(graphID, ref sourceData, searchID2))
             {
-               var enumerate = sourceData.GetEnumerator();
-               // The first key is read and then discarded. RunSearch uses this key to select the
-               // first result.
-               if (enumerate.MoveNext()) _ = enumerate.Current.Key;
                SearchLibrariesFastIntermediateDatasetNoUI(sourceData);
             }
          }
