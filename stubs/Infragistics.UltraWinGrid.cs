@@ -675,7 +675,13 @@ namespace Infragistics.Win.UltraWinGrid
             Selected.Cells.Items.RemoveAll(c => !rowMap.ContainsKey(c.Row.DataRow));
             if (activeRow != null && !rowMap.ContainsKey(activeRow.DataRow)) { activeRow = null; activeCell = null; }
             quiet++;
-            try { view.RowCount = rows.Count; } finally { quiet--; }
+            try
+            {
+                // The view keeps its current cell on a row that is gone, and fails on it later: that cell is left first.
+                if (view.CurrentCell != null && view.CurrentCell.RowIndex >= rows.Count) { view.CancelEdit(); view.CurrentCell = null; }
+                view.RowCount = rows.Count;
+            }
+            finally { quiet--; }
             ShowCurrent();
             view.Invalidate();
             foreach (UltraGridRow r in added) InitializeRow?.Invoke(this, new InitializeRowEventArgs(r));

@@ -181,6 +181,7 @@ public class SearchTests
 
             ((TabControl)F(t.Host.MainWindow, "graphs")).SelectedIndex = 0;
             Click(results, 1);
+            results.Controls.OfType<DataGridView>().Single().BeginEdit(true); // the clicked cell edits, as in the window
             Menu(results, "Delete");
             Assert.Equal(new[] { "Sample" }, Column(results, "Name(ID)"));
             Menu(results, "DeleteAll");
