@@ -119,7 +119,6 @@ namespace Dralaren.GarmeNex.MSSearchProcess
 							ret.Append('\n');
 							ret.Append(alias); //Alias/Copyright
 							ret.Append('|');
-							ret.ToString();
 						}
 					}
 					catch(Exception)
@@ -157,7 +156,6 @@ namespace Dralaren.GarmeNex.MSSearchProcess
 							ret.Append('\r');
 							ret.Append(((IDSet2C1I)datasets[i]).SavePermission.ToString());
 							ret.Append('|');
-							ret.ToString();
 						}
 					}
 					catch(Exception)
